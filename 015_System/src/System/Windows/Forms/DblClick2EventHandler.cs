@@ -1,0 +1,7 @@
+using System;
+
+namespace System.Windows.Forms
+{
+	// Delegate for DblClick event
+    public delegate void DblClickEventHandler(object sender, SubItemEventArgs e);
+}

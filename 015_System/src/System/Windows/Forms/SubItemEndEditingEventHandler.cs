@@ -1,0 +1,7 @@
+using System;
+
+namespace System.Windows.Forms
+{
+	// Delegate for SubItemEndEditing event
+	public delegate void SubItemEndEditingEventHandler(object sender, SubItemEndEditingEventArgs e);
+}
