@@ -658,7 +658,7 @@ namespace TreeListControl_PDA
 				if(d_Charting.typeParam == 1) {
 					if(tmpParametrs.type_Stat == 0) {
 						fastChart1.DrawArea(tmpParametrs.ResultValue.Res.X,
-							tmpParametrs.ResultValue.Res.Val,
+							(float[])tmpParametrs.ResultValue.Res.Val,
 							tmpParametrs.ResultValue.Res.sz_X);
 					}
 					if(tmpParametrs.type_Stat == 2) {
@@ -681,7 +681,7 @@ namespace TreeListControl_PDA
 				if(d_Charting.typeParam == 4) {
 					if(tmpParametrs.type_Stat == 0) {
 						fastChart1.DrawFewLine(tmpParametrs.ResultValue.Res.X,
-							tmpParametrs.ResultValue.Res.Val,
+							(float[])tmpParametrs.ResultValue.Res.Val,
 							tmpParametrs.ResultValue.Res.sz_X);
 					}
 					if(tmpParametrs.type_Stat == 2) {
@@ -701,7 +701,7 @@ namespace TreeListControl_PDA
 				if(d_Charting.typeParam == 3) {
 					if(tmpParametrs.type_Stat == 0) {
 						fastChart1.DrawLine(tmpParametrs.ResultValue.Res.X,
-							tmpParametrs.ResultValue.Res.Val,
+							(float[])tmpParametrs.ResultValue.Res.Val,
 							tmpParametrs.ResultValue.Res.sz_X);
 					}
 					if(tmpParametrs.type_Stat == 2) {
@@ -721,7 +721,7 @@ namespace TreeListControl_PDA
 				if(d_Charting.typeParam == 5) {
 					if(tmpParametrs.type_Stat == 0) {
 						fastChart1.DrawPoint(tmpParametrs.ResultValue.Res.X,
-							tmpParametrs.ResultValue.Res.Val,
+							(float[])tmpParametrs.ResultValue.Res.Val,
 							tmpParametrs.ResultValue.Res.sz_X);
 					}
 					if(tmpParametrs.type_Stat == 2) {
@@ -744,11 +744,11 @@ namespace TreeListControl_PDA
 				if(tmpParametrs.State == CommonData.MeasParam.LevelStat.PARAMETER_RESULT) {
 					if(panel_Table.Visible) {
 						if(tmpParametrs.ResultValue.Res.Val == null ||
-							tmpParametrs.ResultValue.Res.Val[0] == -100000000) {
+							((float[])tmpParametrs.ResultValue.Res.Val)[0] == -100000000) {
 							label_txt.Text = CommonData.Setting.strNoMeters;
 						}
 						else {
-							label_txt.Text = tmpParametrs.ResultValue.Res.Val[0].ToString(
+							label_txt.Text = ((float[])tmpParametrs.ResultValue.Res.Val)[0].ToString(
 							d_Charting.Format_Param,CommonData.Setting.cultureRus);
 						}
 
@@ -1007,8 +1007,8 @@ namespace TreeListControl_PDA
 			   ||d_Charting.typeParam == 5
 			  )
 			{
-				fastChart1.Mask_Dn = tmpPar.Norm_L;
-				fastChart1.Mask_Up = tmpPar.Norm_H;
+				fastChart1.Mask_Dn = (TMASK)tmpPar.Norm_L;
+				fastChart1.Mask_Up = (TMASK)tmpPar.Norm_H;
 			}
 		}
 

@@ -17,10 +17,7 @@ namespace TreeListControl_PDA
 	using DataStruct;
 	using CommonData;
 	using Generator;
-	using SPD_IO;
 	using Meter;
-	using TimeEdit;
-    using FileBrowser;
 
 
 	/// <summary>
@@ -961,8 +958,8 @@ namespace TreeListControl_PDA
                 if (Parameter != null)
                 {
                     string s =   CommonData.Setting.CurrentCycle + "_" +
-                        ((CommonData.TDataEx)Parameter.d).id_Signal + "_" +
-                        ((CommonData.TDataEx)Parameter.d).id_measParam;
+                        ((DataStruct.TDataEx)Parameter.d).id_Signal + "_" +
+                        ((DataStruct.TDataEx)Parameter.d).id_measParam;
                     if (s == frmChart.key_Charting  && Parameter.id_Signal == this.GENERATOR.CurrentSignal)
                     {
                         frmChart.panel1.BackColor =CommonData.Setting.ActiveSignalClr   ;

@@ -13,9 +13,8 @@ using System.Collections.Generic;
 
 using SQLiteEngine;
 
-using Sound;
 using Generator;
-using API;
+using API = System.Runtime.InteropServices.API;
 using Meter;
 using CommonData;
 using DataStruct;

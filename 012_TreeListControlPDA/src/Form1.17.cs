@@ -11,7 +11,6 @@ using System.Diagnostics;
 using Microsoft.WindowsCE.Forms;
 using System.Data.Common;
 using TreeListControl_PDA;
-using Generator.Meas;
 using CommonData;
 using DataStruct;
 

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Data;
 using System.Resources;
-using GlobalStringClass;
 using CommonData;
 using SQLiteEngine;
 
@@ -14,12 +13,8 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
-using FBrowser;
 using Microsoft.WindowsCE.Forms;
 
-using Waves;
-using Waves.Core;
-using Chart_Data;
 
 namespace TreeListControl_PDA
 {

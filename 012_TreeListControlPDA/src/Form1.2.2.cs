@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data;
 using SQLiteEngine;
 using CommonData;
-using FastChart;
 using System.IO;
 using System.Drawing.Imaging;
 using NewPocketControls;

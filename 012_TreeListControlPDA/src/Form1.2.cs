@@ -4,9 +4,7 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Data;
 using TreeListControl_PDA;
-using DataBase;
 using SQLiteEngine;
-using BookMarks_PDA;
 using System.Security.Cryptography;
 using CommonData;
 
@@ -495,7 +493,7 @@ namespace TreeListControl_PDA
         /// Keys must follow the primary key column order, and Find throws if no primary key is set.
         /// Returns null for a null set, a missing or empty table, or no match.
         /// </summary>
-        private DataRow GetDefVal(DataSet ds, string tbName, object[] keys)
+        private DataRow GetDefVal(DataSet ds, string tbName, params object[] keys)
         {//выборка значения по ключам
             if (ds != null && ds.Tables[tbName] != null && ds.Tables[tbName].Rows.Count > 0)
                 return ds.Tables[tbName].Rows.Find(keys);

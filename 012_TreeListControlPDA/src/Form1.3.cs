@@ -6,8 +6,6 @@ using CommonData;
 using DataStruct;
 using SQLiteEngine;
 using FTDI_Device;
-using FastChart;
-using FormSettings;
 using TreeListControl_PDA;
 
 namespace TreeListControl_PDA

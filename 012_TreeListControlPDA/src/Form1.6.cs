@@ -190,7 +190,7 @@ namespace TreeListControl_PDA
         /// Unlike the typed overloads, this one tolerates a null dataset. It always stores a
         /// float[] in Arr, whatever Arr held before.
         /// </summary>
-        public void GetVectParam(DataSet ds, string tbName, ref int cnt, ref object Arr, int id_Attr, int id_Param)
+        public void GetVectParam(DataSet ds, string tbName, ref int cnt, ref Array Arr, int id_Attr, int id_Param)
         {
             if (ds != null)
             {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.InteropServices;
+using API = System.Runtime.InteropServices.API;
 
 using CommonData;
 using SQLiteEngine;

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using UpDownSpinEdit;
-using TimeEdit;
-using FileBrowser;
 using Generator;
 using CommonData;
 using SQLiteEngine;
