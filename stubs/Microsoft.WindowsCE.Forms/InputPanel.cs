@@ -1,0 +1,35 @@
+// Stand-in for Microsoft.WindowsCE.Forms.InputPanel of the .NET Compact Framework: the soft input
+// panel (on-screen keyboard) of a Pocket PC. This host has none, so the panel covers nothing
+// (Bounds is empty); Enabled keeps what is set and each change raises EnabledChanged, as the
+// forms that lay themselves out around the panel expect.
+using System;
+using System.Drawing;
+
+namespace Microsoft.WindowsCE.Forms
+{
+    public class InputPanel
+    {
+        private bool enabled;
+
+        public event EventHandler EnabledChanged;
+
+        public bool Enabled
+        {
+            get { return enabled; }
+            set
+            {
+                if (enabled == value) return;
+                enabled = value;
+                if (EnabledChanged != null) EnabledChanged(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Screen area the panel takes: none on this host.
+        /// </summary>
+        public Rectangle Bounds
+        {
+            get { return Rectangle.Empty; }
+        }
+    }
+}
