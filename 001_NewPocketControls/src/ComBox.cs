@@ -257,9 +257,9 @@ namespace NewPocketControls
 			lstCtrl.SelectedIndexChanged+=new EventHandler(lstCtrl_SelectedIndexChanged);
 			Controls.Add(lstCtrl);
 
-			// This drawing surface is used only to measure row height for the list.
-			hdc=GetDC(lstCtrl.Handle);
-			gr=Graphics.FromHdc(hdc);
+			// This drawing surface, the list's own Graphics, is used only to measure row height for
+			// the list.
+			gr=lstCtrl.CreateGraphics();
 		}
 
 

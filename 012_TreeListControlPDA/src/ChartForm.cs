@@ -482,8 +482,8 @@ namespace TreeListControl_PDA
 				s1 = this.label_txt.Text;
 			}
 
-			IntPtr hdc = APIsGdi.GetDC(this.label_txt.Handle);
-			Graphics graph = Graphics.FromHdc(hdc);
+			// The text is measured on the label's own Graphics.
+			Graphics graph = this.label_txt.CreateGraphics();
 
 			Font f = new Font("Tahoma",5,FontStyle.Bold);
 			Font fResult = f;
@@ -514,11 +514,8 @@ namespace TreeListControl_PDA
 			}
 			
 			label_txt.Font = f;
-			// The Graphics is disposed before the DC it wraps is released, and every GetDC is
-			// paired with this ReleaseDC.
 			if(graph != null)
 				graph.Dispose();
-			APIsGdi.ReleaseDC(this.label_txt.Handle,hdc);
 		}//SetLabelFont
 
 		private void pictureBox_Cursors_Click(object sender, System.EventArgs e)

@@ -196,7 +196,9 @@ namespace TreeListControl_PDA {
             this.AutoScaleDimensions = new SizeF(96F,96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
 
-            Setting.assemblyFolder =Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // CodeBase is a URI, whose local path gives the real folder: "file:///opt/TDA/TDA9.exe"
+            // gives "/opt/TDA".
+            Setting.assemblyFolder =Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             // The 6 removed characters are exactly the "file:\" prefix, so "file:\Program
             // Files\TDA" becomes "\Program Files\TDA".
             if (Setting.assemblyFolder.IndexOf(@"file:\") == 0) Setting.assemblyFolder = Setting.assemblyFolder.Remove(0, 6);

@@ -713,11 +713,9 @@ namespace TreeListControl_PDA
             {
                 APIsStructs.RECT rct = new APIsStructs.RECT();
                 rct.top = 0;
-                // For TVM_GETITEMRECT the item handle is passed in the first field of the RECT,
-                // and the message overwrites the struct with the item's bounds. wParam 1 asks for
-                // the text area only.
-                rct.left = selNode.Handle.ToInt32();
-                APIsUser32.SendMessage(sel_tv.Handle, 4356, 1, ref rct); //TVM_GETITEMRECT
+                // The node gives its own bounds, the text area only.
+                Rectangle b = selNode.Bounds;
+                rct.left = b.Left; rct.top = b.Top; rct.bottom = b.Bottom;
                 TextBox txtBox = new TextBox();
                 txtBox.Parent = this;
                 // The overlay text box is placed in form coordinates over the node label and

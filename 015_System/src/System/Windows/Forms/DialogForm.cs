@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using System.Runtime.InteropServices.API;
-using System.Runtime.InteropServices.API.APIsStructs;
+using static System.Runtime.InteropServices.API.APIsStructs;
 using SQLiteEngine;
 using CommonData;
 
@@ -457,11 +457,10 @@ namespace System.Windows.Forms
                 {
                     RECT rect = new RECT();
                     rect.top = 0;
-                    // This message takes the node handle in the first field of the RECT and
-                    // returns the item rectangle. A wParam of 1 asks for the text area only, so
-                    // the box lines up with the label.
-                    rect.left = selNode.Handle.ToInt32();
-                    APIsUser32.SendMessage(tv.Handle, 4356, 1, ref rect);
+                    // The node gives its own rectangle, the text area only, so the box lines up
+                    // with the label.
+                    Rectangle b = selNode.Bounds;
+                    rect.left = b.Left; rect.top = b.Top; rect.bottom = b.Bottom;
 
                     TextBox textBox2 = new TextBox();
                     textBox2.Parent = this;
