@@ -12,7 +12,9 @@ namespace NewPocketControls
         private const string USER32_DLL = "user32.dll";
         /// <summary>
         /// GetDC and ReleaseDC give a window DC drawn to outside the Paint event; each GetDC must
-        /// be matched with ReleaseDC on the same handle.
+        /// be matched with ReleaseDC on the same handle. The chart does not call them: a DC
+        /// wrapped by Graphics.FromHdc cannot be drawn to under Mono, so the window Graphics
+        /// comes from CreateGraphics.
         /// </summary>
         [DllImport(USER32_DLL, CharSet = CharSet.Auto)]
         public static extern IntPtr GetDC(IntPtr hWnd);
@@ -90,9 +92,8 @@ namespace NewPocketControls
         public FastChart()
             {
             _Font=new Font("Tahoma",8, FontStyle.Regular);
-            // Reading Handle creates the window, so the control gets a DC before layout.
-            hdc=GetDC( this.Handle );
-            gr_Form = Graphics.FromHdc (hdc) ;
+            // CreateGraphics creates the window, so the control can measure text before layout.
+            gr_Form = this.CreateGraphics();
             
             this.DoubleBuffered=true;
             _global_val._global_maximum_X=_maximum_X;
@@ -150,8 +151,7 @@ namespace NewPocketControls
             {
             this.SuspendLayout();
             _Font=_fnt;
-            hdc=GetDC( this.Handle );
-            gr_Form = Graphics.FromHdc (hdc) ;
+            gr_Form = this.CreateGraphics();
             
             this.DoubleBuffered=true;
             _global_val._global_maximum_X=_maximum_X;
@@ -209,7 +209,6 @@ namespace NewPocketControls
                 gr_Image.Dispose();
             if(gr_Form!=null)
                 gr_Form.Dispose();
-            ReleaseDC( this.Handle, hdc );
             if( disposing && components!=null)
                 components.Dispose();
             base.Dispose( disposing );
@@ -239,7 +238,7 @@ namespace NewPocketControls
         public bool DoubleBuffer
             {
             get{return _double_buffer;}
-            // Switching re-targets gr_Image: the bitmap when on, the window DC when off, so later
+            // Switching re-targets gr_Image: the bitmap when on, the window when off, so later
             // drawing goes straight to screen.
             set
                 {
@@ -250,7 +249,7 @@ namespace NewPocketControls
                 if(_double_buffer)
                     gr_Image = Graphics.FromImage(Img);
                 else
-                    gr_Image = Graphics.FromHdc (hdc) ;
+                    gr_Image = this.CreateGraphics();
                 }
             }
         #region [addon functions]
@@ -773,7 +772,7 @@ namespace NewPocketControls
         #region [DRAWING]
         /// <summary>
         /// Paints frame, axes and labels into gr_Image, then the plot region, then blits Img. With
-        /// DoubleBuffer off gr_Image draws straight to the window DC.
+        /// DoubleBuffer off gr_Image draws straight to the window.
         /// </summary>
         protected override void OnPaint(PaintEventArgs e)
             {
@@ -918,8 +917,8 @@ namespace NewPocketControls
             _rc_drawing=new Rectangle( _marginLeft+1, _marginTop+1 ,_rc_control.Width-_marginRight-_marginLeft-1, _rc_control.Height-_marginBottom-_marginTop-1 );
             }
         /// <summary>
-        /// Rebuilds window DC, backing bitmap and layout after a size change; the size is clamped
-        /// to margins plus 5 pixels so the plot rectangles never go negative.
+        /// Rebuilds window Graphics, backing bitmap and layout after a size change; the size is
+        /// clamped to margins plus 5 pixels so the plot rectangles never go negative.
         /// </summary>
         private void UpdateSizeChart()
             {
@@ -934,11 +933,9 @@ namespace NewPocketControls
             _rc_control=new Rectangle( 1,1, X-2,Y-2);
             if(gr_Form!=null)
                 gr_Form.Dispose();
-            // The DC is taken again because the window handle may differ from the one the
-            // constructor used.
-            ReleaseDC( this.Handle, hdc );
-            hdc=GetDC( this.Handle );
-            gr_Form = Graphics.FromHdc (hdc) ;
+            // The window Graphics is taken again because the window handle may differ from the
+            // one the constructor used.
+            gr_Form = this.CreateGraphics();
             //-------------------
             if(gr_Image!=null)
                     gr_Image.Dispose();
@@ -946,7 +943,7 @@ namespace NewPocketControls
             if(_double_buffer)
                 gr_Image = Graphics.FromImage(Img);
             else
-                gr_Image = Graphics.FromHdc (hdc) ;
+                gr_Image = this.CreateGraphics();
             //Установка границ
             SetDrawingRegion();
             //Если возможно установка осей

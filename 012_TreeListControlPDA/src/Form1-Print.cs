@@ -450,7 +450,7 @@ namespace TreeListControl_PDA
 			else
 				ShowMessage("Идет экспорт результатов ..." + e.prc.ToString() + " % ", "Внимание!");
 
-			Cursor.Current = Cursors.WaitCursor;
+			Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 			// panel_Msg is moved onto the dialog so it shows over it. DoEvents lets the message
 			// paint before the export continues.
 			panel_Msg.Parent = (Control)sender;
@@ -461,7 +461,7 @@ namespace TreeListControl_PDA
 
 		private void Dialog_AfterExport(object sender, System.EventArgs e)
 		{
-			Cursor.Current = Cursors.Default;
+			Cursor.Current = System.Windows.Forms.Cursors.Default;
 			// The panel is returned to the main form so it is not left on the dialog.
 			panel_Msg.Parent = this;
 			panel_Msg.Visible = false;

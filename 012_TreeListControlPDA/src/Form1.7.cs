@@ -204,7 +204,7 @@ namespace TreeListControl_PDA
             if (dataEx.Depend_Param.Count > 0)
             {
                 ShowMessage("Идет обновление интерфейса...", "Внимание!");
-                Cursor.Current = Cursors.WaitCursor;
+                Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                 Application.DoEvents();
             }
 
@@ -239,7 +239,7 @@ namespace TreeListControl_PDA
             }
             treeListView1.EndUpdate();
             treeListView1.Visible = true;
-            Cursor.Current = Cursors.Default;
+            Cursor.Current = System.Windows.Forms.Cursors.Default;
 
             if (dataEx.Depend_Param.Count > 0)            
                 panel_Msg.Visible = false;
