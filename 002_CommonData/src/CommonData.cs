@@ -191,6 +191,16 @@ namespace CommonData
             WaitDTMFEndP862,
             WaitP862,
             Imped_Calibr,
+            // Names the phases and meters use for the same codes (Met_P862_TDA9 numbers its cases
+            // 2 to 6). The generator sends P.862 on GenP862 and DTMF on GenDTMF; the impedance
+            // meter measures the background on Imped_Calibr; dialling ends its phase on ADR_Ready.
+            EXIT_UNDEF = ADR_Ready, Следующий_шаг = ADR_Ready,
+            CFE_SYNC = Calculate_Ready, EXIT_P862R = Calculate_Ready,
+            CFE_HOOK = GenDTMF, SEND_INIT_DTMF = GenDTMF,
+            CFE_GEN = GenP862, P862 = GenP862, SEND_EMPTY_DTMF = GenP862,
+            CFE_OVERLOAD = WaitDTMFEndP862, WAIT_SYNC_DTMF = WaitDTMFEndP862,
+            CFE_MET = WaitP862, SEND_P862R_DTMF = WaitP862,
+            CFE_TICK = Imped_Calibr, EXIT_EXCESS_ANALYZER_LEVEL = Imped_Calibr,
         };
 
         #endregion
@@ -233,6 +243,14 @@ namespace CommonData
         public string Signature;     //подпись к данным измерения
         public Object d;             //Родительская форма MeasV
         public int type_Stat;        //Сфера применения измерения: 1 - Состав облачка 
+
+        /// <summary>
+        /// State whose numeric result is shown and drawn over time ("Инд Хрон").
+        /// </summary>
+        public static class LevelStat
+        {
+            public const int PARAMETER_RESULT = 4;
+        }
 
         /// <summary>
         /// Конструктор

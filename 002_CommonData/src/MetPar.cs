@@ -90,6 +90,11 @@ namespace CommonData
 		/// </summary>
 		public static Hashtable Val = new Hashtable();  //Таблица PKEY
 
+        /// <summary>
+        /// "No value" of a level in dB, the same number Calc starts its results with.
+        /// </summary>
+        public const float dB = -99999999f;
+
         /**
        * Создает новый результат  
        * Parameters:

@@ -12,7 +12,18 @@ namespace CommonData
         RepeatSeans = -3,
         BreakCycle = -2,
         BreakSeans = -1,
-        Worked = 1
+        Worked = 1,
+        // The meters (Met_) request these by the names of their methods, SignalManager reads them
+        // under its own: BreakSeans ends the session and starts the next (CHANGE), BreakCycle
+        // stops (STOP), RepeatSeans restarts the signals (REFRESH), RepeatSeansSaveResult saves
+        // and restarts (SETHASH); a passive call that ended (End_Call) starts the next session.
+        RUN = Worked, NEXT = Worked,
+        BREAK = BreakSeans, CHANGE = BreakSeans, End_Call = BreakSeans,
+        STOP = BreakCycle,
+        REPEAT = RepeatSeans, REFRESH = RepeatSeans,
+        SAVE = RepeatSeansSaveResult, SETHASH = RepeatSeansSaveResult,
+        // States a signal shows while it runs; SignalManager passes over them.
+        CYCLE_STATE_NONE = 0, UNKNOWN = 2, WAIT_STATUS = 3, Busy = 4, BreakSignal = 5,
     }
 }
 

@@ -71,7 +71,7 @@ namespace Meter
                 }
                 CommonData.Setting.Get_P862Buff(
                     DataPhase.Gen_File, 
-                    ref Src, 
+                    out Src, 
                     Downsample, 
                     DataPhase.Fs_Hz);
                 szSrc = Src.Length;

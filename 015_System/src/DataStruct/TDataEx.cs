@@ -11,7 +11,11 @@ namespace DataStruct
     /// LinkLabel is 3 and numericUpDown is fixed at 6, so 4 and 5 are unused and the members after
     /// it run from 7 to 12; reordering changes their numeric values.
     /// </summary>
-    public enum EditorsTypes { None = 0, Edit , ComboBox, LinkLabel, numericUpDown = 6, PictureBox, Button, UpDownSpinEdit, TimeEdit, TimeIntervalEdit, DaysWeek};
+    public enum EditorsTypes { None = 0, Edit , ComboBox, LinkLabel, numericUpDown = 6, PictureBox, Button, UpDownSpinEdit, TimeEdit, TimeIntervalEdit, DaysWeek,
+        // Other names of the same editors: the forms show a list value, a time and a days-of-week
+        // value the same way under either name; Default and NoEdit are items with no editor.
+        Default = None, NoEdit = None, TextBox = Edit, DropDownList = ComboBox, CB_CBBITEM = ComboBox,
+        TYPE_EDTLIST = LinkLabel, TextTime = TimeEdit, TIME_ = TimeEdit, TimeInterval = DaysWeek, DAYS_WEEK = DaysWeek};
 
     public class TDataEx
     {
