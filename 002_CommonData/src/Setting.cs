@@ -58,7 +58,7 @@ namespace CommonData
         public static string strMessage = "";
         public static string strErrorI2C = "Ошибка I2C.";
         public static string strNoData = "нет данных";
-        public static string strNoMeters = "нет измер.";
+        public static string strNoMeters = "нет изм.";
         /// <summary>
         /// Part of the "no measurement" text: a stored result that contains it is no number.
         /// </summary>
