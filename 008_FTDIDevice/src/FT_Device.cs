@@ -8,7 +8,7 @@ using System.Threading;
 using System.IO;
 
 using CommonData;
-using API;
+using API = System.Runtime.InteropServices.API;
 
 namespace FTDI_Device
 {
