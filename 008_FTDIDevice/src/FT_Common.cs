@@ -23,7 +23,7 @@ namespace FTDI_Device
 		private const int DevPSTN = 95;
 
 		// Регистр FPGA управления потоком: бит 0 - ЦАП запущен, запись бита 1 - сброс FIFO АЦП и ЦАП
-		private const int RegStream = 7;
+		private const int RegStream = 10;
 		// Регистры модуля С9: напряжения источников питания, по два регистра (мл., ст.) с 112
 		private const int RegPower = 112;
 		// Регистры модуля ТфОП: статус измерения линии (бит 0x80 - нет связи), код напряжения (ст., мл.),

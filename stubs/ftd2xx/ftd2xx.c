@@ -19,14 +19,14 @@
  * powered (BATT_LOW line).
  *
  * I2C devices (7-bit addresses), present while the board is powered:
- *   16  generator switch: register 200 bit0 = output on.
+ *   16  generator and synthesizer control: register 200 bit0 = generator output on.
  *   42  FPGA/codec (needs the FPGA configured): 1..4 sample-rate word, little-endian,
  *       Fs = word * 2.56 MHz / 2^32, taken when register 5 bit0 goes 0 -> 1 (power-on value
  *       12800 Hz); 5 bit4 / bit5 = 1 clear the ADC / DAC overload latches; 6 status (read only):
  *       bits0-1 ADC data waiting and bits2-3 DAC FIFO fill, each in units of 240000 bytes
  *       (0..3), bit4 ADC overload (a sample at full scale), bit5 DAC overload (the FIFO ran
- *       empty while the DAC ran with the output on); 7 stream control: bit0 DAC runs, writing
- *       bit1 empties both FIFOs and stops the DAC; 8, 9 FPGA version 3.11.
+ *       empty while the DAC ran with the output on); 8, 9 FPGA version 3.11; 10 stream
+ *       control: bit0 DAC runs, writing bit1 empties both FIFOs and stops the DAC.
  *   81  EEPROM 4 KiB, 2-byte address (high byte first), 64-byte pages. It starts erased (0xFF)
  *       and keeps what is written in analyzer_eeprom.bin beside this library.
  *   93  module C9: 37-38 MCU version, 86-111 serial numbers and hardware versions, and the
@@ -125,7 +125,7 @@ static void stream_update(int force)
     if (!force && since(&t_sent) * 1000 < ch[1].latency_ms) return;
     clock_gettime(CLOCK_MONOTONIC, &t_sent);
     uint64_t due = (uint64_t)(since(&t0) * fs);
-    int dac_run = dev42.reg[7] & 1, out_on = dev16.reg[200] & 1;
+    int dac_run = dev42.reg[10] & 1, out_on = dev16.reg[200] & 1;
     queue *rx = &ch[1].rx;
     for (; produced < due; produced++) {
         if (rx->len + 2 > rx->cap && (!dac_run || dac.len < 2)) { produced = due; break; }
@@ -233,8 +233,8 @@ static void reg_write(regdev *d, int reg, uint8_t v)
         if (v & 0x10) adc_ovl = 0;
         if (v & 0x20) dac_ovl = 0;
     }
-    if (d == &dev42 && reg == 7 && (v & 2)) {
-        d->reg[7] = 0;
+    if (d == &dev42 && reg == 10 && (v & 2)) {
+        d->reg[10] = 0;
         dac.len = 0;
         ch[1].rx.len = 0;
         restart_clock();
