@@ -584,8 +584,9 @@ namespace CommonData
         }
 
         /// <summary>
-        /// Splits a list of pairs "field=value;field=value;" (the stepped generator levels: level
-        /// in dBm0 = duration in s) into the fields and the values, as strings.
+        /// Splits a list of pairs "field|value;field|value;" (parameter 785, the stepped generator
+        /// levels: level in dBm0 | duration in s; the DTMF modem carries exactly these characters)
+        /// into the fields and the values, as strings.
         /// </summary>
         public static void GetArraysValFromStr(string s, out ArrayList fields, out ArrayList values)
         {
@@ -595,7 +596,7 @@ namespace CommonData
             GetArrValFromStr(s, pairs);
             foreach (string pair in pairs)
             {
-                int pos = pair.IndexOf('=');
+                int pos = pair.IndexOf('|');
                 fields.Add(pos < 0 ? pair : pair.Substring(0, pos).Trim());
                 values.Add(pos < 0 ? "" : pair.Substring(pos + 1).Trim());
             }

@@ -57,7 +57,7 @@ namespace TDA9.Tests
             Assert.Equal(new object[] { "84", "85", "7" }, ids.ToArray());
 
             ArrayList levels, times;
-            Setting.GetArraysValFromStr("-10=5;-20.5=3;", out levels, out times);
+            Setting.GetArraysValFromStr("-10|5;-20.5|3;", out levels, out times);
             Assert.Equal(new object[] { "-10", "-20.5" }, levels.ToArray());
             Assert.Equal(new object[] { "5", "3" }, times.ToArray());
 
