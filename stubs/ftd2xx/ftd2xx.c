@@ -24,9 +24,9 @@
  *       Fs = word * 2.56 MHz / 2^32, taken when register 5 bit0 goes 0 -> 1 (power-on value
  *       12800 Hz); 5 bit4 / bit5 = 1 clear the ADC / DAC overload latches; 6 status (read only):
  *       bits0-1 ADC data waiting and bits2-3 DAC FIFO fill, each in units of 240000 bytes
- *       (0..3), bit4 ADC overload (a sample at full scale), bit5 DAC overload (the FIFO ran
- *       empty while the DAC ran with the output on); 8, 9 FPGA version 3.11; 10 stream
- *       control: bit0 DAC runs, writing bit1 empties both FIFOs and stops the DAC.
+ *       (0..3), bit4 ADC overload, bit5 DAC overload (a sample at full scale), latched;
+ *       8, 9 FPGA version 3.11; 10 stream control: bit0 DAC runs, writing bit1 empties both
+ *       FIFOs and stops the DAC.
  *   81  EEPROM 4 KiB, 2-byte address (high byte first), 64-byte pages. It starts erased (0xFF)
  *       and keeps what is written in analyzer_eeprom.bin beside this library.
  *   93  module C9: 37-38 MCU version, 86-111 serial numbers and hardware versions, and the
@@ -38,7 +38,8 @@
  *       loop (off hook); 41 line status (0 = idle); 47 dial state (0 = ready); line measurement
  *       read from 48: status (bit 0x80 = offline), voltage code (high, low), current code
  *       (high, low). The line gives 48 V on hook, 8 V and 30 mA off hook.
- * Other registers are plain memory that reads back what was written (power-on value 0).
+ * Other registers are plain memory that reads back what was written (power-on value 0). The
+ * devices that CommonData names are among these: Ext1Control 16, ExtDevice 42, TDA9Control 94.
  */
 #define _GNU_SOURCE
 #include <stdint.h>
@@ -130,9 +131,10 @@ static void stream_update(int force)
     for (; produced < due; produced++) {
         if (rx->len + 2 > rx->cap && (!dac_run || dac.len < 2)) { produced = due; break; }
         int16_t s = 0;
-        if (dac_run) {
-            if (dac.len >= 2) { uint8_t lo = q_pop(&dac); s = (int16_t)(lo | q_pop(&dac) << 8); }
-            else if (out_on) dac_ovl = 1;
+        if (dac_run && dac.len >= 2) {
+            uint8_t lo = q_pop(&dac);
+            s = (int16_t)(lo | q_pop(&dac) << 8);
+            if (s == 32767 || s == -32768) dac_ovl = 1;
         }
         if (!out_on) s = 0;
         if (s == 32767 || s == -32768) adc_ovl = 1;
