@@ -211,10 +211,11 @@ namespace WaveLib
                 cnt_prev -= cnt;
                 uint* iPtr;
                 iPtr = (uint*)(hdr.ToPointer());
-                *(iPtr + 1) = (uint)cnt;
+                *(uint*)((IntPtr*)iPtr + 1) = (uint)cnt;
                 byte* bPtr;
-                // The first DWORD is lpData, which allocWaveHdr points 32 bytes past the header.
-                bPtr = (byte*)(*iPtr);
+                // The first field is lpData, pointer-sized, which allocWaveHdr points 32 bytes past
+                // the header; dwBufferLength follows it.
+                bPtr = (byte*)(*(IntPtr*)iPtr).ToPointer();
                 for (int j = 0; j < cnt; j++)
                 {
                     *bPtr++ = Arr_prev[j];
@@ -352,7 +353,7 @@ namespace WaveLib
             if (Buf_ == IntPtr.Zero) return Buf_;
             uint* iPtr;
             iPtr = (uint*)Buf_.ToPointer();
-            *iPtr = (uint)Buf_.ToInt32() + 32; iPtr++;//lpData
+            *(IntPtr*)iPtr = Buf_ + 32; iPtr += IntPtr.Size / 4;//lpData, pointer-sized so it holds on 64-bit
             *iPtr = (uint)size; iPtr++;//dwBufferLength
             *iPtr = 0; iPtr++;//dwBytesRecorded
             *iPtr = 0; iPtr++;//dwUser

@@ -1,16 +1,90 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices.API;
+using System.Threading;
+using System.Windows.Forms;
+using CommonData;
+using FTDI_Device;
 using NewPocketControls;
+using WaveLib;
 using Xunit;
 
 namespace TDA9.Tests
 {
-    // The Windows CE platform under Mono: the single-instance mark and the controls' resources.
-    public class PlatformTests
+    // The Windows CE platform under Mono: sound monitoring, the single-instance mark, and the
+    // controls' resources.
+    public class PlatformTests : IDisposable
     {
         static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
+        readonly Analyzer analyzer = Setting.Analyzer_param;
+        readonly byte[] fullStr = FT_Common.FullStr;
+
+        public void Dispose()
+        {
+            Setting.Analyzer_param = analyzer;
+            FT_Common.FullStr = fullStr;
+        }
+
+        // Sound monitoring: SoundManager plays the meter's last samples (FT_Common.FullStr); the
+        // device's sound is waveOut.wav beside the program.
+        static SoundManager StartSound(byte[] samples)
+        {
+            Setting.Analyzer_param = new Analyzer();
+            Setting.Analyzer_param.Fs_Hz = 8000;
+            Setting.Analyzer_param.M_ADC_sz = samples.Length / 2;
+            FT_Common.FullStr = samples;
+            SoundManager sound = new SoundManager();
+            sound.Start();
+            Pump(() => sound.m_Player != null);
+            return sound;
+        }
+
+        static void Pump(Func<bool> done)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < 5000)
+            {
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void MonitoredSamplesArePlayedAtTheirRate()
+        {
+            byte[] samples = new byte[3200]; // 0.2 s of 16-bit mono at 8 kHz
+            for (int i = 0; i < samples.Length; i++) samples[i] = (byte)(i * 7);
+            SoundManager sound = StartSound(samples);
+            Stopwatch watch = Stopwatch.StartNew();
+            sound.Play();
+            Pump(() => sound.m_Player.all_cnt == 0);
+            Assert.InRange(watch.ElapsedMilliseconds, 190, 2000);
+            sound.Stop();
+            Pump(() => sound.m_Player == null);
+
+            byte[] wav = File.ReadAllBytes(Path.Combine(Folder, "waveOut.wav"));
+            Assert.Equal(8000, BitConverter.ToInt32(wav, 24));
+            Assert.Equal(16, BitConverter.ToInt16(wav, 34));
+            Assert.Equal(samples.Length, BitConverter.ToInt32(wav, 40));
+            Assert.Equal(samples, wav.Skip(44));
+        }
+
+        // Stopping returns the buffer still playing, so the player is dropped at once.
+        [Fact]
+        public void StopCutsThePlayingBufferShort()
+        {
+            SoundManager sound = StartSound(new byte[16000]); // 1 s
+            sound.Play();
+            Assert.Equal(1, sound.m_Player.all_cnt);
+            Stopwatch watch = Stopwatch.StartNew();
+            sound.Stop();
+            Pump(() => sound.m_Player == null);
+            Assert.True(watch.ElapsedMilliseconds < 900);
+            Assert.True(new FileInfo(Path.Combine(Folder, "waveOut.wav")).Length < 44 + 16000);
+        }
 
         const string SecondCopy = @"
 using System;
