@@ -492,7 +492,7 @@ namespace TreeListControl_PDA
                         }
                 }
 
-                String AssemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+                String AssemblyPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 
                 string appName = AssemblyPath + "\\TDA9.exe";
 

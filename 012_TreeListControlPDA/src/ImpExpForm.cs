@@ -468,13 +468,13 @@ namespace TreeListControl_PDA
             copyNode = null;
             cutNode = null;
 
-            DatabaseName1 = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\DataBase_TDA9.db";
-            // CodeBase is a URI, and the directory name keeps a "file:\" prefix, which is 6
-            // characters long and is stripped to get a plain file path.
+            DatabaseName1 = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + "\\DataBase_TDA9.db";
+            // CodeBase is a URI, whose local path gives the real folder; a "file:\" prefix left
+            // in front of it (6 characters) is stripped to get a plain file path.
             if (DatabaseName1.IndexOf("file:\\")==0)
                 DatabaseName1 = DatabaseName1.Remove(0, 6);
 
-            DatabaseName2 = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\DataBase_TDA9.db";
+            DatabaseName2 = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + "\\DataBase_TDA9.db";
             if (DatabaseName2.IndexOf("file:\\") == 0)
                 DatabaseName2 = DatabaseName2.Remove(0, 6);
 
@@ -522,8 +522,8 @@ namespace TreeListControl_PDA
             copyNode = null;
             cutNode = null;
 
-            DatabaseName1 = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\DataBase_TDA9.db";
-            DatabaseName2 = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\DataBase_TDA9.db";
+            DatabaseName1 = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + "\\DataBase_TDA9.db";
+            DatabaseName2 = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + "\\DataBase_TDA9.db";
 
             if (DatabaseName1.IndexOf("file:\\") == 0)
                 DatabaseName1 = DatabaseName1.Remove(0, 6);

@@ -312,11 +312,11 @@ namespace System.Windows.Forms
 
 					// The receiving database starts out as the local database next to the
 					// executable, until the "..." button picks another one.
-					DatabaseName1 = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase)+"\\DataBase_TDA9.db";
+					DatabaseName1 = System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath)+"\\DataBase_TDA9.db";
 
-					// CodeBase is a URI, and GetDirectoryName turns it into a path that begins
-					// with "file:\". The 6-character prefix is cut so the database path can be
-					// used as a plain file path.
+					// CodeBase is a URI, whose local path gives the real folder; a "file:\"
+					// prefix left in front of it (6 characters) is cut so the database path can
+					// be used as a plain file path.
 					if (DatabaseName1.IndexOf("file:\\") == 0) {
 						DatabaseName1 = DatabaseName1.Remove(0, 6);
 					}
