@@ -1,0 +1,536 @@
+-- База данных TDA-9 (DataBase_TDA9.db): схема и словари.
+-- Сборка создаёт из этого текста файл DataBase_TDA9.db рядом с TDA9.exe (sqlite3), когда его там нет.
+-- Сценарии, шаблоны, конфигурации, адреса и результаты создаёт пользователь: их таблицы пусты.
+--
+-- Номера редакторов (ID_TYPE_EDIT, DataStruct.EditorsTypes):
+--   0 - без редактора, 1 - строка, 2 - список (значения из запроса Table_QUERY),
+--   3 - выбор из БД (шаблон), 7 - маска нормы, 9 - число (шаг DELTA),
+--   10 - время в секундах (FORMAT_VAL), 11 - интервал времени (FORMAT_VAL).
+-- Тип значения (TYPE_VALUE): 0 - строка, 1 - int, 2 - float, 4 - long (секунды), 5 - интервал "ччмм-ччмм".
+-- Признак ID_MEAS: 0 - параметр, 1 - список параметров измерения, 2 - фаза сигнала, 3 - сигнал (вкл/откл).
+
+PRAGMA encoding = 'UTF-8';
+
+BEGIN TRANSACTION;
+
+-- ---------------------------------------------------------------------------------------------
+-- Словари
+
+-- Дерево настроек цикла: родитель, потомок, задача (0 - все задачи)
+CREATE TABLE Table_SECTION_CYCLE_SETT (
+    ID_PARENT_PARAM INTEGER NOT NULL,
+    ID_CHILD_PARAM INTEGER NOT NULL,
+    ID_TASK INTEGER NOT NULL DEFAULT 0,
+    ID_SORT INTEGER NOT NULL DEFAULT 0,
+    NO_CHILD INTEGER NOT NULL DEFAULT 1,
+    DEF_VAL TEXT NOT NULL DEFAULT '',
+    MIN_VAL TEXT NOT NULL DEFAULT '',
+    MAX_VAL TEXT NOT NULL DEFAULT '',
+    DELTA TEXT NOT NULL DEFAULT '',
+    ID_MEAS INTEGER NOT NULL DEFAULT 0,
+    ID_STR_QUERY INTEGER NOT NULL DEFAULT 1,
+    ID_COLOR INTEGER NOT NULL DEFAULT 1,
+    STR_ADDSQL INTEGER NOT NULL DEFAULT 0,
+    PRIMARY KEY (ID_PARENT_PARAM, ID_CHILD_PARAM, ID_TASK)
+);
+
+-- Параметры цикла
+CREATE TABLE Table_CYCLE_PARAM_SETT (
+    ID_CYCLE_PARAM INTEGER PRIMARY KEY,
+    NAME TEXT NOT NULL DEFAULT '',
+    TYPE_VALUE INTEGER NOT NULL DEFAULT 0,
+    ID_TYPE_EDIT INTEGER NOT NULL DEFAULT 0,
+    STR_DELIMITER TEXT NOT NULL DEFAULT '=',
+    DEPEND_PARAM TEXT NOT NULL DEFAULT '',
+    FORMAT_VAL TEXT NOT NULL DEFAULT '',
+    TYPE_UPDATE INTEGER NOT NULL DEFAULT 2
+);
+
+-- Запросы списков значений: столбец 0 - название, столбец 1 - значение; аргументы @p0, @p1...
+CREATE TABLE Table_QUERY (
+    ID_STR_QUERY INTEGER PRIMARY KEY,
+    NAME TEXT NOT NULL DEFAULT '',
+    TEXT_QUERY TEXT NOT NULL DEFAULT 'NULL',
+    PARAM_QUERY TEXT NOT NULL DEFAULT ''
+);
+
+-- Цвета пунктов (RRGGBB)
+CREATE TABLE Table_COLOR (
+    ID_COLOR INTEGER PRIMARY KEY,
+    CODE_COLOR TEXT NOT NULL DEFAULT '000000'
+);
+
+-- Параметры измерений; SIGNATURE - имя результата измерителя (Calc.SetResult)
+CREATE TABLE Table_MEAS_PARAM (
+    ID_PARAM INTEGER PRIMARY KEY,
+    NAME TEXT NOT NULL DEFAULT '',
+    DIMENSION TEXT NOT NULL DEFAULT '',
+    TYPE_PARAM INTEGER NOT NULL DEFAULT 0,
+    ID_TYPE_EDIT INTEGER NOT NULL DEFAULT 0,
+    MIN_VAL TEXT NOT NULL DEFAULT '',
+    MAX_VAL TEXT NOT NULL DEFAULT '',
+    DELTA TEXT NOT NULL DEFAULT '',
+    X_MIN_VAL TEXT NOT NULL DEFAULT '',
+    X_MAX_VAL TEXT NOT NULL DEFAULT '',
+    SIZE INTEGER NOT NULL DEFAULT 1,
+    TYPE_STAT INTEGER NOT NULL DEFAULT 0,
+    SIGNATURE TEXT NOT NULL DEFAULT '',
+    FORMAT_VAL TEXT NOT NULL DEFAULT '',
+    LIST_FLAG_STATE INTEGER NOT NULL DEFAULT 3,
+    LIST_SETT_PARAMS TEXT NOT NULL DEFAULT '',
+    LIST_RES_PARAMS TEXT NOT NULL DEFAULT '',
+    ID_NAME_AXIS_X INTEGER NOT NULL DEFAULT 1
+);
+
+-- Параметры измерений задачи и сигнала; в шаблонах и результатах ID_PARAM = ID + 10000
+CREATE TABLE Table_TASK_MEASPARAM (
+    ID INTEGER PRIMARY KEY,
+    ID_TASK INTEGER NOT NULL,
+    ID_SIGNAL INTEGER NOT NULL,
+    ID_PARAM INTEGER NOT NULL,
+    ID_RESULT INTEGER NOT NULL,
+    ID_SORT INTEGER NOT NULL DEFAULT 0,
+    DEF_FLAG_STATE INTEGER NOT NULL DEFAULT 2,
+    DEF_NORM_H TEXT NOT NULL DEFAULT 'not use',
+    DEF_NORM_L TEXT NOT NULL DEFAULT 'not use'
+);
+
+-- Оси X графиков
+CREATE TABLE Table_AXIS_X (
+    ID_NAME_AXIS_X INTEGER PRIMARY KEY,
+    NAME TEXT NOT NULL DEFAULT '',
+    DIMENSION TEXT NOT NULL DEFAULT '',
+    FORMAT_VAL TEXT NOT NULL DEFAULT ''
+);
+
+-- Задачи
+CREATE TABLE Table_TASK (
+    ID_TASK INTEGER PRIMARY KEY,
+    NAME TEXT NOT NULL DEFAULT ''
+);
+
+-- Направления
+CREATE TABLE Table_DIRECT (
+    ID_DIRECT INTEGER PRIMARY KEY,
+    DIRECT_NAME TEXT NOT NULL DEFAULT ''
+);
+
+-- Зоны направлений
+CREATE TABLE Table_DIRECTION_ZONE (
+    ID_TYPE_DIRECT INTEGER PRIMARY KEY,
+    NAME TEXT NOT NULL DEFAULT ''
+);
+
+-- Типы АТС
+CREATE TABLE Table_ATS_TYPE (
+    ID_ATS_TYPE INTEGER PRIMARY KEY,
+    NAME TEXT NOT NULL DEFAULT ''
+);
+
+-- Диапазоны входа измерителя (Met_Max_L)
+CREATE TABLE Table_MAX_LEV (
+    VALUE INTEGER PRIMARY KEY,
+    NAME TEXT NOT NULL DEFAULT ''
+);
+
+-- ---------------------------------------------------------------------------------------------
+-- Маски норм
+
+-- Маска: точки "x;x;" и "y;y;"
+CREATE TABLE Table_MASK (
+    ID_MASK INTEGER PRIMARY KEY,
+    NAME TEXT NOT NULL DEFAULT '',
+    COMMENT TEXT NOT NULL DEFAULT '',
+    CNT_POINT INTEGER NOT NULL DEFAULT 0,
+    ARR_X TEXT NOT NULL DEFAULT '',
+    ARR_Y TEXT NOT NULL DEFAULT '',
+    PROTECT INTEGER NOT NULL DEFAULT 0,
+    S_GUID TEXT NOT NULL DEFAULT '',
+    LASTUPDATES TEXT
+);
+
+-- Привязка масок к задаче (0 - все), сигналу и параметру измерения (1000 - все)
+CREATE TABLE Table_TASK_PARAM_MASK (
+    ID_TASK INTEGER NOT NULL DEFAULT 0,
+    ID_SIGNAL INTEGER NOT NULL DEFAULT 0,
+    ID_PARAM INTEGER NOT NULL DEFAULT 1000,
+    ID_MASK INTEGER NOT NULL,
+    ID_SORT INTEGER NOT NULL DEFAULT 0
+);
+
+-- ---------------------------------------------------------------------------------------------
+-- Шаблоны, сценарии, адреса, конфигурации графиков (создаёт программа)
+
+CREATE TABLE Table_TEMPLATE (
+    ID_TEMPLATE INTEGER PRIMARY KEY,
+    S_GUID TEXT,
+    NAME TEXT,
+    COMMENT TEXT,
+    PROTECT INTEGER DEFAULT 0,
+    LASTUPDATES TEXT,
+    ID_CONFIG INTEGER DEFAULT 0,
+    ARHIV INTEGER DEFAULT 0
+);
+
+CREATE TABLE Table_TEMPLATE_CYCLE_PARAM (
+    ID_TEMPLATE INTEGER NOT NULL,
+    ID_PARENT INTEGER NOT NULL,
+    ID_CYCLE_PARAM INTEGER NOT NULL,
+    VALUE TEXT,
+    PRIMARY KEY (ID_TEMPLATE, ID_PARENT, ID_CYCLE_PARAM)
+);
+
+CREATE TABLE Table_TEMPLATE_MEAS_PARAM (
+    ID_TEMPLATE INTEGER NOT NULL,
+    ID_PARAM INTEGER NOT NULL,
+    FLAGS INTEGER,
+    NORM_H TEXT,
+    NORM_L TEXT,
+    PRIMARY KEY (ID_TEMPLATE, ID_PARAM)
+);
+
+CREATE TABLE Table_SCN (
+    ID_SCN INTEGER PRIMARY KEY,
+    S_GUID TEXT,
+    NAME TEXT,
+    COMMENT TEXT,
+    PROTECT INTEGER DEFAULT 0,
+    LASTUPDATES TEXT
+);
+
+CREATE TABLE Table_SCN_TEMPLATE_ADDRESS (
+    ID_SCN INTEGER NOT NULL,
+    ID_TEMPLATE INTEGER,
+    ID_ADDRESS_OUT INTEGER,
+    ID_ADDRESS_IN INTEGER,
+    NUM_CYCLE INTEGER
+);
+
+CREATE TABLE Table_ADDRESS (
+    ID_ADDRESS INTEGER PRIMARY KEY,
+    LIST_ELEM TEXT,
+    VALUE TEXT
+);
+
+CREATE TABLE Table_ADDRESS_ELEM (
+    ID_ADDRESS INTEGER NOT NULL,
+    ID_ELEM_ADR INTEGER NOT NULL,
+    VALUE TEXT,
+    PRIMARY KEY (ID_ADDRESS, ID_ELEM_ADR)
+);
+
+CREATE TABLE Table_CONFIG (
+    ID_CONFIG INTEGER PRIMARY KEY,
+    NAME TEXT,
+    S_GUID TEXT,
+    LASTUPDATES TEXT
+);
+
+CREATE TABLE Table_CONFIG_PARAM (
+    ID_CONFIG INTEGER NOT NULL,
+    ID_SIGNAL INTEGER,
+    ID_MEAS_PARAM INTEGER,
+    ID_ATTR INTEGER,
+    VALUE TEXT,
+    NUM_ORDER INTEGER
+);
+
+-- ---------------------------------------------------------------------------------------------
+-- Результаты измерений (создаёт программа)
+
+CREATE TABLE Table_RES_SCN (
+    ID_RES_SCN INTEGER PRIMARY KEY,
+    ID_SCN INTEGER,
+    DATETIME_START TEXT
+);
+
+CREATE TABLE Table_RES_CYCLE (
+    ID_RESULT INTEGER PRIMARY KEY,
+    ID_RES_SCN INTEGER,
+    NUM_CYCLE INTEGER,
+    NUM_CYCLE_REPEAT INTEGER,
+    DATETIME_START TEXT,
+    DATETIME_END TEXT,
+    STR_RESULT TEXT
+);
+
+CREATE TABLE Table_RESULT (
+    ID_RESULT INTEGER NOT NULL,
+    ID_PARAM INTEGER NOT NULL,
+    ID_ATTR INTEGER NOT NULL,
+    VALUE TEXT,
+    PRIMARY KEY (ID_RESULT, ID_PARAM, ID_ATTR)
+);
+
+CREATE TABLE Table_RESULT_VECT (
+    ID_RESULT INTEGER NOT NULL,
+    ID_PARAM INTEGER NOT NULL,
+    ID_ATTR INTEGER NOT NULL,
+    CNT INTEGER,
+    VALUE TEXT,
+    PRIMARY KEY (ID_RESULT, ID_PARAM, ID_ATTR)
+);
+
+-- =============================================================================================
+-- Содержимое словарей
+
+-- Задачи: 4 - измерения в канале, 101 - сервис анализатора
+INSERT INTO Table_TASK VALUES (4, 'Измерения в канале ТЧ');
+INSERT INTO Table_TASK VALUES (101, 'Сервис анализатора');
+
+-- Цвета
+INSERT INTO Table_COLOR VALUES (1, '000000');
+INSERT INTO Table_COLOR VALUES (2, '000080');
+
+-- Запросы списков (ID_STR_QUERY, NAME, TEXT_QUERY, PARAM_QUERY)
+INSERT INTO Table_QUERY VALUES (1, 'NULL', 'NULL', '');
+INSERT INTO Table_QUERY VALUES (2, 'GetOnOff', 'SELECT NAME, ID FROM (SELECT ''Откл'' AS NAME, 0 AS ID UNION ALL SELECT ''Вкл'', 1)', '');
+INSERT INTO Table_QUERY VALUES (3, 'GetTask', 'SELECT NAME, ID_TASK FROM Table_TASK ORDER BY ID_TASK', '');
+INSERT INTO Table_QUERY VALUES (4, 'GetMaxLev', 'SELECT NAME, VALUE FROM Table_MAX_LEV ORDER BY VALUE', '');
+
+-- Оси X
+INSERT INTO Table_AXIS_X VALUES (1, 'Время', 'с', '0.0');
+INSERT INTO Table_AXIS_X VALUES (2, 'Частота', 'Гц', '0');
+
+-- Диапазоны входа измерителя
+INSERT INTO Table_MAX_LEV VALUES (0, '+20 дБм');
+INSERT INTO Table_MAX_LEV VALUES (1, '0 дБм');
+INSERT INTO Table_MAX_LEV VALUES (2, '-10 дБм');
+
+-- Направления
+INSERT INTO Table_DIRECT VALUES (1, 'А-Б и Б-А');
+INSERT INTO Table_DIRECT VALUES (2, 'А-Б');
+INSERT INTO Table_DIRECT VALUES (3, 'Б-А');
+
+-- Зоны направлений
+INSERT INTO Table_DIRECTION_ZONE VALUES (1, 'Местная');
+INSERT INTO Table_DIRECTION_ZONE VALUES (2, 'Зоновая');
+INSERT INTO Table_DIRECTION_ZONE VALUES (3, 'Междугородная');
+
+-- Типы АТС
+INSERT INTO Table_ATS_TYPE VALUES (1, 'Декадно-шаговая');
+INSERT INTO Table_ATS_TYPE VALUES (2, 'Координатная');
+INSERT INTO Table_ATS_TYPE VALUES (3, 'Электронная');
+
+-- Параметры цикла (ID_CYCLE_PARAM, NAME, TYPE_VALUE, ID_TYPE_EDIT, STR_DELIMITER, DEPEND_PARAM, FORMAT_VAL, TYPE_UPDATE)
+-- цикл и его разделы
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (2, 'Цикл', 0, 0, '=', '', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (3, 'Шаблон', 0, 3, '=', '', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (4, 'Исходящий (А)', 0, 0, '=', '', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (5, 'Входящий (Б)', 0, 0, '=', '', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (6, 'Результаты', 0, 0, '=', '', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (13, 'Параметры измерений', 0, 0, '', '', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (14, 'Сигналы', 0, 0, '', '', '', 1);
+-- параметры шаблона
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (16, 'Оператор связи', 0, 1, '=', '', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (17, 'Задача', 1, 2, '=', '14;6;', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (31, 'Интервал запуска', 5, 11, '=', '', '{0:00}ч{1:00}м', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (32, 'Объект', 0, 1, '=', '', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (33, 'Сообщение оператору', 0, 1, '=', '', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (35, 'Число измерений', 1, 9, '=', '', '0', 1);
+-- сигналы
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (58, 'Уровень 1 кГц', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (203, 'Шум', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (882, 'Калибровка измерителя +20 дБм', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (885, 'Калибровка измерителя 0 дБм', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (888, 'Калибровка измерителя -10 дБм', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (891, 'Калибровка генератора', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (900, 'Об анализаторе', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (923, 'Сброс поправок', 1, 2, '=', '', '', 2);
+-- фазы сигналов
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (65, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (204, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (883, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (886, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (889, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (892, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (901, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (924, 'Настройки', 0, 0, '', '', '', 2);
+-- параметры фаз
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (61, 'Длительность', 4, 10, '=', '', '{0:00}ч{1:00}м{2:00}с', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (202, 'Генератор', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (62, 'Уровень, дБм', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (63, 'Частота, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (64, 'Диапазон входа', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (926, 'Обнулить поправки', 1, 2, '=', '', '', 2);
+-- списки параметров измерения сигналов (они же разделы результатов)
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (66, 'Уровень 1 кГц', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (205, 'Шум', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (884, 'Калибровка измерителя +20 дБм', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (887, 'Калибровка измерителя 0 дБм', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (890, 'Калибровка измерителя -10 дБм', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (893, 'Калибровка генератора', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (902, 'Об анализаторе', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (925, 'Сброс поправок', 0, 0, '', '', '', 2);
+-- атрибуты параметров измерения и результатов (раздел 83)
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (84, 'Норма верхн.', 0, 0, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (85, 'Норма нижн.', 0, 0, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (86, 'Значение', 0, 0, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (222, 'Класс', 0, 0, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (238, 'Норма', 0, 0, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (239, 'Норма расч.', 0, 0, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (240, 'Ось X', 0, 0, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (241, 'Мат. ожидание', 0, 0, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (242, 'СКО', 0, 0, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (507, 'Допуск верхн.', 0, 0, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (509, 'Допуск нижн.', 0, 0, '=', '', '', 2);
+
+-- Дерево настроек (ID_PARENT_PARAM, ID_CHILD_PARAM, ID_TASK, ID_SORT, NO_CHILD, DEF_VAL, MIN_VAL, MAX_VAL, DELTA, ID_MEAS, ID_STR_QUERY, ID_COLOR, STR_ADDSQL)
+-- цикл (2): шаблон, адреса, результаты
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 3, 0, 1, 0, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 4, 0, 2, 0, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 5, 0, 3, 0, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 6, 0, 4, 0, '', '', '', '', 0, 1, 1, 0);
+-- шаблон (3): задача первой, затем параметры цикла и сигналы задачи
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 17, 0, 1, 1, '4', '', '', '', 0, 3, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 16, 0, 2, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 32, 0, 3, 1, 'Объект', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 31, 0, 4, 1, '00ч00м-23ч59м', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 33, 0, 5, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 35, 0, 6, 1, '1', '1', '9999', '1', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 13, 0, 7, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 14, 0, 8, 0, '', '', '', '', 0, 1, 1, 0);
+-- сигналы задачи 4
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 58, 4, 1, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 203, 4, 2, 0, '1', '', '', '', 3, 2, 2, 0);
+-- уровень 1 кГц: фаза и список параметров измерения
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (58, 65, 4, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (58, 66, 4, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (65, 61, 4, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (65, 202, 4, 2, 1, '1', '', '', '', 0, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (65, 62, 4, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (65, 63, 4, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (65, 64, 4, 5, 1, '1', '', '', '', 0, 4, 2, 0);
+-- шум: фаза без генератора и список параметров измерения
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (203, 204, 4, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (203, 205, 4, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (204, 61, 4, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (204, 202, 4, 2, 1, '0', '', '', '', 0, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (204, 62, 4, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (204, 63, 4, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (204, 64, 4, 5, 1, '2', '', '', '', 0, 4, 2, 0);
+-- сигналы задачи 101: калибровки выключены, сведения об анализаторе включены
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 882, 101, 1, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 885, 101, 2, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 888, 101, 3, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 891, 101, 4, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 900, 101, 5, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 923, 101, 6, 0, '0', '', '', '', 3, 2, 2, 0);
+-- калибровка измерителя, диапазон +20 дБм
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (882, 883, 101, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (882, 884, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (883, 61, 101, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (883, 202, 101, 2, 1, '0', '', '', '', 0, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (883, 62, 101, 3, 1, '5', '-60', '10', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (883, 63, 101, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (883, 64, 101, 5, 1, '0', '', '', '', 0, 4, 2, 0);
+-- калибровка измерителя, диапазон 0 дБм
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (885, 886, 101, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (885, 887, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (886, 61, 101, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (886, 202, 101, 2, 1, '0', '', '', '', 0, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (886, 62, 101, 3, 1, '-5', '-60', '10', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (886, 63, 101, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (886, 64, 101, 5, 1, '1', '', '', '', 0, 4, 2, 0);
+-- калибровка измерителя, диапазон -10 дБм
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (888, 889, 101, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (888, 890, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (889, 61, 101, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (889, 202, 101, 2, 1, '0', '', '', '', 0, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (889, 62, 101, 3, 1, '-20', '-60', '10', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (889, 63, 101, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (889, 64, 101, 5, 1, '2', '', '', '', 0, 4, 2, 0);
+-- калибровка генератора
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (891, 892, 101, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (891, 893, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (892, 61, 101, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (892, 202, 101, 2, 1, '1', '', '', '', 0, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (892, 62, 101, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (892, 63, 101, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (892, 64, 101, 5, 1, '1', '', '', '', 0, 4, 2, 0);
+-- сведения об анализаторе: фаза без параметров
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (900, 901, 101, 1, 1, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (900, 902, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
+-- сброс поправок калибровки
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (923, 924, 101, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (923, 925, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (924, 926, 101, 1, 1, '0', '', '', '', 0, 2, 2, 0);
+-- результаты (6): списки параметров измерения включённых сигналов
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 66, 4, 1, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 205, 4, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 884, 101, 1, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 887, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 890, 101, 3, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 893, 101, 4, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 902, 101, 5, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 925, 101, 6, 0, '', '', '', '', 1, 1, 2, 0);
+-- атрибуты (83), в порядке показа
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 84, 0, 1, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 85, 0, 2, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 86, 0, 3, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 238, 0, 4, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 239, 0, 5, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 222, 0, 6, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 241, 0, 7, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 242, 0, 8, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 507, 0, 9, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 509, 0, 10, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 240, 0, 11, 1, '', '', '', '', 0, 1, 1, 0);
+
+-- Параметры измерений (ID_PARAM, NAME, DIMENSION, TYPE_PARAM, ID_TYPE_EDIT, MIN_VAL, MAX_VAL, DELTA, X_MIN_VAL, X_MAX_VAL,
+--                      SIZE, TYPE_STAT, SIGNATURE, FORMAT_VAL, LIST_FLAG_STATE, LIST_SETT_PARAMS, LIST_RES_PARAMS, ID_NAME_AXIS_X)
+INSERT INTO Table_MEAS_PARAM VALUES (1, 'Уровень', 'дБм', 0, 9, '-60', '20', '0.1', '', '', 1, 0, 'Signal_dBm', '0.00', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (2, 'Частота', 'Гц', 0, 9, '0', '6400', '1', '', '', 1, 0, 'Freq_Hz', '0.0', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (3, 'Затухание', 'дБ', 0, 9, '-30', '60', '0.1', '', '', 1, 0, 'Att_dB', '0.00', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (4, 'Сигнал/шум', 'дБ', 0, 9, '0', '100', '0.1', '', '', 1, 0, 'SNR_dB', '0.0', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (5, 'Шум', 'дБм', 0, 9, '-100', '0', '0.1', '', '', 1, 0, 'Noise_dBm', '0.0', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (6, 'Псофометрический шум', 'дБмп', 0, 9, '-100', '0', '0.1', '', '', 1, 0, 'NoisePs_dBm', '0.0', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (7, 'Спектр', 'дБм', 1, 7, '-120', '20', '10', '0', '6400', 256, 0, 'Spectr_dBm_25Hz', '0.0', 3, '84;85;', '84;85;238;', 2);
+INSERT INTO Table_MEAS_PARAM VALUES (8, 'Серийный номер', '', 2, 0, '', '', '', '', '', 1, 0, 'NN_analyzer', '', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (9, 'Версия аппаратуры', '', 2, 0, '', '', '', '', '', 1, 0, 'VHARD_analyzer', '', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (10, 'Версия ПО', '', 2, 0, '', '', '', '', '', 1, 0, 'V_Soft_TDA9', '', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (11, 'Дата ПО', '', 2, 0, '', '', '', '', '', 1, 0, 'Date_Soft_TDA9', '', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (12, 'Версия ПЛИС', '', 2, 0, '', '', '', '', '', 1, 0, 'V_SOFT_FPGA', '', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (13, 'Калибровка', '', 2, 0, '', '', '', '', '', 1, 0, 'Calibrate_State', '', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (14, 'Дата калибровки', '', 2, 0, '', '', '', '', '', 1, 0, 'Calibrate_Date', '', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (15, 'Состояние', '', 2, 0, '', '', '', '', '', 1, 0, 'State_Signal', '', 3, '', '', 1);
+
+-- Параметры измерений задач и сигналов (ID, ID_TASK, ID_SIGNAL, ID_PARAM, ID_RESULT, ID_SORT, DEF_FLAG_STATE, DEF_NORM_H, DEF_NORM_L)
+-- задача 4: уровень 1 кГц
+INSERT INTO Table_TASK_MEASPARAM VALUES (1, 4, 58, 1, 66, 1, 2, '0', '-20');
+INSERT INTO Table_TASK_MEASPARAM VALUES (2, 4, 58, 2, 66, 2, 2, '1030', '1010');
+INSERT INTO Table_TASK_MEASPARAM VALUES (3, 4, 58, 3, 66, 3, 2, '1', '-1');
+INSERT INTO Table_TASK_MEASPARAM VALUES (4, 4, 58, 4, 66, 4, 2, '100', '30');
+-- задача 4: шум (нормы спектра - маски, "0;" - без маски)
+INSERT INTO Table_TASK_MEASPARAM VALUES (5, 4, 203, 5, 205, 1, 2, '-40', '-100');
+INSERT INTO Table_TASK_MEASPARAM VALUES (6, 4, 203, 6, 205, 2, 2, '-40', '-100');
+INSERT INTO Table_TASK_MEASPARAM VALUES (7, 4, 203, 7, 205, 3, 2, '0;', '0;');
+-- задача 101: калибровки измерителя и генератора
+INSERT INTO Table_TASK_MEASPARAM VALUES (8, 101, 882, 1, 884, 1, 2, '20', '-60');
+INSERT INTO Table_TASK_MEASPARAM VALUES (9, 101, 882, 2, 884, 2, 2, '6400', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (10, 101, 885, 1, 887, 1, 2, '20', '-60');
+INSERT INTO Table_TASK_MEASPARAM VALUES (11, 101, 885, 2, 887, 2, 2, '6400', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (12, 101, 888, 1, 890, 1, 2, '20', '-60');
+INSERT INTO Table_TASK_MEASPARAM VALUES (13, 101, 888, 2, 890, 2, 2, '6400', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (14, 101, 891, 1, 893, 1, 2, '20', '-60');
+INSERT INTO Table_TASK_MEASPARAM VALUES (15, 101, 891, 2, 893, 2, 2, '6400', '0');
+-- задача 101: сведения об анализаторе
+INSERT INTO Table_TASK_MEASPARAM VALUES (16, 101, 900, 8, 902, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (17, 101, 900, 9, 902, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (18, 101, 900, 10, 902, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (19, 101, 900, 11, 902, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (20, 101, 900, 12, 902, 5, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (21, 101, 900, 13, 902, 6, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (22, 101, 900, 14, 902, 7, 2, 'not use', 'not use');
+-- задача 101: сброс поправок
+INSERT INTO Table_TASK_MEASPARAM VALUES (23, 101, 923, 15, 925, 1, 2, 'not use', 'not use');
+
+-- Маски норм спектра шума (ID_MASK, NAME, COMMENT, CNT_POINT, ARR_X, ARR_Y, PROTECT, S_GUID, LASTUPDATES)
+INSERT INTO Table_MASK VALUES (1, 'Шум: верхняя граница', 'Спектр шума -40 дБм', 2, '0;6400;', '-40;-40;', 0, '834079AE5787455DA4F7AA318572FC2A', NULL);
+INSERT INTO Table_MASK VALUES (2, 'Шум: нижняя граница', 'Спектр шума -110 дБм', 2, '0;6400;', '-110;-110;', 0, 'D9864C510B55479CBA17F69F78B21FAE', NULL);
+
+-- Привязка масок (ID_TASK, ID_SIGNAL, ID_PARAM, ID_MASK, ID_SORT)
+INSERT INTO Table_TASK_PARAM_MASK VALUES (4, 203, 7, 1, 1);
+INSERT INTO Table_TASK_PARAM_MASK VALUES (4, 203, 7, 2, 2);
+
+COMMIT;
