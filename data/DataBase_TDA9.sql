@@ -6,7 +6,10 @@
 --   0 - без редактора, 1 - строка, 2 - список (значения из запроса Table_QUERY),
 --   3 - выбор из БД (шаблон), 7 - маска нормы, 9 - число (шаг DELTA),
 --   10 - время в секундах (FORMAT_VAL), 11 - интервал времени (FORMAT_VAL).
--- Тип значения (TYPE_VALUE): 0 - строка, 1 - int, 2 - float, 4 - long (секунды), 5 - интервал "ччмм-ччмм".
+-- Обновление (TYPE_UPDATE): 0 - цикл (переживает загрузку шаблона), 1 - шаблон (переживает смену задачи),
+--   2 - задача.
+-- Тип значения (TYPE_VALUE): 0 - строка, 1 - int, 2 - float, 4 - long (секунды),
+--   5 - интервал времени, например 00ч00м-23ч59м.
 -- Признак ID_MEAS: 0 - параметр, 1 - список параметров измерения, 2 - фаза сигнала, 3 - сигнал (вкл/откл).
 
 PRAGMA encoding = 'UTF-8';
@@ -314,11 +317,11 @@ INSERT INTO Table_ATS_TYPE VALUES (3, 'Электронная');
 
 -- Параметры цикла (ID_CYCLE_PARAM, NAME, TYPE_VALUE, ID_TYPE_EDIT, STR_DELIMITER, DEPEND_PARAM, FORMAT_VAL, TYPE_UPDATE)
 -- цикл и его разделы
-INSERT INTO Table_CYCLE_PARAM_SETT VALUES (2, 'Цикл', 0, 0, '=', '', '', 1);
-INSERT INTO Table_CYCLE_PARAM_SETT VALUES (3, 'Шаблон', 0, 3, '=', '', '', 1);
-INSERT INTO Table_CYCLE_PARAM_SETT VALUES (4, 'Исходящий (А)', 0, 0, '=', '', '', 1);
-INSERT INTO Table_CYCLE_PARAM_SETT VALUES (5, 'Входящий (Б)', 0, 0, '=', '', '', 1);
-INSERT INTO Table_CYCLE_PARAM_SETT VALUES (6, 'Результаты', 0, 0, '=', '', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (2, 'Цикл', 0, 0, '=', '', '', 0);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (3, 'Шаблон', 0, 3, '=', '', '', 0);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (4, 'Исходящий (А)', 0, 0, '=', '', '', 0);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (5, 'Входящий (Б)', 0, 0, '=', '', '', 0);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (6, 'Результаты', 0, 0, '=', '', '', 0);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (13, 'Параметры измерений', 0, 0, '', '', '', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (14, 'Сигналы', 0, 0, '', '', '', 1);
 -- параметры шаблона
