@@ -25,6 +25,69 @@ namespace TDA9.Tests
             Directory.Delete(dir, true);
         }
 
+        private static string[] Listed(Form f)
+        {
+            ListView lv = FormDriver.Find<ListView>(f, "lv");
+            string[] s = new string[lv.Items.Count];
+            for (int i = 0; i < s.Length; i++) s[i] = lv.Items[i].Text;
+            return s;
+        }
+
+        private static void Activate(Form f, string text)
+        {
+            ListView lv = FormDriver.Find<ListView>(f, "lv");
+            foreach (ListViewItem lvi in lv.Items)
+                if (lvi.Text == text) lvi.Selected = true;
+            typeof(ListView).GetMethod("OnItemActivate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(lv, new object[] { EventArgs.Empty });
+        }
+
+        [Fact]
+        public void SaveNamesANewFileWithTheExtension()
+        {
+            // Form1.menuItem1_Click: the offered name, and a typed one, get ".db" once.
+            DialogFileBrowser fb = new DialogFileBrowser(dir + "\\", "new_db", ".db", false);
+            Assert.Equal(DialogResult.OK, FormDriver.Drive(fb, f => FormDriver.Click(f, "btn_OK")));
+            Assert.Equal(dir + "\\new_db.db", fb.FileName);
+
+            fb = new DialogFileBrowser(dir + "\\", "new_db", ".db", false);
+            Assert.Equal(DialogResult.OK, FormDriver.Drive(fb, f => { FormDriver.Type(f, "txt_Name", "copy.DB"); FormDriver.Click(f, "btn_OK"); }));
+            Assert.Equal(dir + "\\copy.DB", fb.FileName);
+
+            // Cancel leaves FileName empty.
+            fb = new DialogFileBrowser(dir + "\\", "new_db", ".db", false);
+            Assert.Equal(DialogResult.Cancel, FormDriver.Drive(fb, f => FormDriver.Click(f, "btn_Cancel")));
+            Assert.Equal("", fb.FileName);
+        }
+
+        [Fact]
+        public void OpenListsMatchingFilesAndWalksFolders()
+        {
+            // ImpExpForm.open_dialog: only .db files; picking one gives an existing full path.
+            DialogFileBrowser fb = new DialogFileBrowser(dir + "\\", "", ".db", true);
+            string[] shown = null;
+            Assert.Equal(DialogResult.OK, FormDriver.Drive(fb, f => { shown = Listed(f); Activate(f, "a.db"); }));
+            Assert.Equal(new[] { "[..]", "[Sub]", "a.db" }, shown);
+            Assert.True(File.Exists(fb.FileName));
+
+            // Form1.ShowProtocol: any file, found in a subfolder; up and down again.
+            fb = new DialogFileBrowser(dir + "\\", "", "", false);
+            Assert.Equal(DialogResult.OK, FormDriver.Drive(fb, f =>
+            {
+                Activate(f, "[Sub]");
+                Activate(f, "[..]");
+                Assert.Equal(new[] { "[..]", "[Sub]", "a.db", "b.txt" }, Listed(f));
+                Activate(f, "[Sub]");
+                Activate(f, "c.prt");
+            }));
+            Assert.Equal(dir + "\\Sub\\c.prt", fb.FileName);
+            Assert.True(File.Exists(fb.FileName));
+        }
+    }
+
+    // Drives a modal form as its user would: the actions run once it is on screen.
+    internal static class FormDriver
+    {
         internal static DialogResult Drive(Form f, Action<Form> user)
         {
             // A failure inside the dialog closes it and is rethrown once ShowDialog returns.
@@ -44,63 +107,41 @@ namespace TDA9.Tests
             return (T)f.Controls.Find(name, true)[0];
         }
 
-        private static string[] Listed(Form f)
+        // The program's number format, as Form1 builds it.
+        internal static void ProgramCulture()
         {
-            ListView lv = Find<ListView>(f, "lv");
-            string[] s = new string[lv.Items.Count];
-            for (int i = 0; i < s.Length; i++) s[i] = lv.Items[i].Text;
-            return s;
+            CommonData.Setting.cultureRus = new System.Globalization.CultureInfo("en-US", true);
+            CommonData.Setting.cultureRus.NumberFormat.NumberDecimalSeparator = ".";
+            CommonData.Setting.cultureRus.NumberFormat.NumberGroupSeparator = "";
         }
 
-        private static void Activate(Form f, string text)
+        internal static void Click(Form f, string button)
         {
-            ListView lv = Find<ListView>(f, "lv");
-            foreach (ListViewItem lvi in lv.Items)
-                if (lvi.Text == text) lvi.Selected = true;
-            typeof(ListView).GetMethod("OnItemActivate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(lv, new object[] { EventArgs.Empty });
+            Find<Button>(f, button).PerformClick();
         }
 
-        [Fact]
-        public void SaveNamesANewFileWithTheExtension()
+        internal static void Type(Form f, string box, string text)
         {
-            // Form1.menuItem1_Click: the offered name, and a typed one, get ".db" once.
-            DialogFileBrowser fb = new DialogFileBrowser(dir + "\\", "new_db", ".db", false);
-            Assert.Equal(DialogResult.OK, Drive(fb, f => Find<Button>(f, "btn_OK").PerformClick()));
-            Assert.Equal(dir + "\\new_db.db", fb.FileName);
-
-            fb = new DialogFileBrowser(dir + "\\", "new_db", ".db", false);
-            Assert.Equal(DialogResult.OK, Drive(fb, f => { Find<TextBox>(f, "txt_Name").Text = "copy.DB"; Find<Button>(f, "btn_OK").PerformClick(); }));
-            Assert.Equal(dir + "\\copy.DB", fb.FileName);
-
-            // Cancel leaves FileName empty.
-            fb = new DialogFileBrowser(dir + "\\", "new_db", ".db", false);
-            Assert.Equal(DialogResult.Cancel, Drive(fb, f => Find<Button>(f, "btn_Cancel").PerformClick()));
-            Assert.Equal("", fb.FileName);
+            Find<TextBox>(f, box).Text = text;
         }
 
-        [Fact]
-        public void OpenListsMatchingFilesAndWalksFolders()
+        // Answers the next message boxes in turn, as the user would press their buttons.
+        internal static void Answer(params DialogResult[] res)
         {
-            // ImpExpForm.open_dialog: only .db files; picking one gives an existing full path.
-            DialogFileBrowser fb = new DialogFileBrowser(dir + "\\", "", ".db", true);
-            string[] shown = null;
-            Assert.Equal(DialogResult.OK, Drive(fb, f => { shown = Listed(f); Activate(f, "a.db"); }));
-            Assert.Equal(new[] { "[..]", "[Sub]", "a.db" }, shown);
-            Assert.True(File.Exists(fb.FileName));
-
-            // Form1.ShowProtocol: any file, found in a subfolder; up and down again.
-            fb = new DialogFileBrowser(dir + "\\", "", "", false);
-            Assert.Equal(DialogResult.OK, Drive(fb, f =>
+            int n = 0;
+            Timer t = new Timer();
+            t.Interval = 50;
+            t.Tick += delegate
             {
-                Activate(f, "[Sub]");
-                Activate(f, "[..]");
-                Assert.Equal(new[] { "[..]", "[Sub]", "a.db", "b.txt" }, Listed(f));
-                Activate(f, "[Sub]");
-                Activate(f, "c.prt");
-            }));
-            Assert.Equal(dir + "\\Sub\\c.prt", fb.FileName);
-            Assert.True(File.Exists(fb.FileName));
+                foreach (Form o in Application.OpenForms)
+                    if (o.GetType().Name == "MessageBoxForm")
+                    {
+                        if (++n == res.Length) t.Stop();
+                        o.DialogResult = res[n - 1];
+                        break;
+                    }
+            };
+            t.Start();
         }
     }
 }
