@@ -654,13 +654,11 @@ namespace TreeListControl_PDA
 		}
 
 		/// <summary>
-		/// Runs a statement that returns no rows with its values bound to @p0, @p1, ... in order;
-		/// StatementParser binds values through ReturnResults.
+		/// Runs a statement that returns no rows with its values bound to @p0, @p1, ... in order.
 		/// </summary>
 		private static void Execute(string sql, params object[] args)
 		{
-			DataSet dssql = new DataSet();
-			StatementParser.ReturnResults(sql, ref dssql, "EXECUTE", new ArrayList(args));
+			StatementParser.UpdateSQLite(sql, new ArrayList(args));
 		}
 
 		private void btn_Close_Click(object sender, EventArgs e)

@@ -55,9 +55,17 @@ namespace SQLiteEngine
         /// </summary>
         public static void UpdateSQLite(string sql)
         {
+            UpdateSQLite(sql, null);
+        }
+
+        /// <summary>
+        /// Runs a statement that returns no rows; its arguments are bound in order to @p0, @p1, ...
+        /// </summary>
+        public static void UpdateSQLite(string sql, ArrayList args)
+        {
             lock (sync)
             {
-                using (SqliteCommand cmd = Command(sql, null))
+                using (SqliteCommand cmd = Command(sql, args))
                     cmd.ExecuteNonQuery();
             }
         }
