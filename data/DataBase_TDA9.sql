@@ -328,7 +328,6 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (14, 'Сигналы', 0, 0, '', '', '
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (16, 'Оператор связи', 0, 1, '=', '', '', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (17, 'Задача', 1, 2, '=', '14;6;', '', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (31, 'Интервал запуска', 5, 11, '=', '', '{0:00}ч{1:00}м', 1);
-INSERT INTO Table_CYCLE_PARAM_SETT VALUES (32, 'Объект', 0, 1, '=', '', '', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (33, 'Сообщение оператору', 0, 1, '=', '', '', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (35, 'Число измерений', 1, 9, '=', '', '0', 1);
 -- сигналы
@@ -384,15 +383,14 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 3, 0, 1, 0, '', '', '', '', 0, 1
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 4, 0, 2, 0, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 5, 0, 3, 0, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 6, 0, 4, 0, '', '', '', '', 0, 1, 1, 0);
--- шаблон (3): задача первой, затем параметры цикла и сигналы задачи
+-- шаблон (3): задача первой, затем параметры цикла и сигналы задачи (имя шаблона - объект в имени протокола)
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 17, 0, 1, 1, '4', '', '', '', 0, 3, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 16, 0, 2, 1, '', '', '', '', 0, 1, 1, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 32, 0, 3, 1, 'Объект', '', '', '', 0, 1, 1, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 31, 0, 4, 1, '00ч00м-23ч59м', '', '', '', 0, 1, 1, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 33, 0, 5, 1, '', '', '', '', 0, 1, 1, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 35, 0, 6, 1, '1', '1', '9999', '1', 0, 1, 1, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 13, 0, 7, 1, '', '', '', '', 0, 1, 1, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 14, 0, 8, 0, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 31, 0, 3, 1, '00ч00м-23ч59м', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 33, 0, 4, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 35, 0, 5, 1, '1', '1', '9999', '1', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 13, 0, 6, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 14, 0, 7, 0, '', '', '', '', 0, 1, 1, 0);
 -- сигналы задачи 4
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 58, 4, 1, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 203, 4, 2, 0, '1', '', '', '', 3, 2, 2, 0);
@@ -529,8 +527,8 @@ INSERT INTO Table_TASK_MEASPARAM VALUES (22, 101, 900, 14, 902, 7, 2, 'not use',
 INSERT INTO Table_TASK_MEASPARAM VALUES (23, 101, 923, 15, 925, 1, 2, 'not use', 'not use');
 
 -- Маски норм спектра шума (ID_MASK, NAME, COMMENT, CNT_POINT, ARR_X, ARR_Y, PROTECT, S_GUID, LASTUPDATES)
-INSERT INTO Table_MASK VALUES (1, 'Шум: верхняя граница', 'Спектр шума -40 дБм', 2, '0;6400;', '-40;-40;', 0, '834079AE5787455DA4F7AA318572FC2A', NULL);
-INSERT INTO Table_MASK VALUES (2, 'Шум: нижняя граница', 'Спектр шума -110 дБм', 2, '0;6400;', '-110;-110;', 0, 'D9864C510B55479CBA17F69F78B21FAE', NULL);
+INSERT INTO Table_MASK VALUES (1, 'Шум: верхняя граница', 'Спектр шума -40 дБм', 2, '0;6400;', '-40;-40;', 0, '834079AE5787455DA4F7AA318572FC2A', '20120710000000');
+INSERT INTO Table_MASK VALUES (2, 'Шум: нижняя граница', 'Спектр шума -110 дБм', 2, '0;6400;', '-110;-110;', 0, 'D9864C510B55479CBA17F69F78B21FAE', '20120710000000');
 
 -- Привязка масок (ID_TASK, ID_SIGNAL, ID_PARAM, ID_MASK, ID_SORT)
 INSERT INTO Table_TASK_PARAM_MASK VALUES (4, 203, 7, 1, 1);

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.IO;
 using System.Linq;
+using CommonData;
 using SQLiteEngine;
 using Xunit;
 
@@ -15,6 +16,8 @@ namespace TDA9.Tests
         private static readonly string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DataBase_TDA9.db");
         private readonly string file = Path.Combine(Path.GetTempPath(), "tda9-db-" + Guid.NewGuid().ToString("N") + ".db");
         private DataSet ds = new DataSet();
+        private static readonly string[] signatures = typeof(MetPar).GetFields()
+            .Where(f => f.IsLiteral && f.FieldType == typeof(string)).Select(f => (string)f.GetRawConstantValue()).ToArray();
 
         public DatabaseTests()
         {
@@ -92,11 +95,13 @@ namespace TDA9.Tests
                 Hashtable ids = new Hashtable();
                 Walk(3, idTask, ids);
                 // Every parameter the start of a cycle reads without a null check is in the tree.
-                foreach (int id in new[] { 16, 17, 31, 32 })
+                Assert.Contains((int)eParamValues.Object, cycle.Cast<int>());
+                foreach (int id in new[] { (int)eParamValues.Task, (int)eParamValues.StartCycleInterval, (int)eParamValues.User_Message,
+                    (int)eParamValues.CntMeasure, (int)Setting.SettParamEnum.Table_CYCLE_PARAM_id_16 })
                     Assert.True(ids.ContainsKey(id), "parameter " + id);
 
                 // Form1.12.cs reads the start window by position; the shipped one spans the day.
-                string str = ids[31].ToString();
+                string str = ids[(int)eParamValues.StartCycleInterval].ToString();
                 Assert.Equal(0, int.Parse(str.Substring(0, 2)) * 60 + int.Parse(str.Substring(3, 2)));
                 Assert.Equal(23 * 60 + 59, int.Parse(str.Substring(7, 2)) * 60 + int.Parse(str.Substring(10, 2)));
 
@@ -135,6 +140,8 @@ namespace TDA9.Tests
                     foreach (DataRow p in mp.Rows)
                     {
                         Assert.Equal(children.Select("ID_MEAS = 1")[0]["ID_CYCLE_PARAM"].ToString(), p["ID_RESULT"].ToString());
+                        // Calc.SetResult writes only to parameters named as the meters name them.
+                        Assert.Contains(p["SIGNATURE"].ToString(), signatures);
                         // Attribute lists are "id[dimension](format);" entries of section 83.
                         foreach (string a in (p["LIST_SETT_PARAMS"].ToString() + p["LIST_RES_PARAMS"]).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                             Assert.Single(attr.Select("ID_CYCLE_PARAM = " + a.Split('[', '(')[0]));
