@@ -3410,7 +3410,7 @@ namespace Meter
 			}
 		}
 
-		public static unsafe void SetResult(string sMetPar, string sClassPar, object Val, object X)
+		public static unsafe void SetResult(string sMetPar, string sClassPar, object Val, object X = null)
 		{
 			try
 			{

@@ -223,13 +223,13 @@ namespace Meter	{
 		float res = -100000000;
 		if(	MetPar.Val["Echo_Rate_dB"] != null
 		   &&
-		   (MetPar.Val["Echo_Rate_dB"] as Result).Res.Norm_L != null
+		   ((Result)MetPar.Val["Echo_Rate_dB"]).Res.Norm_L != null
 		   &&
-		   (MetPar.Val["Echo_Rate_dB"] as Result).Res.sz_Norm_L > 0)	{
-		int	lens = ((float[])(MetPar.Val["Echo_Rate_dB"] as Result).Res.Norm_L).Length;
+		   ((Result)MetPar.Val["Echo_Rate_dB"]).Res.sz_Norm_L > 0)	{
+		int	lens = ((float[])((Result)MetPar.Val["Echo_Rate_dB"]).Res.Norm_L).Length;
 		if(lens > 0)	{
-		float[]	normx = (float[])(MetPar.Val["Echo_Rate_dB"] as Result).Res.Norm_L_X;
-		float[]	normy = (float[])(MetPar.Val["Echo_Rate_dB"] as Result).Res.Norm_L;
+		float[]	normx = (float[])((Result)MetPar.Val["Echo_Rate_dB"]).Res.Norm_L_X;
+		float[]	normy = (float[])((Result)MetPar.Val["Echo_Rate_dB"]).Res.Norm_L;
 		float	normdy = Calc.noline01(rate[0],lens,normx,normy);
 		res = tatt[0] - normdy;
 		}

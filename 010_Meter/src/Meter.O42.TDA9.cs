@@ -52,7 +52,7 @@ namespace Meter
             // highest index.
             for (int x = 0; x < _data.StepPhase.Count; x++)
             {
-                if (!_data.StepPhase[x].Gen_On && !_data.StepPhase[x].bSync)
+                if (!((TStepPhase)_data.StepPhase[x]).Gen_On && !((TStepPhase)_data.StepPhase[x]).bSync)
                 {
                     n++;
                 }
