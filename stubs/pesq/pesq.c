@@ -9,9 +9,10 @@
  * get_States and set_Exites (Met_.cs). RESULT_INFO mirrors CommonData.Setting.RESULT_INFO
  * field by field (sequential layout).
  *
- * Units: Src is scaled so that its peak is the peak of a sine of P862_gen_peak_dBm; Deg holds
- * ADC counts, full scale (32768) being the peak of a sine of P862_met_scale_dB. 0 dBm = 0.7746 V
- * (1 mW in 600 Ohm).
+ * Units: Src is scaled so that its peak is the peak of a sine of P862_gen_peak_dBm (as the
+ * generator sends it); Deg holds ADC counts of the input range whose gain is P862_met_scale_dB
+ * (Setting.fMet_Max_L), full scale (32768) being the peak of a +10 dBm sine at 0 dB (the scale of
+ * FFT_class). 0 dBm = 0.7746 V (1 mW in 600 Ohm).
  */
 #include <math.h>
 #include <stdlib.h>
@@ -182,7 +183,7 @@ int start_pesq_buff_struct(RESULT_INFO *r)
 	for (i = 0; i < szs; ++i) if (fabs(r->Src[i]) > smax) smax = fabs(r->Src[i]);
 	scl = smax > 0 ? peak_V(r->P862_gen_peak_dBm) / smax : 0;
 	for (i = 0; i < szs; ++i) s[i] = r->Src[i] * scl;
-	scl = peak_V(r->P862_met_scale_dB) / 32768.0;
+	scl = peak_V(10.0 + r->P862_met_scale_dB) / 32768.0;
 	for (i = 0; i < szd; ++i) d[i] = r->Deg[i] * scl;
 
 	r->szSrc_logVAD_ret = level_VAD(s, szs, ds, Fs, r->Src_logVAD, r->Src_logVAD_s, r->Src_VAD, r->szSrc_VAD, r->szSrc_logVAD);
