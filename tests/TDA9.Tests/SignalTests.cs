@@ -289,5 +289,97 @@ namespace TDA9.Tests
             Assert.InRange(Value("AO_Freq_Hz"), 790f, 810f);
             Assert.InRange(Value("AO_Pulse1_s"), 0.45f, 0.75f);
         }
+
+        // P.862 (signal 827): what the sending TDA9 generates (DTMF, the reference file, DTMF) is
+        // received by Met_P862_TDA9 after a line delay and analysed by the PESQ library.
+        [Fact]
+        public void P862ReceiverFindsTheSentFileAtItsLevelWithoutMos()
+        {
+            AddResult(1, "MOS");
+            AddResult(2, "Att_dB");
+            AddResult(3, "P862_DelayAm_ms");
+            DTMF_Modem.Init();
+            string file = System.IO.Path.GetTempFileName();
+            byte[] raw = new byte[2 * 16000];
+            Random rnd = new Random(1);
+            for (int k = 0; k < 16000; k++)
+            {
+                short v = (short)((k / 1600) % 2 == 0 ? rnd.Next(-8000, 8000) : 0);
+                raw[2 * k] = (byte)v;
+                raw[2 * k + 1] = (byte)(v >> 8);
+            }
+            System.IO.File.WriteAllBytes(file, raw);
+
+            // the sender's phase (Form1.9, 827)
+            TStepPhase tx = Phase(true, 0, 0);
+            tx.Fs_Hz = 8000;
+            tx.M_ADC_sz = 512;
+            tx.CodeForExit = Constants.CODE_FOR_EXIT.CFE_GEN;
+            tx.Gen_Pulse_ms = DTMF_Modem.Gen_Pulse_ms;
+            tx.Gen_Pause_ms = DTMF_Modem.Gen_Pause_ms;
+            float[] F = { 697, 770, 852, 941, 1209, 1336, 1477, 1633 };
+            for (int i = 0; i < 8; i++)
+            {
+                tx.Gen_F[i] = F[i];
+                tx.Gen_L[i] = i < 4 ? -27.77f : -24.76f;
+            }
+            tx.GenParam.Add(new TGenParam(0, 0, 0, 0, 2000));
+            DTMF_Modem.CreateDTMF(tx, "121314151617181", tx.GenParam);
+            tx.GenParam.Add(new TGenParam(0, 0, 0, 0, 500));
+            tx.GenParam1 = new System.Collections.ArrayList();
+            tx.GenParam1.Add(new TGenParam(0, 0, 0, 0, 500));
+            DTMF_Modem.CreateDTMF(tx, "232425262728292", tx.GenParam1);
+            tx.Gen_File = file;
+            tx.Gen_File_L_dBm = -10;
+            Signal sender = new Signal(827, 0);
+            sender.StepPhase.Add(tx);
+            GenManage gen = new GenManage();
+            gen.SetCurSignal(sender);
+            gen.SetCurPhase();
+            short[] sent = DAC();
+
+            // the receiver's phases: wait for the file between the DTMF marks, then analyse
+            Signal sg = new Signal(827, 0);
+            TStepPhase rx = Phase(false, 0, 0);
+            rx.Fs_Hz = 8000;
+            rx.M_ADC_sz = 512;
+            rx.CodeForExit = Constants.CODE_FOR_EXIT.CFE_MET;
+            rx.Gen_File = file;
+            rx.Gen_File_L_dBm = -10;
+            TStepPhase an = Phase(false, 0, 0);
+            an.numPhase = 1;
+            an.Fs_Hz = 8000;
+            an.M_ADC_sz = 512;
+            an.CodeForExit = Constants.CODE_FOR_EXIT.CFE_SYNC;
+            an.Gen_File_L_dBm = -10;
+            sg.StepPhase.Add(rx);
+            sg.StepPhase.Add(an);
+            MeterManage met = new MeterManage();
+            met.SetCurSignal(sg);
+            met.SetCurPhase();
+            System.IO.File.Delete(file);
+            short[] line = new short[sent.Length + 3000 + 8000];
+            Array.Copy(sent, 0, line, 3000, sent.Length);
+            // a meter ends its phase by moving the phase's end time into the past
+            rx.TimerEnd_ms = Environment.TickCount + 600000;
+            for (int off = 0; off + 512 <= line.Length && rx.TimerEnd_ms > Environment.TickCount; off += 512)
+            {
+                Array.Copy(line, off, Setting.Analyzer_param.M_ADC, 0, 512);
+                met.M_P862_TDA9.Measure(rx);
+            }
+            Assert.True(rx.TimerEnd_ms < Environment.TickCount);
+
+            sg.currStepPhase = 1;
+            met.SetCurPhase();
+            Array.Clear(Setting.Analyzer_param.M_ADC, 0, 512);
+            for (int n = 0; n < 200 && Setting.StartP862 != 4; n++)
+            {
+                met.M_P862_TDA9.Measure(an);
+                Thread.Sleep(50);
+            }
+            Assert.Equal(-1e8f, Value("MOS"));
+            Assert.InRange(Value("Att_dB"), -0.5f, 0.5f);
+            Assert.InRange(Value("P862_DelayAm_ms"), 0f, 1f);
+        }
     }
 }
