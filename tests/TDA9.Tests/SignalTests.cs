@@ -157,6 +157,17 @@ namespace TDA9.Tests
             Calc.FFT.PreparationADC(Setting.Analyzer_param.M_ADC, 4096);
         }
 
+        // The DAC loop that GenManage prepares for a phase of the signal with the generator on.
+        static short[] Generate(int id_Signal, float F_Hz, float L_dBm)
+        {
+            Signal sg = new Signal(id_Signal, 0);
+            sg.StepPhase.Add(Phase(true, F_Hz, L_dBm));
+            GenManage gen = new GenManage();
+            gen.SetCurSignal(sg);
+            gen.SetCurPhase();
+            return DAC();
+        }
+
         static short[] DAC()
         {
             short[] x = new short[Setting.Analyzer_param.G_DAC_byte_full_sz / 2];
@@ -192,17 +203,11 @@ namespace TDA9.Tests
         public void GeneratorLoopIsWholePeriodsAtTheCalibratedLevel()
         {
             Setting.CalibrData.G_clb_dB = 1.5f;
-            Signal sg = new Signal(58, 0);
-            sg.StepPhase.Add(Phase(true, 1004.3f, -20));
-            GenManage gen = new GenManage();
-            gen.SetCurSignal(sg);
-            gen.SetCurPhase();
-
+            short[] x = Generate(58, 1004.3f, -20);
             Analyzer a = Setting.Analyzer_param;
             Assert.Equal(0, a.G_DAC_byte_full_sz % a.G_DAC_byte_sz);
             Assert.True(a.G_DAC_byte_full_sz > 240000);
             // a sine of frequency w keeps x[k-1] + x[k+1] = 2cos(w)x[k], across the loop's end too
-            short[] x = DAC();
             double c = 2 * Math.Cos(2 * Math.PI * 1004.3 / 12800);
             for (int k = 0; k < x.Length; k++)
                 Assert.InRange(x[(k + x.Length - 1) % x.Length] + x[(k + 1) % x.Length] - c * x[k], -2.0, 2.0);
@@ -218,34 +223,21 @@ namespace TDA9.Tests
         [Fact]
         public void EachGeneratorReadsAsSentByItsMeter()
         {
-            GenManage gen = new GenManage();
-            Signal sg = new Signal(59, 0);
-            sg.StepPhase.Add(Phase(true, 0, -10));
-            gen.SetCurSignal(sg);
-            gen.SetCurPhase();
-            Spectrum(DAC(), 0, 1);
+            Spectrum(Generate(59, 0, -10), 0, 1);
             Calc.MTTS_Init = 0;
             Calc.MTTS_Rx(-10, 1020, 1900);
             Assert.InRange(Calc.MTTS_Att_dB, -0.1f, 0.1f);
             foreach (float phi in Calc.MTTS_Phi_rad)
-                Assert.True(Math.Min(phi, 2 * Math.PI - phi) < 0.05, phi.ToString());
+                Assert.InRange(phi, -0.05f, 0.05f);
 
-            sg = new Signal(792, 0);
-            sg.StepPhase.Add(Phase(true, 0, -10));
-            gen.SetCurSignal(sg);
-            gen.SetCurPhase();
-            Spectrum(DAC(), 0, 1);
+            Spectrum(Generate(792, 0, -10), 0, 1);
             Calc.O42_Init = 0;
             Calc.O42_Rx(-10);
             // the close tones beat within one block
             Assert.InRange(Calc.O42_Att__dB, -0.5f, 0.5f);
             Assert.True(Calc.O42_A23__dB > 50f);
 
-            sg = new Signal(789, 0);
-            sg.StepPhase.Add(Phase(true, 0, -10));
-            gen.SetCurSignal(sg);
-            gen.SetCurPhase();
-            Spectrum(DAC(), 0, 1);
+            Spectrum(Generate(789, 0, -10), 0, 1);
             Calc.O131_Init = 0;
             Calc.O131_Rx(-10);
             // a noise band read in one block
