@@ -13,14 +13,14 @@ namespace Generator
 	public class Gen_
 	{
 		// ёмкость FIFO ЦАП: Form1 дописывает его частями по 240000 байт, до трёх частей
-		public const int DAC_FIFO_byte = 3 * 240000;
+		private const int DAC_FIFO_byte = 3 * 240000;
 
 		public Gen_()
 		{
 		}
 
 		// сброс: нет отсчётов - нечего писать в ЦАП
-		public virtual void Reset()
+		public void Reset()
 		{
 			Setting.Analyzer_param.G_DAC_byte_sz = 0;
 			Setting.Analyzer_param.G_DAC_byte_full_sz = 0;
