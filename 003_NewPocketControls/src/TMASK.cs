@@ -24,8 +24,8 @@ namespace NewPocketControls
 		/// <summary>
 		/// listX and listY hold the values joined with ';' (a trailing ';' is allowed), written in
 		/// the culture given. Only the first count points are taken, and no more than the lists
-		/// hold. Example: "0;1000,5;" and "-10;-3;" with count 2 in Russian culture give the
-		/// points (0; -10) and (1000.5; -3).
+		/// hold. Example: "0;1000.5;" and "-10;-3;" with count 2 give the points (0; -10) and
+		/// (1000.5; -3).
 		/// </summary>
 		public TMASK(string name, string listX, string listY, int count, Color clr, bool up, IFormatProvider culture)
 		{

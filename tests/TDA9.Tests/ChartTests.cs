@@ -18,7 +18,7 @@ namespace TDA9.Tests
             form.Show();
             chart.TypeSeries = FastChart.Type_Series.Line;
             chart.SetMinMax(-40, 10, 1, 0, 4000, 100);
-            chart.Mask_Up = new TMASK("Норма", "0;2000;4000;", "0;-10;0;", 3, Color.LightBlue, true, new CultureInfo("ru-RU"));
+            chart.Mask_Up = new TMASK("Норма", "0;2000;4000;", "0;-10;0;", 3, Color.LightBlue, true, CultureInfo.InvariantCulture);
             float[] x = new float[41];
             float[] y = new float[41];
             for (int i = 0; i < x.Length; i++)
