@@ -3531,7 +3531,7 @@ namespace Meter
 											{
 												if(x1 == x2)
 												{
-													if(y_val > y1 || y_val > y1) continue; // это последее == для условия. Смотреть нормы.
+													if(y_val <= y1 || y_val <= y1) continue; // это последее == для условия. Смотреть нормы.
 													else
 													{
 														result.Nrm[n] = NORM.NORM_FAIL;
@@ -3541,7 +3541,7 @@ namespace Meter
 												}
 												if(y1 == y2)
 												{
-													if(y_val > y1) continue; // это тоже последее == для условия.
+													if(y_val <= y1) continue; // это тоже последее == для условия.
 													else
 													{
 														result.Nrm[n] = NORM.NORM_FAIL;
@@ -3549,10 +3549,10 @@ namespace Meter
 														break;
 													}
 												}
-												// A point passes the upper curve only when it lies
-												// strictly above the interpolated limit, and the
-												// lower curve only when strictly below.
-												if(y_val > y1 + (x_val - x1) * (y2 - y1) / (x2 - x1)) continue;
+												// A point passes the upper curve when it lies on or
+												// below the interpolated limit, and the lower curve
+												// when on or above it, as with a single-value norm.
+												if(y_val <= y1 + (x_val - x1) * (y2 - y1) / (x2 - x1)) continue;
 												else
 												{
 													result.Nrm[n] = NORM.NORM_FAIL;
@@ -3576,7 +3576,7 @@ namespace Meter
 											{
 												if(x1 == x2)
 												{
-													if(y_val < y1 || y_val < y1) continue; // это последее == для условия. Смотреть нормы.
+													if(y_val >= y1 || y_val >= y1) continue; // это последее == для условия. Смотреть нормы.
 													else
 													{
 														result.Nrm[n] = NORM.NORM_FAIL;
@@ -3586,7 +3586,7 @@ namespace Meter
 												}
 												if(y1 == y2)
 												{
-													if(y_val < y1) continue; // это тоже последее == для условия.
+													if(y_val >= y1) continue; // это тоже последее == для условия.
 													else
 													{
 														result.Nrm[n] = NORM.NORM_FAIL;
@@ -3594,7 +3594,7 @@ namespace Meter
 														break;
 													}
 												}
-												if(y_val < y1 + (x_val - x1) * (y2 - y1) / (x2 - x1)) continue;
+												if(y_val >= y1 + (x_val - x1) * (y2 - y1) / (x2 - x1)) continue;
 												else
 												{
 													result.Nrm[n] = NORM.NORM_FAIL;

@@ -1,31 +1,39 @@
+using System.Collections;
 using System.Drawing;
 using System.Globalization;
 using CommonData;
+using Meter;
 using NewPocketControls;
 using Xunit;
 
 namespace TDA9.Tests
 {
-    // A norm chosen for a spectral parameter is a TMASK; MetPar puts its curve into the result
-    // that the norm check reads.
+    // The norms chosen for a spectral parameter are TMASKs. MetPar puts their curves into the
+    // result, and the meter's norm check marks the points of a spectrum against them.
     public class ChartNormTests
     {
         [Fact]
-        public void SpectralResultTakesItsUpperNormFromTheMask()
+        public void PointsAboveTheUpperMaskOrBelowTheLowerFailTheNorm()
         {
-            TMASK mask = new TMASK("АЧХ", "300;3400;", "-10;-20;", 2, Color.LightBlue, true, CultureInfo.InvariantCulture);
-            MeasParam param = new MeasParam(null, 1, mask, null, 1, 1, "");
+            TMASK upper = new TMASK("АЧХ", "300;3400;", "-10;-20;", 2, Color.LightBlue, true, CultureInfo.InvariantCulture);
+            TMASK lower = new TMASK("Мин", "300;3400;", "-40;-40;", 2, Color.LightPink, false, CultureInfo.InvariantCulture);
+            MeasParam param = new MeasParam(null, 1, upper, lower, 1, 1, "");
             param.type_param = 1;
-            param.Size_Param = 3;
+            param.Size_Param = 4;
             param.List_Attr[84] = new MeasParam.Attr { idx = 84 };
+            param.List_Attr[85] = new MeasParam.Attr { idx = 85 };
             param.List_Attr[238] = new MeasParam.Attr { idx = 238 };
+            Setting.bStartScn = false;
+            Setting.MeasParamValues = new Hashtable();
+            Setting.MeasParamValues[7] = param;
+            MetPar.Val.Clear();
+            MetPar.Val["Spectr_dBm_25Hz"] = new Result { id_param = 7, Res = MetPar.NewResult(param, false) };
 
-            ResultParam res = MetPar.NewResult(param, false);
+            Calc.SetResult("Spectr_dBm_25Hz", "", new float[] { -30, 0, -20, -45 }, new float[] { 1000, 2000, 2500, 3000 });
 
-            Assert.Equal(2, res.sz_Norm_H);
-            Assert.Equal(new float[] { 300, 3400 }, res.Norm_H_X);
-            Assert.Equal(new float[] { -10, -20 }, res.Norm_H);
-            Assert.Equal(3, res.Nrm.Length);
+            ResultParam res = ((Result)MetPar.Val["Spectr_dBm_25Hz"]).Res;
+            Assert.Equal(new[] { NORM.NORM_OK, NORM.NORM_FAIL, NORM.NORM_OK, NORM.NORM_FAIL }, res.Nrm);
+            Assert.Equal(NORM.NORM_FAIL, res.Nrm_All);
         }
     }
 }
