@@ -3531,7 +3531,7 @@ namespace Meter
 											{
 												if(x1 == x2)
 												{
-													if(y_val <= y1 || y_val <= y1) continue; // это последее == для условия. Смотреть нормы.
+													if(y_val <= y1 || y_val <= y2) continue; // это последее == для условия. Смотреть нормы.
 													else
 													{
 														result.Nrm[n] = NORM.NORM_FAIL;
@@ -3576,7 +3576,7 @@ namespace Meter
 											{
 												if(x1 == x2)
 												{
-													if(y_val >= y1 || y_val >= y1) continue; // это последее == для условия. Смотреть нормы.
+													if(y_val >= y1 || y_val >= y2) continue; // это последее == для условия. Смотреть нормы.
 													else
 													{
 														result.Nrm[n] = NORM.NORM_FAIL;
