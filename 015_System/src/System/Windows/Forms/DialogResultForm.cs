@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Data;
 
 using SQLiteEngine;
-using ComBox;
+using NewPocketControls;
 using System.Collections.Generic;
 
 
