@@ -55,7 +55,7 @@ namespace TreeListControl_PDA
             {
                 toolBar1.Buttons[i].Enabled = bRet;
             }
-            toolBar1.Buttons[idxClose].Enabled = true;
+            Btn_Close.Enabled = true;
 
             bLoadProfile = false;
 

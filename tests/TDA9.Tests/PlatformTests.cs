@@ -107,7 +107,7 @@ class SecondCopy
             string name = "TDA9Test" + Guid.NewGuid().ToString("N");
             string src = Path.Combine(Folder, "SecondCopy.cs");
             File.WriteAllText(src, SecondCopy);
-            Process mcs = Process.Start("mcs", "-r:\"" + Path.Combine(Folder, "TDA9.dll") + "\" -out:\"" + Path.Combine(Folder, "SecondCopy.exe") + "\" \"" + src + "\"");
+            Process mcs = Process.Start("mcs", "-r:\"" + typeof(APIsUser32).Assembly.Location + "\" -out:\"" + Path.Combine(Folder, "SecondCopy.exe") + "\" \"" + src + "\"");
             mcs.WaitForExit();
             Assert.Equal(0, mcs.ExitCode);
 
