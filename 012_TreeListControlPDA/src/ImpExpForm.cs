@@ -801,8 +801,8 @@ namespace TreeListControl_PDA
         private void toolBar1_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
         {
             // Toolbar indexes follow the button order in InitializeComponent: Add, Del, Edit,
-            // separator, Copy, Cut, Paste, separator, Close. Index 1 is btnDel but runs the rename
-            // editor, and index 2 (the hidden btnEdit) runs delete.
+            // separator, Copy, Cut, Paste, separator, Close. Index 1 (btnDel) deletes, index 2
+            // (the hidden btnEdit) runs the rename editor.
             switch (toolBar1.Buttons.IndexOf(e.Button))
             {
                 case 0:
@@ -812,12 +812,12 @@ namespace TreeListControl_PDA
                     btn_AddNode_Click(sender, new EventArgs());
                     break;
 
-                case 1:
+                case 2:
                     inputPanel1.Enabled = true;
                     Edited_Click(sender, new EventArgs());
                     break;
 
-                case 2:
+                case 1:
                     btnDelNode_Click(sender, new EventArgs());
                     break;
 

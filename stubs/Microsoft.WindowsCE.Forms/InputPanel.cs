@@ -1,7 +1,7 @@
 // Stand-in for Microsoft.WindowsCE.Forms.InputPanel of the .NET Compact Framework: the soft input
 // panel (on-screen keyboard) of a Pocket PC. This host has none, so the panel covers nothing
-// (Bounds is empty); Enabled keeps what is set and each change raises EnabledChanged, as the
-// forms that lay themselves out around the panel expect.
+// (Bounds is empty) and cannot be raised: Enabled stays false, as on a device whose user has
+// closed the panel, so the forms that lay themselves out around it keep their full layout.
 using System;
 using System.Drawing;
 
@@ -18,6 +18,8 @@ namespace Microsoft.WindowsCE.Forms
             get { return enabled; }
             set
             {
+                // There is no panel to show, and no user who could close it again.
+                value = false;
                 if (enabled == value) return;
                 enabled = value;
                 if (EnabledChanged != null) EnabledChanged(this, EventArgs.Empty);

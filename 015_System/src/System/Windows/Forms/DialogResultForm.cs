@@ -310,9 +310,9 @@ namespace System.Windows.Forms
 					btn_Do.Text		= "Экспортировать";
 					this.Text		= "Экспорт в другую БД";
 
-					// The receiving database starts out as the local database next to the
-					// executable, until the "..." button picks another one.
-					DatabaseName1 = System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath)+"\\DataBase_TDA9.db";
+					// The receiving database starts out as the program's own database, until the
+					// "..." button picks another one; the export reopens the own one afterwards.
+					DatabaseName1 = CommonData.Setting.Analyzer_param.File_Database;
 
 					// CodeBase is a URI, whose local path gives the real folder; a "file:\"
 					// prefix left in front of it (6 characters) is cut so the database path can
