@@ -280,6 +280,8 @@ CREATE TABLE Table_RESULT_VECT (
 -- Задачи: 4 - измерения в канале, 101 - сервис анализатора
 INSERT INTO Table_TASK VALUES (4, 'Измерения в канале ТЧ');
 INSERT INTO Table_TASK VALUES (101, 'Сервис анализатора');
+-- 3 - канал ТЧ между двумя комплексами: пассивный комплекс ждет сеанса модема DTMF от активного
+INSERT INTO Table_TASK VALUES (3, 'Канал ТЧ между комплексами');
 
 -- Цвета
 INSERT INTO Table_COLOR VALUES (1, '000000');
@@ -321,7 +323,7 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (2, 'Цикл', 0, 0, '=', '', '', 0);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (3, 'Шаблон', 0, 3, '=', '', '', 0);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (4, 'Исходящий (А)', 0, 0, '=', '', '', 0);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (5, 'Входящий (Б)', 0, 0, '=', '', '', 0);
-INSERT INTO Table_CYCLE_PARAM_SETT VALUES (6, 'Результаты', 0, 0, '=', '', '', 0);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (6, 'Результаты', 0, 0, '=', '6;', '', 0);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (13, 'Параметры измерений', 0, 0, '', '', '', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (14, 'Сигналы', 0, 0, '', '', '', 1);
 -- параметры шаблона
@@ -376,6 +378,12 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (241, 'Мат. ожидание', 0, 0
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (242, 'СКО', 0, 0, '=', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (507, 'Допуск верхн.', 0, 0, '=', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (509, 'Допуск нижн.', 0, 0, '=', '', '', 2);
+-- модем DTMF задачи 3: сигнал, его фаза и список параметров, уровни групп частот DTMF
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (870, 'Модем DTMF', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (871, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (872, 'Модем DTMF', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (705, 'Уровень НЧ, дБм', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (706, 'Уровень ВЧ, дБм', 2, 9, '=', '', '0.0', 2);
 
 -- Дерево настроек (ID_PARENT_PARAM, ID_CHILD_PARAM, ID_TASK, ID_SORT, NO_CHILD, DEF_VAL, MIN_VAL, MAX_VAL, DELTA, ID_MEAS, ID_STR_QUERY, ID_COLOR, STR_ADDSQL)
 -- цикл (2): шаблон, адреса, результаты
@@ -477,6 +485,15 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 242, 0, 8, 1, '', '', '', '', 0
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 507, 0, 9, 1, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 509, 0, 10, 1, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 240, 0, 11, 1, '', '', '', '', 0, 1, 1, 0);
+-- задача 3: модем DTMF (сеанс связи комплексов), его фаза, список параметров и результаты
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 870, 3, 1, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (870, 871, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (870, 872, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (871, 61, 3, 1, 1, '60', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (871, 705, 3, 2, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (871, 706, 3, 3, 1, '-8', '-60', '10', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (871, 64, 3, 4, 1, '1', '', '', '', 0, 4, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 872, 3, 1, 0, '', '', '', '', 1, 1, 2, 0);
 
 -- Параметры измерений (ID_PARAM, NAME, DIMENSION, TYPE_PARAM, ID_TYPE_EDIT, MIN_VAL, MAX_VAL, DELTA, X_MIN_VAL, X_MAX_VAL,
 --                      SIZE, TYPE_STAT, SIGNATURE, FORMAT_VAL, LIST_FLAG_STATE, LIST_SETT_PARAMS, LIST_RES_PARAMS, ID_NAME_AXIS_X)
@@ -525,6 +542,8 @@ INSERT INTO Table_TASK_MEASPARAM VALUES (21, 101, 900, 13, 902, 6, 2, 'not use',
 INSERT INTO Table_TASK_MEASPARAM VALUES (22, 101, 900, 14, 902, 7, 2, 'not use', 'not use');
 -- задача 101: сброс поправок
 INSERT INTO Table_TASK_MEASPARAM VALUES (23, 101, 923, 15, 925, 1, 2, 'not use', 'not use');
+-- задача 3: состояние сеанса модема DTMF
+INSERT INTO Table_TASK_MEASPARAM VALUES (24, 3, 870, 15, 872, 1, 2, 'not use', 'not use');
 
 -- Маски норм спектра шума (ID_MASK, NAME, COMMENT, CNT_POINT, ARR_X, ARR_Y, PROTECT, S_GUID, LASTUPDATES)
 INSERT INTO Table_MASK VALUES (1, 'Шум: верхняя граница', 'Спектр шума -40 дБм', 2, '0;6400;', '-40;-40;', 0, '834079AE5787455DA4F7AA318572FC2A', '20120710000000');

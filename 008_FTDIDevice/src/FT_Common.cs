@@ -74,7 +74,8 @@ namespace FTDI_Device
 		public static bool bAccessCheckOverLoading;
 		public static float cntOverLoading;
 
-		// Отсчеты АЦП последнего чтения
+		// Отсчеты АЦП после чтения, еще не отданные измерителю: целые блоки из них измеритель
+		// возьмет следующими (их же проигрывает звук)
 		public static byte[] FullStr = new byte[0];
 		// Принятые и еще не отданные измерителю байты отсчетов: ADC_Buf[ADC_Pos..ADC_Len)
 		private static byte[] ADC_Buf = new byte[0];
@@ -498,12 +499,12 @@ namespace FTDI_Device
 			int BytesRet;
 			ftStream.Read(out ReadStr, numRead, out BytesRet);
 			if (ReadStr == null) ReadStr = new byte[0];
-			FullStr = ReadStr;
 			SaveNextADC();
-			if (ADC_Len + ReadStr.Length > ADC_Buf.Length)
-				Array.Resize(ref ADC_Buf, ADC_Len + ReadStr.Length);
-			Buffer.BlockCopy(ReadStr, 0, ADC_Buf, ADC_Len, ReadStr.Length);
-			ADC_Len += ReadStr.Length;
+			FullStr = new byte[ADC_Len + ReadStr.Length];
+			Buffer.BlockCopy(ADC_Buf, 0, FullStr, 0, ADC_Len);
+			Buffer.BlockCopy(ReadStr, 0, FullStr, ADC_Len, ReadStr.Length);
+			ADC_Buf = FullStr;
+			ADC_Len = FullStr.Length;
 		}
 
 		///<summary>

@@ -341,7 +341,7 @@ namespace TreeListControl_PDA
             {
                 tabStroke += "    ";
             }
-            arr.Add(tabStroke + item1.Text);
+            arr.Add(tabStroke + item1.ShownText);
             foreach (TreeListViewItem item2 in item1.Items)
             {
                 if (item2.Enabled == false)

@@ -12,7 +12,8 @@
  *     Bytes written go to the DAC FIFO; ADC samples come back in real time at the sample rate
  *     set in the codec registers: while the DAC runs, each tick plays the next DAC sample and
  *     the ADC takes it back (loopback), otherwise the ADC hears silence. The generator switch
- *     (device 16, register 200, bit 0) mutes the output.
+ *     (device 16, register 200, bit 0) takes the output off the line: the ADC then hears the
+ *     line's noise floor, random samples of -1, 0 and +1 (about -90 dBm in the 0 dBm range).
  *
  * Low pins: bit0 SCL, bit1 SDA out, bit2 SDA in (nCONFIG while it is driven as an output),
  * bit3 nSTATUS, bit4 CONF_DONE, bit6 board power. High pins: bit3 reads 1 while the board is
@@ -102,6 +103,14 @@ static uint64_t produced;
 static queue dac;
 static int adc_ovl, dac_ovl;
 
+/* The line's noise floor while the generator is off it: -1, 0 or +1 (xorshift). */
+static uint32_t noise_state = 2463534242u;
+static int16_t line_noise(void)
+{
+    noise_state ^= noise_state << 13; noise_state ^= noise_state >> 17; noise_state ^= noise_state << 5;
+    return (int16_t)(noise_state % 3) - 1;
+}
+
 static double since(const struct timespec *t)
 {
     struct timespec n;
@@ -136,7 +145,7 @@ static void stream_update(int force)
             s = (int16_t)(lo | q_pop(&dac) << 8);
             if (s == 32767 || s == -32768) dac_ovl = 1;
         }
-        if (!out_on) s = 0;
+        if (!out_on) s = line_noise();
         if (s == 32767 || s == -32768) adc_ovl = 1;
         if (rx->len + 2 <= rx->cap) { q_push(rx, (uint8_t)s); q_push(rx, (uint8_t)(s >> 8)); }
     }

@@ -138,6 +138,8 @@ namespace System.Windows.Forms
 
 		public void Update_rcSubItems(TreeListViewItem item)
 		{
+			// Form1 passes the running signal's result row, null when the signal has none
+			if (item == null) return;
 			for (int i = 0; i < item.Items.Count; i++)
 				item.Items[i].Set_rcSubItem();
 		}
