@@ -67,8 +67,8 @@ namespace TDA9.Tests
             WaitClosed(f);
         }
 
-        // The caption of the next message box, answered with OK.
-        internal static string NextMessage(Action action)
+        // The caption of the next message box, answered with OK (or the answer given).
+        internal static string NextMessage(Action action, DialogResult answer = DialogResult.OK)
         {
             string caption = null;
             Timer t = new Timer();
@@ -80,7 +80,7 @@ namespace TDA9.Tests
                     {
                         t.Stop();
                         caption = o.Text;
-                        o.DialogResult = DialogResult.OK;
+                        o.DialogResult = answer;
                         break;
                     }
             };
