@@ -13,7 +13,8 @@
  *     set in the codec registers: while the DAC runs, each tick plays the next DAC sample and
  *     the ADC takes it back (loopback), otherwise the ADC hears silence. The generator switch
  *     (device 16, register 200, bit 0) takes the output off the line: the ADC then hears the
- *     line's noise floor, random samples of -1, 0 and +1 (about -90 dBm in the 0 dBm range).
+ *     line's noise floor, random samples of -1, 0 and +1 (the noise signal reads about -92 dBm
+ *     in the -10 dBm range).
  *
  * Low pins: bit0 SCL, bit1 SDA out, bit2 SDA in (nCONFIG while it is driven as an output),
  * bit3 nSTATUS, bit4 CONF_DONE, bit6 board power. High pins: bit3 reads 1 while the board is
