@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -40,9 +39,9 @@ namespace TDA9.Tests
             File.Delete(db);
             File.Delete(Path.Combine(Folder, "waveOut.wav"));
             // The protocols of the runs.
-            if (protocols == null)
+            if (protocols == null && Directory.Exists(Protocol))
                 Directory.Delete(Protocol, true);
-            else
+            else if (protocols != null)
                 foreach (string d in Directory.GetDirectories(Protocol).Except(protocols))
                     Directory.Delete(d, true);
         }
