@@ -595,6 +595,9 @@ namespace TreeListControl_PDA
 
 		public void CloseChart() {
 			PrevCloseChart();
+			// The form itself is never shown (its panel is), so it is given its window first:
+			// Close raises Closing, which drops the chart from ChartForms, only on a form that has one.
+			if (!IsHandleCreated) CreateHandle();
 			this.Close();
 		}
 		public void OpenChart() {

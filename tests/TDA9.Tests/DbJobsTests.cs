@@ -589,19 +589,19 @@ namespace TDA9.Tests
             using (DbJob j = new DbJob())
             {
                 j.AddRun(1, "2012.07.10 12:00:00");
-                Modal<DialogResultForm> open = new Modal<DialogResultForm>(d => FormDriver.Click(d, "btn_Do"));
-                j.TreeMenu(j.Main.treeListView1.Items[0], "menuOpenResult_Click");
-                open.Check();
+                // The template's chart layout shows the spectrum; opening again replaces the charts.
+                j.AddConfig(1);
+                for (int i = 0; i < 2; i++)
+                {
+                    Modal<DialogResultForm> open = new Modal<DialogResultForm>(d => FormDriver.Click(d, "btn_Do"));
+                    j.TreeMenu(j.Main.treeListView1.Items[0], "menuOpenResult_Click");
+                    open.Check();
+                }
                 TreeListViewItem results = MainWindow.Field<TreeListViewItem>(j.Main, "ResultItemEdit");
                 TreeListViewItem level = results.Items[0].Items[0];
                 Assert.Equal("Уровень,дБм=-12.50", level.Caption + level.Value);
-                // The spectrum opens as a chart of the stored points.
-                TreeListViewItem spectrum = results.Items[1].Items[2];
-                DbJob.Call(j.Main, "treeListView1_DblClicked", null, new SubItemEventArgs(spectrum, 0));
-                Assert.Single(Setting.ChartForms);
-                ChartForm chart = null;
-                foreach (DictionaryEntry c in Setting.ChartForms)
-                    chart = (ChartForm)c.Value;
+                ChartForm chart = (ChartForm)Setting.ChartForms["0_203_7"];
+                Assert.False(chart.IsDisposed);
                 MeasParam shown = (MeasParam)Setting.MeasParamValues[chart.d_Charting.id_Param];
                 Assert.Equal(new float[] { -50, -60, -70, -80 }, (float[])shown.ResultValue.Res.Val);
             }
