@@ -376,6 +376,15 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (241, 'Мат. ожидание', 0, 0
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (242, 'СКО', 0, 0, '=', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (507, 'Допуск верхн.', 0, 0, '=', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (509, 'Допуск нижн.', 0, 0, '=', '', '', 2);
+-- адрес исходящего (А) и входящего (Б) вызова: код и два номера (Form1.CalculateAddress)
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (168, 'Код', 1, 9, '=', '', '000', 0);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (169, 'Номер', 0, 1, '=', '', '', 0);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (170, 'Доб. номер', 0, 1, '=', '', '', 0);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (171, 'Код', 1, 9, '=', '', '000', 0);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (172, 'Номер', 0, 1, '=', '', '', 0);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (173, 'Доб. номер', 0, 1, '=', '', '', 0);
+-- ступени уровня генератора фазы "уровень|длительность;" (редактор GenLevelsEdit)
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (785, 'Уровни генератора', 0, 8, '=', '', '', 2);
 
 -- Дерево настроек (ID_PARENT_PARAM, ID_CHILD_PARAM, ID_TASK, ID_SORT, NO_CHILD, DEF_VAL, MIN_VAL, MAX_VAL, DELTA, ID_MEAS, ID_STR_QUERY, ID_COLOR, STR_ADDSQL)
 -- цикл (2): шаблон, адреса, результаты
@@ -383,6 +392,13 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 3, 0, 1, 0, '', '', '', '', 0, 1
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 4, 0, 2, 0, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 5, 0, 3, 0, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (2, 6, 0, 4, 0, '', '', '', '', 0, 1, 1, 0);
+-- адреса (4, 5): код и номера
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (4, 168, 0, 1, 1, '0', '0', '999', '1', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (4, 169, 0, 2, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (4, 170, 0, 3, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (5, 171, 0, 1, 1, '0', '0', '999', '1', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (5, 172, 0, 2, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (5, 173, 0, 3, 1, '', '', '', '', 0, 1, 1, 0);
 -- шаблон (3): задача первой, затем параметры цикла и сигналы задачи (имя шаблона - объект в имени протокола)
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 17, 0, 1, 1, '4', '', '', '', 0, 3, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 16, 0, 2, 1, '', '', '', '', 0, 1, 1, 0);
@@ -402,6 +418,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (65, 202, 4, 2, 1, '1', '', '', '', 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (65, 62, 4, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (65, 63, 4, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (65, 64, 4, 5, 1, '1', '', '', '', 0, 4, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (65, 785, 4, 6, 1, '', '', '', '', 0, 1, 2, 0);
 -- шум: фаза без генератора и список параметров измерения
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (203, 204, 4, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (203, 205, 4, 2, 0, '', '', '', '', 1, 1, 2, 0);

@@ -258,8 +258,8 @@ namespace NewPocketControls
 			Controls.Add(lstCtrl);
 
 			// This drawing surface, the list's own Graphics, is used only to measure row height for
-			// the list.
-			gr=lstCtrl.CreateGraphics();
+			// the list. It is made when the list first opens: under Mono a window made for the list
+			// before the control has a parent never shows.
 		}
 
 
@@ -450,6 +450,7 @@ namespace NewPocketControls
 			{
 				count=lstCtrl.Items.Count;
 			}
+			if(gr==null) gr=lstCtrl.CreateGraphics();
 			int top=count* ((int)gr.MeasureString("0",lstCtrl.Font).Height+2);
 
 			_rc_lst=new Rectangle(0,0,_rc.Width,top);

@@ -595,6 +595,9 @@ namespace TreeListControl_PDA
 
 		public void CloseChart() {
 			PrevCloseChart();
+			// The form itself is never shown, so Mono makes no window for it and its Close raises
+			// no Closing: it is raised here, so the chart leaves the list of open charts.
+			if(!IsHandleCreated) OnClosing(new System.ComponentModel.CancelEventArgs());
 			this.Close();
 		}
 		public void OpenChart() {

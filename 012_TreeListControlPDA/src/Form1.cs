@@ -257,7 +257,12 @@ namespace TreeListControl_PDA {
             // Tag repeats the insert position, so idxWindow is both the toolbar index and the
             // button's identity. The neighbouring constants 9, 11 and 12 fit around this button at
             // 10.
-            toolBar1.Buttons.Insert(idxWindow, Btn_Window);
+            // Mono's ToolBar lays out only the buttons that Add gave it, not one that Insert put
+            // in, so the buttons are added again in order with this one at idxWindow.
+            ArrayList buttons = new ArrayList(toolBar1.Buttons);
+            buttons.Insert(idxWindow, Btn_Window);
+            toolBar1.Buttons.Clear();
+            toolBar1.Buttons.AddRange((ToolBarButton[])buttons.ToArray(typeof(ToolBarButton)));
 
             /*************************************/
 
