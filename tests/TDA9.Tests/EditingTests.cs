@@ -82,9 +82,49 @@ namespace TDA9.Tests
         // An item of the menu the tree opens on the scenario or template row, as its Click raises it.
         internal void Menu(TreeListViewItem item, string handler)
         {
+            Select(item);
             typeof(TreeListView).GetField("menuItem", Private).SetValue(F.treeListView1, item);
             typeof(TreeListView).GetMethod(handler, Private).Invoke(F.treeListView1, new object[] { null, EventArgs.Empty });
             Application.DoEvents();
+        }
+
+        // Drives the next dialog of this type once it is on screen; a failure closes it.
+        internal static void OnDialog(string type, Action<Form> user)
+        {
+            Timer t = new Timer();
+            t.Interval = 50;
+            t.Tick += delegate
+            {
+                foreach (Form o in Application.OpenForms)
+                    if (o.GetType().Name == type && o.Visible)
+                    {
+                        t.Stop();
+                        try { user(o); } catch { o.Close(); }
+                        break;
+                    }
+            };
+            t.Start();
+        }
+
+        internal static void Click(Form f, string handler)
+        {
+            f.GetType().GetMethod(handler, Private).Invoke(f, new object[] { null, EventArgs.Empty });
+        }
+
+        // DialogForm in save mode: the name typed, then the save picture.
+        internal static void SaveAs(Form f, string name)
+        {
+            FormDriver.Type(f, "NameBox", name);
+            Click(f, "btnAction_Click");
+        }
+
+        // DialogForm in read mode: the entry chosen in the tree, then the open picture.
+        internal static void Open(Form f, string entry)
+        {
+            TreeView tv = FormDriver.Find<TreeView>(f, "tv");
+            foreach (TreeNode n in tv.Nodes[0].Nodes)
+                if (n.Text.StartsWith(entry)) tv.SelectedNode = n;
+            Click(f, "btnAction_Click");
         }
 
         // The text of the next message box, answered with OK.
@@ -168,8 +208,9 @@ namespace TDA9.Tests
                 m.Edit(m.Row(m.Row(cycle, 4), 169), "1234");
                 Assert.Equal("000\\1234\\", ((TDataEx)Setting.ParamValues[4]).curVal);
 
-                // The task switches the start buttons and reloads the signals and results.
-                m.Edit(m.Row(cycle, 17), 101);
+                // The task of a changed template asks first (answered without saving), then switches
+                // the start buttons and reloads the signals and results.
+                Assert.Equal("Шаблон изменен. Сохранить?", Editing.NextMessageText(() => m.Edit(m.Row(cycle, 17), 101)));
                 Assert.Equal(101, Setting.curTask);
                 Assert.False(MainWindow.Field<ToolBarButton>(m.F, "Btn_PasStart").Enabled);
                 Assert.NotNull(m.Row(m.Row(cycle, 14), 900));
@@ -179,8 +220,166 @@ namespace TDA9.Tests
         }
     }
 
+    public class EditingStoreTests
+    {
+        [Fact]
+        public void J3_J6_AScenarioSavedUnderANameOpensAgainFromTheRootMenu()
+        {
+            using (Editing m = new Editing())
+            {
+                MainWindow.Press(m.F, "Btn_Add");
+                Editing.OnDialog("DialogForm", f => Editing.SaveAs(f, "scn1"));
+                m.Menu(m.Scn, "menuSaveAs_Click");
+                Assert.StartsWith("Сцен.=scn1/", m.Scn.Text);
+
+                MainWindow.Press(m.F, "Btn_Add");
+                Editing.OnDialog("DialogForm", f => Editing.Open(f, "scn1/"));
+                m.Menu(m.Scn, "menuOpen_Click");
+                Assert.Equal(2, m.Scn.Items.Count);
+                Assert.Equal(2, Setting.CountCycle);
+                Assert.StartsWith("Сцен.=scn1/", m.Scn.Text);
+            }
+        }
+
+        [Fact]
+        public void J6_TheScenarioIsSavedOnExitAndIsTheOneTheNextStartShows()
+        {
+            string db = MainWindow.CopyOfDatabase();
+            try
+            {
+                Form1 f = MainWindow.Open(db);
+                MainWindow.Press(f, "Btn_Add");
+                MainWindow.Close(f);
+                f = MainWindow.Open(db);
+                Assert.Equal(2, f.treeListView1.Items[0].Items.Count);
+                Assert.StartsWith("Сцен.=temporary0000/", f.treeListView1.Items[0].Text);
+                MainWindow.Close(f);
+            }
+            finally
+            {
+                SQLiteEngine.StatementParser.CloseDataBase();
+                File.Delete(db);
+            }
+        }
+
+        [Fact]
+        public void J4_ACycleTemplateIsSavedAndLoadedIntoAnotherCycle()
+        {
+            using (Editing m = new Editing())
+            {
+                TreeListViewItem cycle = m.Scn.Items[0];
+                m.Edit(m.Row(m.Row(cycle, 65), 62), -5.5);
+                Editing.OnDialog("DialogForm", f => Editing.SaveAs(f, "tpl1"));
+                m.Menu(m.Row(cycle, 3), "menuSaveAs_Click");
+                Assert.StartsWith("Шаблон=tpl1/", m.Row(cycle, 3).Text);
+
+                MainWindow.Press(m.F, "Btn_Add");
+                TreeListViewItem second = m.Scn.Items[1];
+                m.Edit(m.Row(m.Row(second, 65), 62), 1);
+                Editing.OnDialog("DialogForm", f => Editing.Open(f, "tpl1/"));
+                m.Menu(m.Row(second, 3), "menuOpen_Click");
+                Assert.StartsWith("Шаблон=tpl1/", m.Row(second, 3).Text);
+                Assert.Equal(-5.5f, ((TDataEx)m.Row(m.Row(second, 65), 62).Tag).curVal);
+            }
+        }
+    }
+
     public class EditingChartTests
     {
+        [Fact]
+        public void J5_AChartConfigurationIsSavedAndOpensTheChartAgain()
+        {
+            using (Editing m = new Editing())
+            {
+                TreeListViewItem template = m.Row(m.Scn.Items[0], 3);
+                m.DoubleTap(m.Row(m.Row(m.Row(m.Scn.Items[0], 6), 205), 10007));
+                ChartForm chart = (ChartForm)Setting.ChartForms["0_203_7"];
+                Editing.Click(chart, "pictureBox_Tabl_Click");
+                Editing.Click(chart, "pictureBox_Cursors_Click");
+                int cursors = chart.fastChart1.cursors.State;
+                Editing.OnDialog("DialogForm", f => Editing.SaveAs(f, "cfg1"));
+                m.Menu(template, "menuSaveCfgAs_Click");
+                Editing.Click(chart, "pictureBox1_Click");
+                Assert.Empty(Setting.ChartForms);
+
+                Editing.OnDialog("DialogForm", f => Editing.Open(f, "cfg1/"));
+                m.Menu(template, "menuOpenCfg_Click");
+                ChartForm again = (ChartForm)Setting.ChartForms["0_203_7"];
+                Assert.NotSame(chart, again);
+                Assert.Equal(1, again.TableView);
+                Assert.Equal(cursors, again.fastChart1.cursors.State);
+                Assert.Equal(6400, again.fastChart1.cur_maximum_X);
+            }
+        }
+
+        [Fact]
+        public void J8_NormMasksAreChosenForAParameter()
+        {
+            using (Editing m = new Editing())
+            {
+                Editing.OnDialog("MaskChangeForm", f =>
+                {
+                    ListView lv = FormDriver.Find<ListView>(f, "lv");
+                    foreach (ListViewItem i in lv.Items)
+                        i.Selected = i.Text.StartsWith("Шум: верхняя граница");
+                    FormDriver.Click(f, "btn_Add");
+                    f.Close();
+                });
+                TreeListViewItem norm = m.Row(m.Row(m.Scn.Items[0], 14), 10007, 84);
+                m.Tap(norm);
+                MeasParam mp = (MeasParam)Setting.MeasParamValues[10007];
+                Assert.Equal("1;", mp.list_Norm_H);
+                Assert.Equal(2, ((NewPocketControls.TMASK)mp.Norm_H).szMask);
+                Assert.EndsWith("=Шум: верхняя граница", norm.Text);
+            }
+        }
+
+        [Fact]
+        public void J9_TheMaskEditorChangesTheLibraryAndTheTemplateIsReloaded()
+        {
+            using (Editing m = new Editing())
+            {
+                TreeListViewItem noise = m.Row(m.Scn.Items[0], 203);
+                Editing.OnDialog("MaskEditForm", f =>
+                {
+                    foreach (ListViewItem i in FormDriver.Find<ListView>(f, "lv").Items)
+                        i.Selected = i.Text == "Шум: верхняя граница";
+                    FormDriver.Type(f, "txt_Name", "Шум: верх");
+                    FormDriver.Click(f, "btn_Save");
+                    FormDriver.Click(f, "btn_Close");
+                });
+                MainWindow.Field<MenuItem>(m.F, "menuItem4").PerformClick();
+                Application.DoEvents();
+                Assert.NotSame(noise, m.Row(m.Scn.Items[0], 203));
+                System.Data.DataSet ds = new System.Data.DataSet();
+                SQLiteEngine.StatementParser.ReturnResults("SELECT NAME FROM Table_MASK WHERE ID_MASK=1", ref ds, "M");
+                Assert.Equal("Шум: верх", ds.Tables["M"].Rows[0]["NAME"]);
+            }
+        }
+
+        [Fact]
+        public void J10_GeneratorLevelStepsAreEditedAndSetThePhaseDuration()
+        {
+            using (Editing m = new Editing())
+            {
+                TreeListViewItem phase = m.Row(m.Scn.Items[0], 65);
+                Editing.OnDialog("GenLevelsEdit", f =>
+                {
+                    FormDriver.Type(f, "txt_Level", "-5");
+                    FormDriver.Type(f, "txt_Duration", "3");
+                    FormDriver.Click(f, "btn_Add");
+                    FormDriver.Type(f, "txt_Level", "-10");
+                    FormDriver.Type(f, "txt_Duration", "4");
+                    FormDriver.Click(f, "btn_Add");
+                    FormDriver.Click(f, "btn_OK");
+                });
+                m.Tap(m.Row(phase, 785));
+                Assert.Equal("-5|3;-10|4;", ((TDataEx)m.Row(phase, 785).Tag).curVal);
+                Assert.Equal(7, ((TDataEx)m.Row(phase, 61).Tag).curVal);
+                Assert.True(Setting.bUpdateTemplate.State);
+            }
+        }
+
         [Fact]
         public void J7_AChartOpensByDoubleTapIsChosenInTheWindowMenuAndCloses()
         {
