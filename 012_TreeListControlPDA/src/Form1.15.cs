@@ -271,7 +271,12 @@ namespace TreeListControl_PDA
 				try
 				{
 					StatementParser.BeginTransaction("Update_Table_TEMPLATE");
-					this.SaveNewTemplate(ref tmp_curID_Template, ref CurrIdx, d, new_name);
+					// Id 0, a template never named, gets a temporary name, as a scenario does. A
+					// negative id gets new_name.
+					if (tmp_curID_Template == 0)
+						this.SaveBaseTemplate(ref tmp_curID_Template, ref CurrIdx, d);
+					else
+						this.SaveNewTemplate(ref tmp_curID_Template, ref CurrIdx, d, new_name);
 					StatementParser.CommitTransaction("Update_Table_TEMPLATE");
 					Setting.bUpdateTemplate.State = false;
 					bUpdateGetNodeTemplate = true;

@@ -253,6 +253,7 @@ namespace TDA9.Tests
                 f = MainWindow.Open(db);
                 Assert.Equal(2, f.treeListView1.Items[0].Items.Count);
                 Assert.StartsWith("Сцен.=temporary0000/", f.treeListView1.Items[0].Text);
+                Assert.StartsWith("Шаблон=temporary0000/", f.treeListView1.GetItem(f.treeListView1.Items[0], 3).Text);
                 MainWindow.Close(f);
             }
             finally
