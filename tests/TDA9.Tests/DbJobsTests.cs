@@ -361,7 +361,8 @@ namespace TDA9.Tests
                     DbJob.TypeName(d, "G");
                     TreeNode copy = DbJob.Node(root, "G").Nodes[0];
                     // The copy has the template's parameters; a rename also renames its cycle row.
-                    Assert.Equal("..\\G\\", DbJob.Rows("SELECT NAME FROM Table_TEMPLATE WHERE ID_TEMPLATE=@p0", copy.Tag)[0][0]);
+                    string name = (string)DbJob.Rows("SELECT NAME FROM Table_TEMPLATE WHERE ID_TEMPLATE=@p0", j.Template)[0][0];
+                    Assert.Equal("..\\G\\" + name.Substring(name.LastIndexOf('\\') + 1), DbJob.Rows("SELECT NAME FROM Table_TEMPLATE WHERE ID_TEMPLATE=@p0", copy.Tag)[0][0]);
                     Assert.Equal(DbJob.Rows("SELECT * FROM Table_TEMPLATE_MEAS_PARAM WHERE ID_TEMPLATE=@p0", j.Template).Count,
                         DbJob.Rows("SELECT * FROM Table_TEMPLATE_MEAS_PARAM WHERE ID_TEMPLATE=@p0", copy.Tag).Count);
                     Assert.Equal(copy.Text, DbJob.Rows("SELECT VALUE FROM Table_TEMPLATE_CYCLE_PARAM WHERE ID_TEMPLATE=@p0 AND ID_PARENT=2 AND ID_CYCLE_PARAM=3", copy.Tag)[0][0]);
