@@ -126,29 +126,6 @@ namespace TDA9.Tests
                 if (n.Text.StartsWith(entry)) tv.SelectedNode = n;
             Click(f, "btnAction_Click");
         }
-
-        // The text of the next message box, answered with OK.
-        internal static string NextMessageText(Action action)
-        {
-            string text = null;
-            Timer t = new Timer();
-            t.Interval = 50;
-            t.Tick += delegate
-            {
-                foreach (Form o in Application.OpenForms)
-                    if (o.GetType().Name == "MessageBoxForm")
-                    {
-                        t.Stop();
-                        text = (string)o.GetType().GetField("msgbox_text", Private).GetValue(o);
-                        o.DialogResult = DialogResult.OK;
-                        break;
-                    }
-            };
-            t.Start();
-            action();
-            t.Stop();
-            return text;
-        }
     }
 
     public class EditingTests
@@ -178,7 +155,7 @@ namespace TDA9.Tests
                 Assert.Single(Setting.arrParamValues);
 
                 Editing.Select(m.Scn.Items[0]);
-                Assert.Equal("Удаление единственного цикла недопустимо!", Editing.NextMessageText(() => MainWindow.Press(m.F, "Btn_Del")));
+                Assert.Equal("Удаление единственного цикла недопустимо!", MainWindow.NextMessageText(() => MainWindow.Press(m.F, "Btn_Del")));
                 Assert.Equal(1, Setting.CountCycle);
             }
         }
@@ -210,7 +187,7 @@ namespace TDA9.Tests
 
                 // The task of a changed template asks first (answered without saving), then switches
                 // the start buttons and reloads the signals and results.
-                Assert.Equal("Шаблон изменен. Сохранить?", Editing.NextMessageText(() => m.Edit(m.Row(cycle, 17), 101)));
+                Assert.Equal("Шаблон изменен. Сохранить?", MainWindow.NextMessageText(() => m.Edit(m.Row(cycle, 17), 101)));
                 Assert.Equal(101, Setting.curTask);
                 Assert.False(MainWindow.Field<ToolBarButton>(m.F, "Btn_PasStart").Enabled);
                 Assert.NotNull(m.Row(m.Row(cycle, 14), 900));

@@ -70,7 +70,18 @@ namespace TDA9.Tests
         // The caption of the next message box, answered with OK (or the answer given).
         internal static string NextMessage(Action action, DialogResult answer = DialogResult.OK)
         {
-            string caption = null;
+            return Answer(action, answer, o => o.Text);
+        }
+
+        // The text of the next message box, answered with OK.
+        internal static string NextMessageText(Action action)
+        {
+            return Answer(action, DialogResult.OK, o => (string)o.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o));
+        }
+
+        private static string Answer(Action action, DialogResult answer, Func<Form, string> read)
+        {
+            string seen = null;
             Timer t = new Timer();
             t.Interval = 50;
             t.Tick += delegate
@@ -79,7 +90,7 @@ namespace TDA9.Tests
                     if (o.GetType().Name == "MessageBoxForm")
                     {
                         t.Stop();
-                        caption = o.Text;
+                        seen = read(o);
                         o.DialogResult = answer;
                         break;
                     }
@@ -93,7 +104,7 @@ namespace TDA9.Tests
             action();
             t.Stop();
             deadline.Stop();
-            return caption;
+            return seen;
         }
     }
 
