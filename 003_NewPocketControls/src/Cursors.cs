@@ -154,7 +154,6 @@ namespace NewPocketControls
 				FormatX(_cursor2.pos_X, fmtX) + "; " + _cursor2.pos_Y.ToString(fmtY),
 				"d: " + (_chart.DateTime_X ? TimeSpan.FromDays(Math.Abs(dX)).ToString() : dX.ToString(fmtX))
 					+ "; " + (_cursor2.pos_Y - _cursor1.pos_Y).ToString(fmtY)};
-			Brush[] brushes = {_cursor1._brush_clr, _cursor2._brush_clr, new SolidBrush(Color.Black)};
 
 			Font font = _axis_grid._font;
 			float width = 0;
@@ -169,9 +168,13 @@ namespace NewPocketControls
 			int left = _axis_grid.rc_axis.Left + 2;
 			int top = _axis_grid.rc_axis.Top + 2;
 			g.FillRectangle(_cursor1._brush_filltext, left, top, (int)width + 4, (int)height * lines.Length + 2);
-			for (int i = 0; i < lines.Length; i++)
+			using (Brush black = new SolidBrush(Color.Black))
 			{
-				g.DrawString(lines[i], font, brushes[i], left + 2, top + 1 + i * (int)height);
+				Brush[] brushes = {_cursor1._brush_clr, _cursor2._brush_clr, black};
+				for (int i = 0; i < lines.Length; i++)
+				{
+					g.DrawString(lines[i], font, brushes[i], left + 2, top + 1 + i * (int)height);
+				}
 			}
 		}
 

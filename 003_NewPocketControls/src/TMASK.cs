@@ -92,16 +92,20 @@ namespace NewPocketControls
 				return;
 			}
 
-			Brush brush = new SolidBrush(Color_Mask);
-			g.FillPolygon(brush, _pts_px);
-			g.DrawLines(new Pen(Color_Mask), _pts_px);
+			using (Brush brush = new SolidBrush(Color_Mask))
+			using (Pen pen = new Pen(Color_Mask))
+			{
+				g.FillPolygon(brush, _pts_px);
+				g.DrawLines(pen, _pts_px);
+			}
 
 			if (Name != null && Name.Length > 0)
 			{
 				SizeF sz = g.MeasureString(Name, font);
 				int right = Math.Min(_pts_px[szMask + 1].X, _rc_axis.Right);
 				int y = Up_Mask ? _rc_axis.Top + 2 : _rc_axis.Bottom - (int)sz.Height - 2;
-				g.DrawString(Name, font, new SolidBrush(Color.Black), right - sz.Width - 2, y);
+				using (Brush black = new SolidBrush(Color.Black))
+					g.DrawString(Name, font, black, right - sz.Width - 2, y);
 			}
 		}
 

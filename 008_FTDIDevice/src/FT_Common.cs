@@ -41,9 +41,6 @@ namespace FTDI_Device
 		// Частота I2C, кГц
 		private const int I2C_kHz = 100;
 
-		// Признак "нет данных" в значениях источников питания
-		private const float NoValue = -100000000;
-
 		#endregion
 
 		// Канал A: FPGA, I2C, EEPROM
@@ -222,7 +219,7 @@ namespace FTDI_Device
 			pwr_state[i].bClose_Dev = bClose_Dev;
 			pwr_state[i].Name = idx.ToString();
 			pwr_state[i].s = idx.ToString() + ": {0:0.00} вне нормы [{1:0.0}, {2:0.0}]";
-			pwr_state[i].Value = NoValue;
+			pwr_state[i].Value = Constants.IllegalVal;
 		}
 
 		///<summary>
@@ -239,7 +236,7 @@ namespace FTDI_Device
 					pwr_state[i].Value = (short)((H << 8) | L) * pwr_state[i].scale;
 					pwr_state[i].State = pwr_state[i].Value >= pwr_state[i].NormL && pwr_state[i].Value <= pwr_state[i].NormH;
 				} else {
-					pwr_state[i].Value = NoValue;
+					pwr_state[i].Value = Constants.IllegalVal;
 					pwr_state[i].State = false;
 				}
 				// Время первого выхода из нормы - отсчет до отключения
@@ -398,11 +395,11 @@ namespace FTDI_Device
 			int[] b = new int[3];
 			ftMPSSE.Read_Location_Buffer(RegLine, DevPSTN, b, 3);
 			st = b[0];
-			float KU = 0.0060975f;
-			float CU0 = 16458;
+			float KU = Constants.KUnom_V_320;
+			float CU0 = Constants.CU0Vnom_1_320;
 			if (Setting.VHARD_PSTN >= 321) {
-				KU = 0.006289308f;
-				CU0 = 15941;
+				KU = Constants.KUnom_V_321;
+				CU0 = Constants.CU0Vnom_1_321;
 			}
 			KU += Setting.CalibrData.KUclb_V;
 			CU0 += Setting.CalibrData.CU0Vclb_1;
@@ -430,8 +427,8 @@ namespace FTDI_Device
 			int[] b = new int[2];
 			ftMPSSE.Read_Location_Buffer(RegLine + 3, DevPSTN, b, 2);
 			code = (b[0] << 8) | b[1];
-			float KI = 8.3337E-3f;
-			float CI0 = 19999f;
+			float KI = Constants.KInom_mA;
+			float CI0 = Constants.CI0mAnom_1;
 			if (code >= CI0) {
 				KI += Setting.CalibrData.KI_posclb_mA;
 				CI0 += Setting.CalibrData.CI0mA_posclb_1;

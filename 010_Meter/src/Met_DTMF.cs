@@ -57,15 +57,15 @@ namespace Meter
             int sz = Calc.DTMF_sz;
             if (sz <= 0) return;
 
-            // итог по принятым символам; -99999999 - нет значения
+            // итог по принятым символам; MetPar.dB - нет значения
             int ok = 0;
-            Calc.DTMF_MinLev_dBm = Calc.DTMF_MaxDeltaLev_dB = Calc.DTMF_MaxDeltaFreq_prc = -99999999f;
-            Calc.DTMF_MinTimeSend_ms = Calc.DTMF_MinTimePause_ms = Calc.DTMF_Min_SNR_dB = -99999999f;
+            Calc.DTMF_MinLev_dBm = Calc.DTMF_MaxDeltaLev_dB = Calc.DTMF_MaxDeltaFreq_prc = MetPar.dB;
+            Calc.DTMF_MinTimeSend_ms = Calc.DTMF_MinTimePause_ms = Calc.DTMF_Min_SNR_dB = MetPar.dB;
             for (i = 0; i < sz; i++)
             {
                 Calc.DTMF_Sym_Met[i] = Calc.DTMF_Sym[i];
                 if (i < sym.Length && Calc.DTMF_Sym[i] == Calc.DTMF_Sym_Gen[i]) ok++;
-                if (Calc.DTMF_LevLF_dBm[i] == -99999999f) continue;
+                if (Calc.DTMF_LevLF_dBm[i] == MetPar.dB) continue;
                 Calc.DTMF_MinLev_dBm = Min(Calc.DTMF_MinLev_dBm, Math.Min(Calc.DTMF_LevLF_dBm[i], Calc.DTMF_LevHF_dBm[i]));
                 Calc.DTMF_MaxDeltaLev_dB = Math.Max(Calc.DTMF_MaxDeltaLev_dB, Math.Abs(Calc.DTMF_DeltaLevLVHF_dB[i]));
                 Calc.DTMF_MaxDeltaFreq_prc = Math.Max(Calc.DTMF_MaxDeltaFreq_prc,
@@ -99,10 +99,10 @@ namespace Meter
             SetNpp("DTMF_SNR_dB_Npp", Calc.DTMF_SNR_dB, sz);
         }
 
-        // минимум, где -99999999 - нет значения
+        // минимум, где MetPar.dB - нет значения
         private static float Min(float a, float b)
         {
-            return a == -99999999f ? b : Math.Min(a, b);
+            return a == MetPar.dB ? b : Math.Min(a, b);
         }
 
         private static void SetNpp(string name, float[] val, int sz)

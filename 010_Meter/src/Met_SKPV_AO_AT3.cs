@@ -150,18 +150,18 @@ namespace Meter
                     {
                         // был СКПВ, а АО нет
                         Calc._ClQual_Param.Count_is_SKPV_No_AO_cnt++;
-                        SetResultCall(RESULT_CALL.is_SKPV_No_AO, "Есть СКПВ, нет АО");
+                        SetResultCall(RESULT_CALL.is_SKPV_No_AO, Constants.is_SKPV_No_AO);
                         Calc.Signal_Del_s = -100000000; //Задержка от старта СКПВ не определена
                     }
                     else if (bOver)
                     {
                         Calc._ClQual_Param.Count_OverBusy_SKPV_cnt++;
-                        SetResultCall(RESULT_CALL.Перегрузка_на_вхд, "Перегрузка на Вхд.");
+                        SetResultCall(RESULT_CALL.Перегрузка_на_вхд, Constants.OverBusy_SKPV);
                     }
                     else
                     {
                         Calc._ClQual_Param.Count_Busy_SKPV_cnt++;
-                        SetResultCall(RESULT_CALL.Занято_на_вхд, "Занято на Вхд.");
+                        SetResultCall(RESULT_CALL.Занято_на_вхд, Constants.Busy_SKPV);
                     }
                     string s = bOver ? "BusyOver" : "Busy";
                     Calc.SetResult(s + "_Delay_s", "", Calc.Signal_Del_s);
@@ -193,7 +193,7 @@ namespace Meter
                         //Фиксация прихода АО без СКПВ
                         Calc._ClQual_Param.Count_No_SKPV_is_AO_cnt++;
                         Calc._ClQual_Param.No_SKPV = true;
-                        SetResultCall(RESULT_CALL.NO_SKPV_is_AO, "Нет СКПВ, есть АО");
+                        SetResultCall(RESULT_CALL.NO_SKPV_is_AO, Constants.No_SKPV_is_AO);
                     }
                     CommonData.Setting.SyncSignal_timeStart_ms = CommonData.Setting.CODEC_timeStart_ms
                         + CommonData.Setting.Delta_CODEC_timeStart_ms + (int)(Calc.Signal_Fal_s * 1000);
@@ -210,12 +210,12 @@ namespace Meter
                     {
                         Calc._ClQual_Param.Count_No_SKPV_No_AO_cnt++;
                         Calc._ClQual_Param.No_SKPV = true;
-                        SetResultCall(RESULT_CALL.NO_SKPV_No_AO, "Нет СКПВ, нет АО");
+                        SetResultCall(RESULT_CALL.NO_SKPV_No_AO, Constants.No_SKPV_No_AO);
                     }
                     else
                     {
                         Calc._ClQual_Param.Count_is_SKPV_No_AO_cnt++;
-                        SetResultCall(RESULT_CALL.is_SKPV_No_AO, "Есть СКПВ, нет АО");
+                        SetResultCall(RESULT_CALL.is_SKPV_No_AO, Constants.is_SKPV_No_AO);
                     }
                 }
             }// Номер фазы

@@ -314,9 +314,7 @@ namespace System.Windows.Forms
 					// "..." button picks another one; the export reopens the own one afterwards.
 					DatabaseName1 = CommonData.Setting.Analyzer_param.File_Database;
 
-					// CodeBase is a URI, whose local path gives the real folder; a "file:\"
-					// prefix left in front of it (6 characters) is cut so the database path can
-					// be used as a plain file path.
+					// A "file:\" prefix (6 characters) is cut so the database path is a plain file path.
 					if (DatabaseName1.IndexOf("file:\\") == 0) {
 						DatabaseName1 = DatabaseName1.Remove(0, 6);
 					}
