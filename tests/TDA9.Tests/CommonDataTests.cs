@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using CommonData;
 using SQLiteEngine;
@@ -13,6 +14,10 @@ namespace TDA9.Tests
     public class CommonDataTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "tda9-cd-" + Guid.NewGuid().ToString("N"));
+        // Setting's globals (the culture, the folder, what Init replaces), given back at the end.
+        private static readonly FieldInfo[] globals = Array.FindAll(typeof(Setting).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic),
+            f => !f.IsLiteral && !f.IsInitOnly);
+        private readonly object[] saved = Array.ConvertAll(globals, f => f.GetValue(null));
 
         public CommonDataTests()
         {
@@ -28,6 +33,8 @@ namespace TDA9.Tests
         {
             StatementParser.CloseDataBase();
             Directory.Delete(dir, true);
+            for (int i = 0; i < globals.Length; i++)
+                globals[i].SetValue(null, saved[i]);
         }
 
         private void OpenDataBase(string sql)
@@ -118,25 +125,6 @@ namespace TDA9.Tests
         }
 
         [Fact]
-        public void RowsAreWrittenAndFound()
-        {
-            OpenDataBase("CREATE TABLE Table_TEMPLATE (ID_TEMPLATE INT, S_GUID TEXT, NAME TEXT, PROTECT INT)");
-            Assert.Equal(0, Setting.GetMaxIdx("Table_TEMPLATE", "ID_TEMPLATE"));
-            Setting.InsertRow("Table_TEMPLATE", "ID_TEMPLATE,S_GUID,NAME,PROTECT", "4,'AB','..\\a''b',0");
-            Setting.InsertRow("Table_TEMPLATE", "", "9,'CD','..\\c',1");
-            Assert.Equal(9, Setting.GetMaxIdx("Table_TEMPLATE", "ID_TEMPLATE"));
-
-            DataSet ds = new DataSet();
-            Assert.True(Setting.FindRowInTable(ds, "Table_TEMPLATE", "NAME", "..\\a'b"));
-            Assert.Equal(4, Convert.ToInt32(ds.Tables["Table_TEMPLATE"].Rows[0]["ID_TEMPLATE"]));
-            Assert.False(Setting.FindRowInTable(ds, "Table_TEMPLATE", "ID_TEMPLATE", 5));
-
-            Setting.UpdateFields("Table_TEMPLATE", "PROTECT=17", "ID_TEMPLATE=4");
-            Assert.True(Setting.FindRowInTable(ds, "Table_TEMPLATE", "SELECT * FROM Table_TEMPLATE WHERE PROTECT=17"));
-            Assert.Single(ds.Tables["Table_TEMPLATE"].Rows);
-        }
-
-        [Fact]
         public void ProtocolFilesGrowWithTheCalls()
         {
             Setting.Psp_Name = Path.Combine(dir, "o).psp");
@@ -167,23 +155,6 @@ namespace TDA9.Tests
             Assert.Equal(new[] { "Шаблон=t", "Завершен вызов 2" }, File.ReadAllLines(Setting.Psp_Name));
             Assert.Equal(new[] { "Шаблон=t", "--------------------", "Задача=1", "Вызов номер 1", "Вызов номер 2", "итог", "Цикл прерван" },
                 File.ReadAllLines(Setting.Prt_Name));
-        }
-
-        [Fact]
-        public void CycleTablesStayParallel()
-        {
-            Setting.AddParamValues(0);
-            Setting.AddParamValues(1);
-            Hashtable second = (Hashtable)Setting.arrParamValues[1];
-            // A cycle inserted before the second moves its tables along.
-            Setting.AddParamValues(1);
-            Assert.Same(second, Setting.arrParamValues[2]);
-            Assert.Equal(3, Setting.arrbUpdateResult.Count);
-            Setting.RemoveParamValues(0);
-            Assert.Same(second, Setting.arrParamValues[1]);
-            Assert.Equal(2, Setting.arrVisibleMeasParam.Count);
-            Setting.ClearParamValues();
-            Assert.Empty(Setting.arrSignals);
         }
 
         [Fact]

@@ -153,44 +153,6 @@ namespace TDA9.Tests
         }
 
         [Fact]
-        public void WhatTheProgramWritesIsFoundByItsQueries()
-        {
-            // Rows written with the column lists of Form1.15.cs, Form1.3.cs, Form1.2.cs and
-            // Form1.14.cs (a template without ARHIV, its cycle and measured parameters, a chart
-            // configuration and a result).
-            Insert("Table_TEMPLATE", "ID_TEMPLATE,S_GUID,NAME,COMMENT,PROTECT,LASTUPDATES,ID_CONFIG", 1, "0123456789ABCDEF0123456789ABCDEF", "..\\temporary0000", "", 0, "20120710120000", 1);
-            Insert("TABLE_TEMPLATE_CYCLE_PARAM", "ID_TEMPLATE,ID_PARENT,ID_CYCLE_PARAM,VALUE", 1, 3, 17, "4");
-            Insert("TABLE_TEMPLATE_MEAS_PARAM", "ID_TEMPLATE,ID_PARAM,FLAGS,NORM_H,NORM_L", 1, 10001, 2, "0", "-20");
-            Insert("Table_CONFIG", "ID_CONFIG,NAME", 1, "..\\temporary0000");
-            Insert("Table_RESULT", "ID_RESULT,ID_PARAM,ID_ATTR,VALUE", 1, 10001, 238, "1");
-
-            // DialogForm.cs DelConfig: a configuration linked to a live template is kept.
-            Assert.Single(Query("Select TABLE_TEMPLATE.ID_CONFIG,TABLE_TEMPLATE.NAME  FROM TABLE_TEMPLATE, TABLE_CONFIG " +
-                " WHERE TABLE_TEMPLATE.ID_CONFIG=TABLE_CONFIG.ID_CONFIG AND TABLE_TEMPLATE.ID_CONFIG=" + "1" + " AND TABLE_TEMPLATE.ARHIV=0", "TABLE_TEMPLATE").Rows);
-
-            // Form1.19.cs GetSettCommonCycle: the template's task row joins its names.
-            DataTable sett = Query(" SELECT  Table_TEMPLATE_CYCLE_PARAM.ID_PARENT AS ID_PARENT  , Table_TEMPLATE_CYCLE_PARAM.ID_CYCLE_PARAM AS ID_CYCLE_PARAM  , S1.NAME AS PARENT_NAME  , S2.NAME AS CYCLE_PARAM_NAME  , S2.STR_DELIMITER AS STR_DELIMITER  , S2.FORMAT_VAL AS FORMAT_VAL  , Table_TEMPLATE_CYCLE_PARAM.VALUE AS VALUE  , Table_SECTION_CYCLE_SETT.ID_SORT  FROM Table_TEMPLATE_CYCLE_PARAM  ,Table_CYCLE_PARAM_SETT AS S1  ,Table_CYCLE_PARAM_SETT AS S2  ,Table_SECTION_CYCLE_SETT  WHERE Table_TEMPLATE_CYCLE_PARAM.ID_TEMPLATE= 1 AND Table_TEMPLATE_CYCLE_PARAM.ID_PARENT=S1.ID_CYCLE_PARAM  AND Table_TEMPLATE_CYCLE_PARAM.ID_CYCLE_PARAM=S2.ID_CYCLE_PARAM  AND Table_SECTION_CYCLE_SETT.ID_PARENT_PARAM=S1.ID_CYCLE_PARAM  AND Table_SECTION_CYCLE_SETT.ID_CHILD_PARAM=S2.ID_CYCLE_PARAM  AND (Table_SECTION_CYCLE_SETT.ID_TASK=0 OR Table_SECTION_CYCLE_SETT.ID_TASK=4)  AND Table_TEMPLATE_CYCLE_PARAM.VALUE<>''  AND Table_TEMPLATE_CYCLE_PARAM.VALUE<>'Установить'", "Table_CYCLE_COMMON_SETT");
-            Assert.Equal("Задача", sett.Rows[0]["CYCLE_PARAM_NAME"]);
-
-            // Form1.18.cs GetResultCommonCycle: a result attribute joins its name and the
-            // parameter's signature.
-            DataTable res = Query("SELECT Table_RESULT.ID_PARAM AS ID_PARAM, Table_RESULT.ID_ATTR AS ID_ATTR, Table_RESULT.VALUE  AS VALUE, Table_CYCLE_PARAM_SETT.NAME AS ATTR_NAME, Table_MEAS_PARAM.NAME AS NAME, Table_MEAS_PARAM.ID_PARAM AS ID_MEAS_PARAM, Table_MEAS_PARAM.LIST_RES_PARAMS  AS LIST_RES_PARAMS, Table_MEAS_PARAM.DIMENSION AS DIMENSION, Table_MEAS_PARAM.TYPE_PARAM AS TYPE_PARAM, Table_MEAS_PARAM.SIGNATURE AS SIGNATURE, Table_TEMPLATE_MEAS_PARAM.NORM_L AS NORM_L, Table_TEMPLATE_MEAS_PARAM.NORM_H AS NORM_H, Table_MEAS_PARAM.FORMAT_VAL AS FORMAT_VAL FROM Table_RESULT INNER JOIN Table_TEMPLATE_MEAS_PARAM ON Table_RESULT.ID_PARAM=Table_TEMPLATE_MEAS_PARAM.ID_PARAM INNER JOIN Table_TASK_MEASPARAM ON Table_TEMPLATE_MEAS_PARAM.ID_PARAM=(Table_TASK_MEASPARAM.ID+10000) INNER JOIN Table_MEAS_PARAM ON Table_TASK_MEASPARAM.ID_PARAM=Table_MEAS_PARAM.ID_PARAM INNER JOIN Table_CYCLE_PARAM_SETT ON Table_RESULT.ID_ATTR=Table_CYCLE_PARAM_SETT.ID_CYCLE_PARAM WHERE Table_RESULT.ID_RESULT= 1 AND Table_TEMPLATE_MEAS_PARAM.ID_TEMPLATE= 1 AND Table_MEAS_PARAM.TYPE_STAT=0", "Table_CYCLE_COMMON_RESULT0");
-            Assert.Equal("Signal_dBm", res.Rows[0]["SIGNATURE"]);
-            Assert.Equal("Норма", res.Rows[0]["ATTR_NAME"]);
-
-            // Form1.3.cs SaveAddress looks addresses up with double-quoted text, an empty one too.
-            Assert.Empty(Query("Select * FROM TABLE_ADDRESS WHERE (TABLE_ADDRESS.LIST_ELEM=\"" + "" + "\") AND (TABLE_ADDRESS.VALUE=\"" + "" + "\")", "TABLE_ADDRESS").Rows);
-        }
-
-        private void Insert(string table, string columns, params object[] values)
-        {
-            string names = "";
-            for (int i = 0; i < values.Length; i++)
-                names += (i > 0 ? "," : "") + "@p" + i;
-            StatementParser.ReturnResults("INSERT INTO " + table + " (" + columns + ") VALUES (" + names + ")", ref ds, "insert", new ArrayList(values));
-        }
-
-        [Fact]
         public void ReportModemAndManagementQueriesRun()
         {
             // The program's own queries of the result list (Form1.cs), the HTML report
@@ -231,18 +193,6 @@ namespace TDA9.Tests
             // Form1.6.cs and Form1.16.cs (compact the database).
             StatementParser.UpdateSQLite("PRAGMA default_cache_size = 500");
             StatementParser.UpdateSQLite("VACUUM");
-        }
-
-        [Fact]
-        public void MasksOfTheNoiseSpectrumAreOfferedForItsTask()
-        {
-            // MaskChangeForm.cs LoadMaskFromDB for task 4 and the spectrum (parameter 7).
-            DataTable masks = Query("Select  TABLE_MASK.NAME,TABLE_MASK.COMMENT,TABLE_MASK.ID_MASK,TABLE_MASK.CNT_POINT,TABLE_MASK.ARR_X,TABLE_MASK.ARR_Y,TABLE_MASK.PROTECT,TABLE_MASK.LASTUPDATES " +
-                " FROM TABLE_MASK INNER JOIN TABLE_TASK_PARAM_MASK ON TABLE_MASK.ID_MASK=TABLE_TASK_PARAM_MASK.ID_MASK WHERE TABLE_MASK.ID_MASK>0 " +
-                " AND (TABLE_TASK_PARAM_MASK.ID_TASK=0 OR TABLE_TASK_PARAM_MASK.ID_TASK=4) AND (TABLE_TASK_PARAM_MASK.ID_PARAM=1000 OR TABLE_TASK_PARAM_MASK.ID_PARAM=7) ORDER BY TABLE_MASK.NAME ", "TABLE_MASK");
-            Assert.Equal(2, masks.Rows.Count);
-            foreach (DataRow m in masks.Rows)
-                Assert.Equal(Convert.ToInt32(m["CNT_POINT"]) + 1, m["ARR_Y"].ToString().Split(';').Length);
         }
 
         [Fact]

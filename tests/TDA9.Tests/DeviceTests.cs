@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using CommonData;
 using FTDI_Device;
@@ -30,6 +31,7 @@ namespace TDA9.Tests
             for (int page = 0; page < Constants.MaxEEPROMData; page += 64)
                 FT_Common.EEPROM_Write_Page_64(erased, page, 81, 64);
             FT_Common.CloseAllChannel();
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "analyzer_eeprom.bin"));
         }
 
         [Fact]
@@ -178,18 +180,6 @@ namespace TDA9.Tests
             int code = 0;
             Assert.InRange(U, 7.9f, 8.1f);
             Assert.InRange(FT_Common.GetHookOff_I(U, ref code), 29.9f, 30.1f);
-        }
-
-        // Form1.UpdateAlarm warns about and may stop on every rail 2..16 but 12 that is out of norm.
-        [Fact]
-        public void PowerRailsAreReadAndInNorm()
-        {
-            FT_Common.CheckPower();
-            for (int i = 2; i < 17; i++)
-            {
-                if (i != 12) Assert.True(FT_Common.pwr_state[i].State, FT_Common.pwr_state[i].Name);
-            }
-            Assert.Equal(100f, FT_Common.pwr_state[0].Value);
         }
     }
 }

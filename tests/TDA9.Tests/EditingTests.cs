@@ -88,24 +88,6 @@ namespace TDA9.Tests
             Application.DoEvents();
         }
 
-        // Drives the next dialog of this type once it is on screen; a failure closes it.
-        internal static void OnDialog(string type, Action<Form> user)
-        {
-            Timer t = new Timer();
-            t.Interval = 50;
-            t.Tick += delegate
-            {
-                foreach (Form o in Application.OpenForms)
-                    if (o.GetType().Name == type && o.Visible)
-                    {
-                        t.Stop();
-                        try { user(o); } catch { o.Close(); }
-                        break;
-                    }
-            };
-            t.Start();
-        }
-
         internal static void Click(Form f, string handler)
         {
             f.GetType().GetMethod(handler, Private).Invoke(f, new object[] { null, EventArgs.Empty });
@@ -205,13 +187,15 @@ namespace TDA9.Tests
             using (Editing m = new Editing())
             {
                 MainWindow.Press(m.F, "Btn_Add");
-                Editing.OnDialog("DialogForm", f => Editing.SaveAs(f, "scn1"));
+                Modal<DialogForm> save = new Modal<DialogForm>(f => Editing.SaveAs(f, "scn1"));
                 m.Menu(m.Scn, "menuSaveAs_Click");
+                save.Check();
                 Assert.StartsWith("Сцен.=scn1/", m.Scn.Text);
 
                 MainWindow.Press(m.F, "Btn_Add");
-                Editing.OnDialog("DialogForm", f => Editing.Open(f, "scn1/"));
+                Modal<DialogForm> open = new Modal<DialogForm>(f => Editing.Open(f, "scn1/"));
                 m.Menu(m.Scn, "menuOpen_Click");
+                open.Check();
                 Assert.Equal(2, m.Scn.Items.Count);
                 Assert.Equal(2, Setting.CountCycle);
                 Assert.StartsWith("Сцен.=scn1/", m.Scn.Text);
@@ -247,15 +231,17 @@ namespace TDA9.Tests
             {
                 TreeListViewItem cycle = m.Scn.Items[0];
                 m.Edit(m.Row(m.Row(cycle, 65), 62), -5.5);
-                Editing.OnDialog("DialogForm", f => Editing.SaveAs(f, "tpl1"));
+                Modal<DialogForm> save = new Modal<DialogForm>(f => Editing.SaveAs(f, "tpl1"));
                 m.Menu(m.Row(cycle, 3), "menuSaveAs_Click");
+                save.Check();
                 Assert.StartsWith("Шаблон=tpl1/", m.Row(cycle, 3).Text);
 
                 MainWindow.Press(m.F, "Btn_Add");
                 TreeListViewItem second = m.Scn.Items[1];
                 m.Edit(m.Row(m.Row(second, 65), 62), 1);
-                Editing.OnDialog("DialogForm", f => Editing.Open(f, "tpl1/"));
+                Modal<DialogForm> open = new Modal<DialogForm>(f => Editing.Open(f, "tpl1/"));
                 m.Menu(m.Row(second, 3), "menuOpen_Click");
+                open.Check();
                 Assert.StartsWith("Шаблон=tpl1/", m.Row(second, 3).Text);
                 Assert.Equal(-5.5f, ((TDataEx)m.Row(m.Row(second, 65), 62).Tag).curVal);
             }
@@ -275,13 +261,15 @@ namespace TDA9.Tests
                 Editing.Click(chart, "pictureBox_Tabl_Click");
                 Editing.Click(chart, "pictureBox_Cursors_Click");
                 int cursors = chart.fastChart1.cursors.State;
-                Editing.OnDialog("DialogForm", f => Editing.SaveAs(f, "cfg1"));
+                Modal<DialogForm> save = new Modal<DialogForm>(f => Editing.SaveAs(f, "cfg1"));
                 m.Menu(template, "menuSaveCfgAs_Click");
+                save.Check();
                 Editing.Click(chart, "pictureBox1_Click");
                 Assert.Empty(Setting.ChartForms);
 
-                Editing.OnDialog("DialogForm", f => Editing.Open(f, "cfg1/"));
+                Modal<DialogForm> open = new Modal<DialogForm>(f => Editing.Open(f, "cfg1/"));
                 m.Menu(template, "menuOpenCfg_Click");
+                open.Check();
                 ChartForm again = (ChartForm)Setting.ChartForms["0_203_7"];
                 Assert.NotSame(chart, again);
                 Assert.Equal(1, again.TableView);
@@ -295,7 +283,7 @@ namespace TDA9.Tests
         {
             using (Editing m = new Editing())
             {
-                Editing.OnDialog("MaskChangeForm", f =>
+                Modal<MaskChangeForm> masks = new Modal<MaskChangeForm>(f =>
                 {
                     ListView lv = FormDriver.Find<ListView>(f, "lv");
                     foreach (ListViewItem i in lv.Items)
@@ -305,6 +293,7 @@ namespace TDA9.Tests
                 });
                 TreeListViewItem norm = m.Row(m.Row(m.Scn.Items[0], 14), 10007, 84);
                 m.Tap(norm);
+                masks.Check();
                 MeasParam mp = (MeasParam)Setting.MeasParamValues[10007];
                 Assert.Equal("1;", mp.list_Norm_H);
                 Assert.Equal(2, ((NewPocketControls.TMASK)mp.Norm_H).szMask);
@@ -318,7 +307,7 @@ namespace TDA9.Tests
             using (Editing m = new Editing())
             {
                 TreeListViewItem noise = m.Row(m.Scn.Items[0], 203);
-                Editing.OnDialog("MaskEditForm", f =>
+                Modal<MaskEditForm> editor = new Modal<MaskEditForm>(f =>
                 {
                     foreach (ListViewItem i in FormDriver.Find<ListView>(f, "lv").Items)
                         i.Selected = i.Text == "Шум: верхняя граница";
@@ -327,6 +316,7 @@ namespace TDA9.Tests
                     FormDriver.Click(f, "btn_Close");
                 });
                 MainWindow.Field<MenuItem>(m.F, "menuItem4").PerformClick();
+                editor.Check();
                 Application.DoEvents();
                 Assert.NotSame(noise, m.Row(m.Scn.Items[0], 203));
                 System.Data.DataSet ds = new System.Data.DataSet();
@@ -341,7 +331,7 @@ namespace TDA9.Tests
             using (Editing m = new Editing())
             {
                 TreeListViewItem phase = m.Row(m.Scn.Items[0], 65);
-                Editing.OnDialog("GenLevelsEdit", f =>
+                Modal<GenLevelsEdit> steps = new Modal<GenLevelsEdit>(f =>
                 {
                     FormDriver.Type(f, "txt_Level", "-5");
                     FormDriver.Type(f, "txt_Duration", "3");
@@ -352,6 +342,7 @@ namespace TDA9.Tests
                     FormDriver.Click(f, "btn_OK");
                 });
                 m.Tap(m.Row(phase, 785));
+                steps.Check();
                 Assert.Equal("-5|3;-10|4;", ((TDataEx)m.Row(phase, 785).Tag).curVal);
                 Assert.Equal(7, ((TDataEx)m.Row(phase, 61).Tag).curVal);
                 Assert.True(Setting.bUpdateTemplate.State);

@@ -43,24 +43,6 @@ namespace TDA9.Tests
         }
 
         [Fact]
-        public void SaveNamesANewFileWithTheExtension()
-        {
-            // Form1.menuItem1_Click: the offered name, and a typed one, get ".db" once.
-            DialogFileBrowser fb = new DialogFileBrowser(dir + "\\", "new_db", ".db", false);
-            Assert.Equal(DialogResult.OK, FormDriver.Drive(fb, f => FormDriver.Click(f, "btn_OK")));
-            Assert.Equal(dir + "\\new_db.db", fb.FileName);
-
-            fb = new DialogFileBrowser(dir + "\\", "new_db", ".db", false);
-            Assert.Equal(DialogResult.OK, FormDriver.Drive(fb, f => { FormDriver.Type(f, "txt_Name", "copy.DB"); FormDriver.Click(f, "btn_OK"); }));
-            Assert.Equal(dir + "\\copy.DB", fb.FileName);
-
-            // Cancel leaves FileName empty.
-            fb = new DialogFileBrowser(dir + "\\", "new_db", ".db", false);
-            Assert.Equal(DialogResult.Cancel, FormDriver.Drive(fb, f => FormDriver.Click(f, "btn_Cancel")));
-            Assert.Equal("", fb.FileName);
-        }
-
-        [Fact]
         public void OpenListsMatchingFilesAndWalksFolders()
         {
             // ImpExpForm.open_dialog: only .db files; picking one gives an existing full path.

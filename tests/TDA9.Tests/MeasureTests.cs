@@ -184,6 +184,7 @@ namespace TDA9.Tests
                 for (int page = 0; page < Constants.MaxEEPROMData; page += 64)
                     FT_Common.EEPROM_Write_Page_64(erased, page, 81, 64);
                 FT_Common.CloseAllChannel();
+                File.Delete(Path.Combine(Folder, "analyzer_eeprom.bin"));
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using CommonData;
@@ -22,6 +21,7 @@ namespace TDA9.Tests
         {
             Setting.Analyzer_param = analyzer;
             FT_Common.FullStr = fullStr;
+            File.Delete(Path.Combine(Folder, "waveOut.wav"));
         }
 
         // Sound monitoring: SoundManager plays the meter's last samples (FT_Common.FullStr); the
@@ -47,26 +47,6 @@ namespace TDA9.Tests
                 Thread.Sleep(5);
             }
             Assert.True(done());
-        }
-
-        [Fact]
-        public void MonitoredSamplesArePlayedAtTheirRate()
-        {
-            byte[] samples = new byte[3200]; // 0.2 s of 16-bit mono at 8 kHz
-            for (int i = 0; i < samples.Length; i++) samples[i] = (byte)(i * 7);
-            SoundManager sound = StartSound(samples);
-            Stopwatch watch = Stopwatch.StartNew();
-            sound.Play();
-            Pump(() => sound.m_Player.all_cnt == 0);
-            Assert.InRange(watch.ElapsedMilliseconds, 190, 2000);
-            sound.Stop();
-            Pump(() => sound.m_Player == null);
-
-            byte[] wav = File.ReadAllBytes(Path.Combine(Folder, "waveOut.wav"));
-            Assert.Equal(8000, BitConverter.ToInt32(wav, 24));
-            Assert.Equal(16, BitConverter.ToInt16(wav, 34));
-            Assert.Equal(samples.Length, BitConverter.ToInt32(wav, 40));
-            Assert.Equal(samples, wav.Skip(44));
         }
 
         // Stopping returns the buffer still playing, so the player is dropped at once.

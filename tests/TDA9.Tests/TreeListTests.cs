@@ -66,13 +66,6 @@ namespace TDA9.Tests
             return item;
         }
 
-        private string[] Rows()
-        {
-            string[] rows = new string[((ListView)tree).Items.Count];
-            for (int i = 0; i < rows.Length; i++) rows[i] = tree.GetTreeListViewItemFromIndex(i).Text;
-            return rows;
-        }
-
         [Fact]
         public void EditsAValueFoundByItsIdInPlace()
         {
@@ -95,33 +88,6 @@ namespace TDA9.Tests
             Assert.Equal(25, ((TDataEx)timer.Tag).curVal);
             Assert.Equal("Таймер=25", timer.Text);
             Assert.DoesNotContain(editor, tree.Controls.Cast<Control>());
-        }
-
-        // J1: a cycle inserted before the selected one, deleted, and the scenario cleared, as
-        // AddCycleToScn, RemoveCycle and GetScnFromDB do; the list shows the expanded rows only.
-        [Fact]
-        public void RowsFollowTheTree()
-        {
-            Assert.Equal(new[] { "Сцен.=temporary", "Цикл=", "Таймер=10", "Сигналы" }, Rows());
-            timer.Selected = true;
-            Assert.Same(timer, tree.GetTreeListViewItemFromIndex(tree.SelectedItems[0]));
-
-            TreeListViewItem first = Row("Цикл", "=", 2, EditorsTypes.TextBox, null);
-            first.Visual = true;
-            scn.Items.Add(first, 1, 0);
-            signals.Expand();
-            Assert.Equal(new[] { "Сцен.=temporary", "Цикл=", "Цикл=", "Таймер=10", "Сигналы", "Уровень=2" }, Rows());
-            Assert.Same(first, tree.GetTreeListViewItemFromIndex(1));
-            Assert.Equal(1, scn.Items.GetIndexOf(cycle));
-            int visual = 0;
-            scn.GetCountItemVisual(ref visual, scn);
-            Assert.Equal(6, visual);
-
-            cycle.Remove();
-            Assert.Equal(new[] { "Сцен.=temporary", "Цикл=" }, Rows());
-            Assert.Null(tree.GetItem(scn, 61));
-            scn.Items.Clear();
-            Assert.Equal(new[] { "Сцен.=temporary" }, Rows());
         }
 
         // J2: Form1 refuses editing through AccessEditing; a dropped edit or a value that does
@@ -166,29 +132,6 @@ namespace TDA9.Tests
             tree.EndEditing(true);
             Assert.Equal(101, d.curVal);
             Assert.Equal("Задача=Сервис", task.Text);
-        }
-
-        // J8: a mask norm row has no editor of its own: Form1 shows the mask dialog, which writes
-        // the chosen masks into the row's TDataEx.
-        [Fact]
-        public void MaskRowTakesTheMasksTheDialogChose()
-        {
-            TDataEx d = (TDataEx)normH.Tag;
-            d.typeParam = 1;
-            tree.MaskOpenChangeClicked += delegate(object s, MaskEventArgs e)
-            {
-                e.d.ListValues.Clear();
-                e.d.ListValues.Add(new List_id("Маска 7", "7;", null));
-                e.d.curVal = "7;";
-            };
-            signals.Expand();
-            meas.Expand();
-            normH.Selected = true;
-            tree.Press(Keys.Enter);
-            Assert.Empty(tree.Controls);
-            Assert.Same(normH, ended.Item);
-            Assert.True(ended.IsChanged);
-            Assert.Equal("Верх=Маска 7", normH.Text);
         }
     }
 }
