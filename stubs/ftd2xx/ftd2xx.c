@@ -14,7 +14,7 @@
  *     the ADC takes it back (loopback), otherwise the ADC hears silence. The generator switch
  *     (device 16, register 200, bit 0) takes the output off the line: the ADC then hears the
  *     line's noise floor, random samples of -1, 0 and +1 (the noise signal reads about -92 dBm
- *     in the -10 dBm range).
+ *     in the -10 dBm range), with the tone of the outside calibrator while it is on (calibrator.c).
  *
  * Low pins: bit0 SCL, bit1 SDA out, bit2 SDA in (nCONFIG while it is driven as an output),
  * bit3 nSTATUS, bit4 CONF_DONE, bit6 board power. High pins: bit3 reads 1 while the board is
@@ -39,7 +39,8 @@
  *   95  PSTN module: 37-38, 90-93 as above (hardware H3.21); 40 relays, bit 0x10 closes the
  *       loop (off hook); 41 line status (0 = idle); 47 dial state (0 = ready); line measurement
  *       read from 48: status (bit 0x80 = offline), voltage code (high, low), current code
- *       (high, low). The line gives 48 V on hook, 8 V and 30 mA off hook.
+ *       (high, low). The line gives 48 V on hook, 8 V and 30 mA off hook, or the outside
+ *       calibrator's voltage and current while it is on.
  * Other registers are plain memory that reads back what was written (power-on value 0). The
  * devices that CommonData names are among these: Ext1Control 16, ExtDevice 42, TDA9Control 94.
  */
@@ -104,6 +105,11 @@ static uint64_t produced;
 static queue dac;
 static int adc_ovl, dac_ovl;
 
+/* The outside calibrator on the line (calibrator.c). */
+void calibrator_open(void);
+int16_t calibrator_tone(int16_t noise, double fs, int range);
+void calibrator_line(int off_hook, double *u, double *i_mA);
+
 /* The line's noise floor while the generator is off it: -1, 0 or +1 (xorshift). */
 static uint32_t noise_state = 2463534242u;
 static int16_t line_noise(void)
@@ -128,6 +134,11 @@ static void set_rate_from_regs(void)
     restart_clock();
 }
 
+/* The meter's input range that ResetGenerator sets for a phase (0: +20 dBm, 1: 0 dBm, 2: -10 dBm):
+   register 0xD8 of device 16 holds 20 in the -10 dBm range, register 40 of device 94 bit 0x20
+   bypasses the second low-pass filter in the 0 and -10 dBm ranges. */
+static int input_range(void) { return dev16.reg[0xD8] == 20 ? 2 : (dev94.reg[40] & 0x20) ? 1 : 0; }
+
 /* Runs the sample clock up to now: plays DAC samples and queues ADC samples on channel B. The
    host sees new samples once per latency period of channel B, as the chip sends them. */
 static void stream_update(int force)
@@ -146,7 +157,7 @@ static void stream_update(int force)
             s = (int16_t)(lo | q_pop(&dac) << 8);
             if (s == 32767 || s == -32768) dac_ovl = 1;
         }
-        if (!out_on) s = line_noise();
+        if (!out_on) s = calibrator_tone(line_noise(), fs, input_range());
         if (s == 32767 || s == -32768) adc_ovl = 1;
         if (rx->len + 2 <= rx->cap) { q_push(rx, (uint8_t)s); q_push(rx, (uint8_t)(s >> 8)); }
     }
@@ -188,6 +199,7 @@ static void line_measure(void)
 {
     int off_hook = dev95.reg[40] & 0x10;
     double u = off_hook ? 8.0 : 48.0, i_mA = off_hook ? 30.0 : 0.0;
+    calibrator_line(off_hook, &u, &i_mA);
     int cu = (int)(u / 0.006289308 + 15941 + 0.5);
     int ci = (int)((i_mA - u / 0.6) / 8.3337e-3 + 19999 + 0.5);
     dev95.reg[48] = 0;
@@ -405,6 +417,7 @@ uint32_t FT_Open(int index, uint32_t *handle)
         c->open = 1; c->mpsse = 0; c->ncmd = 0; c->rd_ms = c->wr_ms = 0; c->latency_ms = 16;
         q_init(&c->rx, FIFO_SIZE);
         if (index == 1) stream_update(1), c->rx.len = 0;
+        calibrator_open();
         *handle = index + 1;
         st = FT_OK;
     }
