@@ -339,6 +339,8 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (882, 'Калибровка измер
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (885, 'Калибровка измерителя 0 дБм', 1, 2, '=', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (888, 'Калибровка измерителя -10 дБм', 1, 2, '=', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (891, 'Калибровка генератора', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (913, 'Калибровка линии, трубка положена', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (916, 'Калибровка линии, трубка снята', 1, 2, '=', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (900, 'Об анализаторе', 1, 2, '=', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (923, 'Сброс поправок', 1, 2, '=', '', '', 2);
 -- фазы сигналов
@@ -348,6 +350,8 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (883, 'Настройки', 0, 0, '', 
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (886, 'Настройки', 0, 0, '', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (889, 'Настройки', 0, 0, '', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (892, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (914, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (917, 'Настройки', 0, 0, '', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (901, 'Настройки', 0, 0, '', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (924, 'Настройки', 0, 0, '', '', '', 2);
 -- параметры фаз
@@ -357,6 +361,13 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (62, 'Уровень, дБм', 2, 9, '
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (63, 'Частота, Гц', 2, 9, '=', '', '0', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (64, 'Диапазон входа', 1, 2, '=', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (926, 'Обнулить поправки', 1, 2, '=', '', '', 2);
+-- опорные напряжения и токи калибровки линии: положительные и отрицательные точки
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (919, 'Напряжение +, В', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (920, 'Напряжение -, В', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (921, 'Ток + 1, мА', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (922, 'Ток - 1, мА', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (928, 'Ток + 2, мА', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (929, 'Ток - 2, мА', 2, 9, '=', '', '0.0', 2);
 -- списки параметров измерения сигналов (они же разделы результатов)
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (66, 'Уровень 1 кГц', 0, 0, '', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (205, 'Шум', 0, 0, '', '', '', 2);
@@ -364,6 +375,8 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (884, 'Калибровка измер
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (887, 'Калибровка измерителя 0 дБм', 0, 0, '', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (890, 'Калибровка измерителя -10 дБм', 0, 0, '', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (893, 'Калибровка генератора', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (915, 'Калибровка линии, трубка положена', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (918, 'Калибровка линии, трубка снята', 0, 0, '', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (902, 'Об анализаторе', 0, 0, '', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (925, 'Сброс поправок', 0, 0, '', '', '', 2);
 -- атрибуты параметров измерения и результатов (раздел 83)
@@ -435,13 +448,15 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (204, 202, 4, 2, 1, '0', '', '', '',
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (204, 62, 4, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (204, 63, 4, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (204, 64, 4, 5, 1, '2', '', '', '', 0, 4, 2, 0);
--- сигналы задачи 101: калибровки выключены, сведения об анализаторе включены
+-- сигналы задачи 101: калибровки выключены, сведения об анализаторе включены (после калибровок)
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 882, 101, 1, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 885, 101, 2, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 888, 101, 3, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 891, 101, 4, 0, '0', '', '', '', 3, 2, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 900, 101, 5, 0, '1', '', '', '', 3, 2, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 923, 101, 6, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 913, 101, 5, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 916, 101, 6, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 900, 101, 7, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 923, 101, 8, 0, '0', '', '', '', 3, 2, 2, 0);
 -- калибровка измерителя, диапазон +20 дБм
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (882, 883, 101, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (882, 884, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
@@ -474,6 +489,20 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (892, 202, 101, 2, 1, '1', '', '', '
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (892, 62, 101, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (892, 63, 101, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (892, 64, 101, 5, 1, '1', '', '', '', 0, 4, 2, 0);
+-- калибровка линии, трубка положена: опорное напряжение обеих полярностей
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (913, 914, 101, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (913, 915, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (914, 61, 101, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (914, 919, 101, 2, 1, '60', '0', '100', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (914, 920, 101, 3, 1, '-60', '-100', '0', '0.1', 0, 1, 2, 0);
+-- калибровка линии, трубка снята: два опорных тока обеих полярностей
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (916, 917, 101, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (916, 918, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (917, 61, 101, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (917, 921, 101, 2, 1, '20', '0', '100', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (917, 922, 101, 3, 1, '-20', '-100', '0', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (917, 928, 101, 4, 1, '60', '0', '100', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (917, 929, 101, 5, 1, '-60', '-100', '0', '0.1', 0, 1, 2, 0);
 -- сведения об анализаторе: фаза без параметров
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (900, 901, 101, 1, 1, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (900, 902, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
@@ -488,8 +517,10 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 884, 101, 1, 0, '', '', '', '', 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 887, 101, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 890, 101, 3, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 893, 101, 4, 0, '', '', '', '', 1, 1, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 902, 101, 5, 0, '', '', '', '', 1, 1, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 925, 101, 6, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 915, 101, 5, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 918, 101, 6, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 902, 101, 7, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 925, 101, 8, 0, '', '', '', '', 1, 1, 2, 0);
 -- атрибуты (83), в порядке показа
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 84, 0, 1, 1, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (83, 85, 0, 2, 1, '', '', '', '', 0, 1, 1, 0);
@@ -529,6 +560,12 @@ INSERT INTO Table_MEAS_PARAM VALUES (12, 'Версия ПЛИС', '', 2, 0, '', 
 INSERT INTO Table_MEAS_PARAM VALUES (13, 'Калибровка', '', 2, 0, '', '', '', '', '', 1, 0, 'Calibrate_State', '', 3, '', '', 1);
 INSERT INTO Table_MEAS_PARAM VALUES (14, 'Дата калибровки', '', 2, 0, '', '', '', '', '', 1, 0, 'Calibrate_Date', '', 3, '', '', 1);
 INSERT INTO Table_MEAS_PARAM VALUES (15, 'Состояние', '', 2, 0, '', '', '', '', '', 1, 0, 'State_Signal', '', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (500, 'Напряжение +', 'В', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'PlusVoltage', '0.00', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (501, 'Напряжение -', 'В', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'MinusVoltage', '0.00', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (502, 'Ток + 1', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'PlusAmper_1', '0.00', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (503, 'Ток - 1', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'MinusAmper_1', '0.00', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (504, 'Ток + 2', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'PlusAmper_2', '0.00', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (505, 'Ток - 2', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'MinusAmper_2', '0.00', 3, '84;85;', '84;85;238;', 1);
 
 -- Параметры измерений задач и сигналов (ID, ID_TASK, ID_SIGNAL, ID_PARAM, ID_RESULT, ID_SORT, DEF_FLAG_STATE, DEF_NORM_H, DEF_NORM_L)
 -- задача 4: уровень 1 кГц
@@ -549,6 +586,15 @@ INSERT INTO Table_TASK_MEASPARAM VALUES (12, 101, 888, 1, 890, 1, 2, '20', '-60'
 INSERT INTO Table_TASK_MEASPARAM VALUES (13, 101, 888, 2, 890, 2, 2, '6400', '0');
 INSERT INTO Table_TASK_MEASPARAM VALUES (14, 101, 891, 1, 893, 1, 2, '20', '-60');
 INSERT INTO Table_TASK_MEASPARAM VALUES (15, 101, 891, 2, 893, 2, 2, '6400', '0');
+-- задача 101: калибровки линии
+INSERT INTO Table_TASK_MEASPARAM VALUES (500, 101, 913, 500, 915, 1, 2, '100', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (501, 101, 913, 501, 915, 2, 2, '0', '-100');
+INSERT INTO Table_TASK_MEASPARAM VALUES (502, 101, 913, 15, 915, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (503, 101, 916, 502, 918, 1, 2, '100', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (504, 101, 916, 503, 918, 2, 2, '0', '-100');
+INSERT INTO Table_TASK_MEASPARAM VALUES (505, 101, 916, 504, 918, 3, 2, '100', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (506, 101, 916, 505, 918, 4, 2, '0', '-100');
+INSERT INTO Table_TASK_MEASPARAM VALUES (507, 101, 916, 15, 918, 5, 2, 'not use', 'not use');
 -- задача 101: сведения об анализаторе
 INSERT INTO Table_TASK_MEASPARAM VALUES (16, 101, 900, 8, 902, 1, 2, 'not use', 'not use');
 INSERT INTO Table_TASK_MEASPARAM VALUES (17, 101, 900, 9, 902, 2, 2, 'not use', 'not use');
