@@ -159,9 +159,7 @@ namespace TDA9.Tests
         [Fact]
         public void ServiceTaskCalibratesTheGeneratorReadsTheAnalyzerAndResetsTheCorrections()
         {
-            Edit(Row(3, 17), "101");
-            Edit(Row(3, 14, 891), "1");
-            Edit(Row(3, 14, 923), "1");
+            ServiceTask(891, 923);
             Edit(Row(3, 14, 923, 924, 926), "1");
             try
             {
@@ -178,13 +176,90 @@ namespace TDA9.Tests
             }
             finally
             {
-                // The stand-in keeps its EEPROM beside the program: erase what the run wrote.
-                byte[] erased = Enumerable.Repeat((byte)0xFF, 64).ToArray();
-                FT_Common.StartDevices();
-                for (int page = 0; page < Constants.MaxEEPROMData; page += 64)
-                    FT_Common.EEPROM_Write_Page_64(erased, page, 81, 64);
-                FT_Common.CloseAllChannel();
-                File.Delete(Path.Combine(Folder, "analyzer_eeprom.bin"));
+                EraseEEPROM();
+            }
+        }
+
+        // The stand-in keeps its EEPROM beside the program: erase what a run wrote.
+        static void EraseEEPROM()
+        {
+            byte[] erased = Enumerable.Repeat((byte)0xFF, 64).ToArray();
+            FT_Common.StartDevices();
+            for (int page = 0; page < Constants.MaxEEPROMData; page += 64)
+                FT_Common.EEPROM_Write_Page_64(erased, page, 81, 64);
+            FT_Common.CloseAllChannel();
+            File.Delete(Path.Combine(Folder, "analyzer_eeprom.bin"));
+        }
+
+        // The service task with the given signals on.
+        void ServiceTask(params int[] signals)
+        {
+            Edit(Row(3, 17), "101");
+            foreach (int signal in signals) Edit(Row(3, 14, signal), "1");
+        }
+
+        // A run with the stand-in's outside calibrator on the line (its setting is read when the
+        // device opens): the EEPROM as the run left it, its calibration mark shown in the
+        // analyzer's data.
+        byte[] Calibrate(string calibrator, int mark)
+        {
+            Environment.SetEnvironmentVariable("TDA9_CALIBRATOR", calibrator);
+            try
+            {
+                MainWindow.Press(f, "Btn_Start");
+                Assert.True(Wait(() => Button("Btn_Start").ImageIndex == 0, 60000));
+                byte[] eeprom = File.ReadAllBytes(Path.Combine(Folder, "analyzer_eeprom.bin"));
+                Assert.Equal(mark, eeprom[78]);
+                Assert.Contains("Калибровка=не завершена (" + mark + ")", Results(902));
+                return eeprom;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TDA9_CALIBRATOR", null);
+                EraseEEPROM();
+            }
+        }
+
+        // J21: the three input ranges, each expecting -5 dBm, hear the calibrator's -4 dBm tone: each
+        // range's correction is -1 dB.
+        [Fact]
+        public void MeterCalibrationsMeasureTheCalibratorToneInEachRange()
+        {
+            ServiceTask(882, 885, 888);
+            foreach (int signal in new[] { 882, 885, 888 })
+                Edit(Row(3, 14, signal, signal + 1, 62), "-5");
+            byte[] eeprom = Calibrate("-4,1020,60,20,60", 7);
+
+            foreach (int loc in new[] { 100, 104, 108 })
+                Assert.InRange(BitConverter.ToSingle(eeprom, loc), -1.1f, -0.9f);
+        }
+
+        // J21: on hook the calibrator gives +61 V, then -61 V, where the phases expect 60 V: the gain
+        // correction makes 61 V read 60 V; the offset needs none.
+        [Fact]
+        public void OnHookLineCalibrationFitsTheCalibratorVoltages()
+        {
+            ServiceTask(913);
+            byte[] eeprom = Calibrate("-5,1020,61,20,60", 16);
+
+            Assert.Contains("Состояние=Запись в EEPROM", Results(915));
+            Assert.InRange(BitConverter.ToSingle(eeprom, 116), -1.05e-4f, -1.01e-4f);
+            Assert.InRange(BitConverter.ToSingle(eeprom, 120), -2f, 2f);
+        }
+
+        // J21: off hook the calibrator drives 21 mA and 63 mA of both signs, where the phases expect
+        // 20 and 60 mA: the current sensor's gain of either sign is corrected, its zero is not.
+        [Fact]
+        public void OffHookLineCalibrationFitsTheCalibratorCurrents()
+        {
+            ServiceTask(916);
+            byte[] eeprom = Calibrate("-5,1020,60,21,63", 32);
+
+            Assert.Contains("Состояние=Запись в EEPROM", Results(918));
+            foreach (int loc in new[] { 124, 132 })
+            {
+                Assert.InRange(BitConverter.ToSingle(eeprom, loc), -7.3e-4f, -7.0e-4f);
+                Assert.InRange(BitConverter.ToSingle(eeprom, loc + 4), -2f, 2f);
             }
         }
 
