@@ -356,6 +356,9 @@ namespace TreeListControl_PDA
         public void CloseBatt()
         {
             PrevCloseBatt();
+            // The form itself is never shown (its panel is), so it is given its window first:
+            // Close raises Closing, which clears Form1's batt_form, only on a form that has one.
+            if (!IsHandleCreated) CreateHandle();
             this.Close();
         }
 

@@ -214,6 +214,11 @@ namespace TDA9.Tests
             Assert.True(Wait(() => vbatt.Value == "8.20", 3000));
             Assert.Equal("норма", vbatt.NORM);
             Assert.True(Wait(() => Button("Btn_Start").ImageIndex == 0, 10000));
+
+            // Closed with its X, it opens again with the button.
+            batt.CloseBatt();
+            MainWindow.Press(f, "Btn_Power");
+            Assert.False(MainWindow.Field<BattForm>(f, "batt_form").IsDisposed);
         }
 
         // NO_SOUND,0: what the meter receives is played, into the coredll stand-in's WAV file.
