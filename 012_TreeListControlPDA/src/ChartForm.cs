@@ -44,6 +44,14 @@ namespace TreeListControl_PDA
 
 		public DataStruct.TDataEx d_Charting;
 		public string key_Charting;
+		// The tables of the chart's own cycle, the first number of its key (Setting.MeasParamValues
+		// are those of the selected cycle). A chart left on a removed cycle finds nothing there.
+		public Hashtable MeasParamValues {
+			get {
+				int cycle = int.Parse(key_Charting.Split('_')[0]);
+				return cycle < CommonData.Setting.arrMeasParamValues.Count ? (Hashtable)CommonData.Setting.arrMeasParamValues[cycle] : new Hashtable();
+			}
+		}
 		public double minb = 0;
 		public double maxb = 4000;
 
@@ -193,7 +201,10 @@ namespace TreeListControl_PDA
 			pictureBox_Cursors.Bounds =  new Rectangle(pictureBox_Zoom.Left-Resolution.SmallIconSize.Width-2,
 				pictureBox_Close.Top,Resolution.SmallIconSize.Width,Resolution.SmallIconSize.Height);
 
-			label_Caption.Bounds = new Rectangle(0,1,this.Width,Resolution.SmallIconSize.Height);
+			// The caption spans the strip but for a pixel above and below: Mono draws no text in a
+			// label no taller than its font's line, and an icon's 16 px is the line of Tahoma 10 in
+			// the wider font a host without Tahoma gives.
+			label_Caption.Bounds = new Rectangle(0,1,this.Width,Resolution.SmallIconSize.Height+2);
 
 			if(!Resolution.bScreenPortrait) {
 				panel1.Dock = DockStyle.Top;
@@ -626,7 +637,7 @@ namespace TreeListControl_PDA
 				return;
 			}
 
-			CommonData.MeasParam tmpParametrs = (CommonData.MeasParam)(CommonData.Setting.MeasParamValues[d_Charting.id_Param]);
+			CommonData.MeasParam tmpParametrs = (CommonData.MeasParam)(MeasParamValues[d_Charting.id_Param]);
 			if(tmpParametrs == null) {
 				return;
 			}
@@ -810,7 +821,7 @@ namespace TreeListControl_PDA
 		}//PrepareTable
 
 		public void ConstructChart(DataStruct.TDataEx d) {
-			CommonData.MeasParam tmpParam = (CommonData.MeasParam)(CommonData.Setting.MeasParamValues[d_Charting.id_Param]);
+			CommonData.MeasParam tmpParam = (CommonData.MeasParam)(MeasParamValues[d_Charting.id_Param]);
 			//0 - Цифровое
 			//1 - Спектр входного(неизмменяющегося вовремя) сигнала + допуск
 			//3 - Кривая изменяющегося параметра
@@ -997,7 +1008,7 @@ namespace TreeListControl_PDA
 				return;
 			}
 			CommonData.MeasParam tmpPar = 
-								(CommonData.MeasParam)CommonData.Setting.MeasParamValues[d_Charting.id_Param];
+								(CommonData.MeasParam)MeasParamValues[d_Charting.id_Param];
 			if(tmpPar == null) {
 				return;
 			}
@@ -1033,13 +1044,13 @@ namespace TreeListControl_PDA
 			col1.Width = (this.dataGrid1.Width-15)/4-1;
 
 			DataGridTextBoxColumn col2 = new DataGridTextBoxColumn();
-			if(((CommonData.MeasParam)CommonData.Setting.MeasParamValues[d.id_Param]).ResultValue.Res.sz_Dopusk_Up > 0) {
+			if(((CommonData.MeasParam)MeasParamValues[d.id_Param]).ResultValue.Res.sz_Dopusk_Up > 0) {
 				col2.HeaderText = "Допуск сверху,"
-				+((CommonData.MeasParam.Attr)((CommonData.MeasParam)CommonData.Setting.MeasParamValues[d.id_Param]).List_Attr[507]).dimension;
+				+((CommonData.MeasParam.Attr)((CommonData.MeasParam)MeasParamValues[d.id_Param]).List_Attr[507]).dimension;
 			}
-			else if(((CommonData.MeasParam)CommonData.Setting.MeasParamValues[d.id_Param]).ResultValue.Res.sz_Dopusk_Up > 0) {
+			else if(((CommonData.MeasParam)MeasParamValues[d.id_Param]).ResultValue.Res.sz_Dopusk_Up > 0) {
 				col2.HeaderText = "Допуск снизу,"
-				+((CommonData.MeasParam.Attr)((CommonData.MeasParam)CommonData.Setting.MeasParamValues[d.id_Param]).List_Attr[509]).dimension;
+				+((CommonData.MeasParam.Attr)((CommonData.MeasParam)MeasParamValues[d.id_Param]).List_Attr[509]).dimension;
 			}
 			else {
 				col2.HeaderText = d.Dimension;
@@ -1052,7 +1063,7 @@ namespace TreeListControl_PDA
 
 
 			DataGridTextBoxColumn col3 = new DataGridTextBoxColumn();
-			if(((CommonData.MeasParam)CommonData.Setting.MeasParamValues[d.id_Param]).ResultValue.Res.sz_Norm > 0) {
+			if(((CommonData.MeasParam)MeasParamValues[d.id_Param]).ResultValue.Res.sz_Norm > 0) {
 				// The NORM, MO and SKO columns are added only when the result holds data for them.
 				// Their order here is the order shown in the grid.
 				col3.MappingName = "NORM";
@@ -1062,19 +1073,19 @@ namespace TreeListControl_PDA
 			}
 
 			DataGridTextBoxColumn col4 = new DataGridTextBoxColumn();
-			if(((CommonData.MeasParam)CommonData.Setting.MeasParamValues[d.id_Param]).ResultValue.Res.sz_MO > 0) {
+			if(((CommonData.MeasParam)MeasParamValues[d.id_Param]).ResultValue.Res.sz_MO > 0) {
 				col4.MappingName = "MO";
 				col4.HeaderText = "среднее,"
-				+((CommonData.MeasParam.Attr)((CommonData.MeasParam)CommonData.Setting.MeasParamValues[d.id_Param]).List_Attr[241]).dimension;
+				+((CommonData.MeasParam.Attr)((CommonData.MeasParam)MeasParamValues[d.id_Param]).List_Attr[241]).dimension;
 				col4.Width = (this.dataGrid1.Width-15)/4-1;
 				this.tableStyle.GridColumnStyles.Add(col4);
 			}
 
 			DataGridTextBoxColumn col5 = new DataGridTextBoxColumn();
-			if(((CommonData.MeasParam)CommonData.Setting.MeasParamValues[d.id_Param]).ResultValue.Res.sz_SKO > 0) {
+			if(((CommonData.MeasParam)MeasParamValues[d.id_Param]).ResultValue.Res.sz_SKO > 0) {
 				col5.MappingName = "SKO";
 				col5.HeaderText = "СКО,"
-				+((CommonData.MeasParam.Attr)((CommonData.MeasParam)CommonData.Setting.MeasParamValues[d.id_Param]).List_Attr[242]).dimension;
+				+((CommonData.MeasParam.Attr)((CommonData.MeasParam)MeasParamValues[d.id_Param]).List_Attr[242]).dimension;
 				col5.Width = (this.dataGrid1.Width-15)/4-1;
 				this.tableStyle.GridColumnStyles.Add(col5);
 			}
@@ -1198,6 +1209,10 @@ namespace TreeListControl_PDA
 				pBox_MaxMin.Image = imageList_MaxMin.Images[WinState];
 
 				_parent.Controls.Add(panel_Chart);
+				// Under Mono, Dock None takes back the bounds from before Fill without moving the
+				// panel there, and setting those same bounds again moves nothing: the panel first
+				// takes the place that Fill gave it as its own, so the bounds set last move it.
+				panel_Chart.Bounds = panel_Chart.Bounds;
 				panel_Chart.Dock = DockStyle.None;
 				panel_Chart.Bounds = rc_panel_chart;
 				panel_Chart.BringToFront();

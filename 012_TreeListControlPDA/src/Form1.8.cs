@@ -566,7 +566,7 @@ namespace TreeListControl_PDA
             {
                 ChartForm tmp_ch_form = (ChartForm)de.Value;
                 CommonData.MeasParam cfg_parametr =
-					(CommonData.MeasParam)Setting.MeasParamValues[(object)tmp_ch_form.d_Charting.id_Param];
+					(CommonData.MeasParam)tmp_ch_form.MeasParamValues[(object)tmp_ch_form.d_Charting.id_Param];
                 // A parameter that is gone or in State 1 loses its chart. States above 1 are the
                 // visible ones, as in UpdateVisibleArray.
                 if (cfg_parametr == null || cfg_parametr.State == 1)

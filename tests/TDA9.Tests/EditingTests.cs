@@ -1,5 +1,7 @@
 using System;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using CommonData;
@@ -361,6 +363,38 @@ namespace TDA9.Tests
                 Assert.Equal(chart.label_Caption.Text, window.MenuItems[0].Text);
                 window.MenuItems[0].PerformClick();
                 Assert.Same(chart.panel_Chart, m.F.Controls[0]);
+                // The caption is drawn in the header strip (also in the wider font of a host
+                // without Tahoma).
+                using (Bitmap caption = new Bitmap(chart.label_Caption.Width, chart.label_Caption.Height))
+                {
+                    chart.label_Caption.DrawToBitmap(caption, new Rectangle(Point.Empty, caption.Size));
+                    Assert.Contains(Enumerable.Range(0, caption.Width * caption.Height), i => caption.GetPixel(i % caption.Width, i / caption.Width).ToArgb() != chart.label_Caption.BackColor.ToArgb());
+                }
+
+                // Maximized, then restored, it is back in its place beside the tree.
+                Rectangle place = chart.panel_Chart.Bounds;
+                Editing.Click(chart, "pBox_MaxMin_Click");
+                Application.DoEvents();
+                Editing.Click(chart, "pBox_MaxMin_Click");
+                Application.DoEvents();
+                Assert.Equal(place, chart.panel_Chart.Bounds);
+
+                // With a second cycle, both saved, the chart keeps the values of its own cycle
+                // when the other is selected.
+                MainWindow.Press(m.F, "Btn_Add");
+                Modal<DialogForm> save = new Modal<DialogForm>(f => Editing.SaveAs(f, "scn1"));
+                m.Menu(m.Scn, "menuSaveAs_Click");
+                save.Check();
+                for (int cycle = 0; cycle < 2; cycle++)
+                {
+                    MeasParam p = (MeasParam)((System.Collections.Hashtable)Setting.arrMeasParamValues[cycle])[10007];
+                    p.ResultValue.Res.X = new float[] { 1000 };
+                    p.ResultValue.Res.Val = new float[] { -50 - 10 * cycle };
+                    p.ResultValue.Res.sz_X = 1;
+                }
+                Editing.Select(m.Scn.Items[0]);
+                Editing.Select(m.Scn.Items[1]);
+                Assert.Equal(new double[] { -50 }, typeof(NewPocketControls.FastChart).GetField("_series_Y", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart.fastChart1));
 
                 typeof(ChartForm).GetMethod("pictureBox1_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(chart, new object[] { null, EventArgs.Empty });
                 Application.DoEvents();
