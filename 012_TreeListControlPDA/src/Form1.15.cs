@@ -256,7 +256,6 @@ namespace TreeListControl_PDA
 							StatementParser.CommitTransaction("Update_Table_TEMPLATE");
 							Setting.bUpdateTemplate.State = false;
 							bUpdateGetNodeTemplate = true;
-							Setting.bUpdateScn = false;
 						}
 						catch
 						{

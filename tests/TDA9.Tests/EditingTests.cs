@@ -15,7 +15,7 @@ namespace TDA9.Tests
     internal sealed class Editing : IDisposable
     {
         internal readonly string Db = MainWindow.CopyOfDatabase();
-        internal readonly Form1 F;
+        internal Form1 F;
 
         internal Editing()
         {
@@ -27,6 +27,13 @@ namespace TDA9.Tests
             MainWindow.Close(F);
             SQLiteEngine.StatementParser.CloseDataBase();
             File.Delete(Db);
+        }
+
+        // Exit, then the next start on the same database.
+        internal void Restart()
+        {
+            MainWindow.Close(F);
+            F = MainWindow.Open(Db);
         }
 
         internal TreeListViewItem Scn { get { return F.treeListView1.Items[0]; } }
@@ -207,22 +214,23 @@ namespace TDA9.Tests
         [Fact]
         public void J6_TheScenarioIsSavedOnExitAndIsTheOneTheNextStartShows()
         {
-            string db = MainWindow.CopyOfDatabase();
-            try
+            using (Editing m = new Editing())
             {
-                Form1 f = MainWindow.Open(db);
-                MainWindow.Press(f, "Btn_Add");
-                MainWindow.Close(f);
-                f = MainWindow.Open(db);
-                Assert.Equal(2, f.treeListView1.Items[0].Items.Count);
-                Assert.StartsWith("Сцен.=temporary0000/", f.treeListView1.Items[0].Text);
-                Assert.StartsWith("Шаблон=temporary0000/", f.treeListView1.GetItem(f.treeListView1.Items[0], 3).Text);
-                MainWindow.Close(f);
-            }
-            finally
-            {
-                SQLiteEngine.StatementParser.CloseDataBase();
-                File.Delete(db);
+                MainWindow.Press(m.F, "Btn_Add");
+                m.Restart();
+                Assert.Equal(2, m.Scn.Items.Count);
+                Assert.StartsWith("Сцен.=temporary0000/", m.Scn.Text);
+                Assert.StartsWith("Шаблон=temporary0000/", m.Row(m.Scn, 3).Text);
+
+                // The first cycle's template loaded into the second and changed there: the exit
+                // saves it and links it to the second cycle.
+                Modal<DialogForm> open = new Modal<DialogForm>(f => Editing.Open(f, "temporary0000/"));
+                m.Menu(m.Row(m.Scn.Items[1], 3), "menuOpen_Click");
+                open.Check();
+                m.Edit(m.Row(m.Row(m.Scn.Items[1], 65), 62), -5.5);
+                m.Restart();
+                Assert.StartsWith("Шаблон=temporary0000/", m.Row(m.Scn.Items[1], 3).Text);
+                Assert.Equal(-5.5f, ((TDataEx)m.Row(m.Row(m.Scn.Items[1], 65), 62).Tag).curVal);
             }
         }
 
