@@ -430,12 +430,15 @@ namespace TDA9.Tests
                 j.AddRun(3, "2012.07.12 12:00:00");
                 Modal<DialogResultForm> del = new Modal<DialogResultForm>(d =>
                 {
-                    // The runs are listed newest first.
-                    MainWindow.Field<DataGrid>(d, "dataGrid1").CurrentRowIndex = 1;
+                    // The runs are listed newest first: the last row is the first run.
+                    MainWindow.Field<DataGrid>(d, "dataGrid1").CurrentRowIndex = 2;
+                    FormDriver.Click(d, "btn_Do");
+                    Assert.Empty(DbJob.Rows("SELECT * FROM Table_RES_SCN WHERE ID_RES_SCN=1"));
+                    Assert.Empty(DbJob.Rows("SELECT * FROM Table_RESULT WHERE ID_RESULT=1"));
+                    Assert.Equal(2, DbJob.Rows("SELECT * FROM Table_RES_CYCLE").Count);
+                    // The row above it is then the selected one.
                     FormDriver.Click(d, "btn_Do");
                     Assert.Empty(DbJob.Rows("SELECT * FROM Table_RES_SCN WHERE ID_RES_SCN=2"));
-                    Assert.Empty(DbJob.Rows("SELECT * FROM Table_RESULT WHERE ID_RESULT=2"));
-                    Assert.Equal(2, DbJob.Rows("SELECT * FROM Table_RES_CYCLE").Count);
                     FormDriver.Click(d, "btn_del_all");
                 });
                 j.Menu("mItem_Result");

@@ -459,8 +459,12 @@ namespace System.Windows.Forms
 			dataGrid1.DataSource = null;
 			int pos = currencyManager.Position;
 			currencyManager.RemoveAt(pos);
+			// The list raises no change of its own, so the manager is told of it (its position
+			// comes back onto the list), and the grid, which a new source puts on its first row,
+			// is put on the row that took the deleted one's place, or on the last.
+			currencyManager.Refresh();
 			dataGrid1.DataSource = listTable;
-			if (dataGrid1.CurrentRowIndex >= listTable.Count) dataGrid1.CurrentRowIndex = listTable.Count-1;
+			if (listTable.Count > 0) dataGrid1.CurrentRowIndex = Math.Min(pos, listTable.Count-1);
 			if((dataGrid1.CurrentRowIndex <0 && listTable.Count>0))dataGrid1.CurrentRowIndex = 1;
 			dataGrid1.Refresh();
 		}
