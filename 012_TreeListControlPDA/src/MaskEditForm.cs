@@ -429,11 +429,14 @@ namespace TreeListControl_PDA
 		}
 
 		/// <summary>
-		/// Rebinds the grid to listTable and makes row idx current, when there is one.
+		/// Rebinds the grid to listTable and makes row idx current, when there is one. The list is
+		/// changed in place and raises no change, so its manager is told first: its position comes
+		/// back onto the list, where the grid commits its rows.
 		/// </summary>
 		private void RefreshTable(int idx)
 		{
 			dataGrid1.DataSource = null;
+			((CurrencyManager)dataGrid1.BindingContext[listTable]).Refresh();
 			dataGrid1.DataSource = listTable;
 			if (idx >= 0 && idx < listTable.Count)
 			{

@@ -75,16 +75,25 @@ namespace TDA9.Tests
         {
             Assert.Equal(DialogResult.Yes, FormDriver.Drive(new MaskEditForm(), f =>
             {
+                Point(f, -1, "7000", "-40", "btn_AddPoint");
                 FormDriver.Click(f, "btn_New");
                 Assert.Equal("Шум: верхняя граница (копия)", FormDriver.Find<TextBox>(f, "txt_Name").Text);
                 FormDriver.Click(f, "btn_Save");
+                // Another mask chosen after it, the grid's position is a row of the shorter list,
+                // and a tap on a row shows that point.
+                foreach (ListViewItem i in FormDriver.Find<ListView>(f, "lv").Items)
+                    i.Selected = i.Text == "Шум: нижняя граница";
+                DataGrid grid = FormDriver.Find<DataGrid>(f, "dataGrid1");
+                Assert.InRange(((CurrencyManager)grid.BindingContext[grid.DataSource]).Position, 0, 1);
+                grid.CurrentRowIndex = 1;
+                Assert.Equal("-110", FormDriver.Find<TextBox>(f, "txt_Y").Text);
                 FormDriver.Click(f, "btn_Close");
             }));
             // MaskChangeForm lists it for the parameter of the mask it was copied from.
             DataTable t = Query("Select TABLE_MASK.ID_MASK, TABLE_MASK.ARR_Y FROM TABLE_MASK INNER JOIN TABLE_TASK_PARAM_MASK ON TABLE_MASK.ID_MASK=TABLE_TASK_PARAM_MASK.ID_MASK " +
                 " WHERE TABLE_MASK.NAME='Шум: верхняя граница (копия)' AND TABLE_TASK_PARAM_MASK.ID_TASK=4 AND TABLE_TASK_PARAM_MASK.ID_PARAM=7");
             Assert.Equal(3L, t.Rows[0]["ID_MASK"]);
-            Assert.Equal("-40;-40;", t.Rows[0]["ARR_Y"]);
+            Assert.Equal("-40;-40;-40;", t.Rows[0]["ARR_Y"]);
         }
 
         [Fact]
