@@ -8,6 +8,9 @@ case "${1:-build}" in
   test)  dotnet build TDA9.csproj && xvfb-run -a dotnet test tests/TDA9.Tests ;;
   run)   dotnet build TDA9.csproj
          cd bin/Debug/net48
-         if [ -n "${DISPLAY:-}" ]; then exec mono TDA9.exe; else exec xvfb-run -a mono TDA9.exe; fi ;;
+         if [ -n "${DISPLAY:-}" ]; then exec mono TDA9.exe; fi
+         # Its own X display with the window manager of handheld screens: each window fills the
+         # screen under a title bar with its close box, as on the device.
+         exec xvfb-run -a sh -c 'matchbox-window-manager -use_titlebar yes & exec mono TDA9.exe' ;;
   *) echo "usage: $0 [build|test|run]" >&2; exit 2 ;;
 esac
