@@ -14,7 +14,8 @@
  *     the ADC takes it back (loopback), otherwise the ADC hears silence. The generator switch
  *     (device 16, register 200, bit 0) takes the output off the line: the ADC then hears the
  *     line's noise floor, random samples of -1, 0 and +1 (the noise signal reads about -92 dBm
- *     in the -10 dBm range).
+ *     in the -10 dBm range). With the setting TDA9_CHANNEL the line goes to another copy of the
+ *     program instead (channel.c): what this box sends, the other's ADC takes, and back.
  *
  * Low pins: bit0 SCL, bit1 SDA out, bit2 SDA in (nCONFIG while it is driven as an output),
  * bit3 nSTATUS, bit4 CONF_DONE, bit6 board power. High pins: bit3 reads 1 while the board is
@@ -119,6 +120,8 @@ static double since(const struct timespec *t)
     return (n.tv_sec - t->tv_sec) + (n.tv_nsec - t->tv_nsec) / 1e9;
 }
 
+int channel_line(double t, double fs, int16_t *s);   /* channel.c: two units on one line */
+
 static void restart_clock(void) { clock_gettime(CLOCK_MONOTONIC, &t0); produced = 0; }
 
 static void set_rate_from_regs(void)
@@ -147,6 +150,7 @@ static void stream_update(int force)
             if (s == 32767 || s == -32768) dac_ovl = 1;
         }
         if (!out_on) s = line_noise();
+        if (channel_line(t0.tv_sec + t0.tv_nsec / 1e9 + produced / fs, fs, &s)) s = line_noise();
         if (s == 32767 || s == -32768) adc_ovl = 1;
         if (rx->len + 2 <= rx->cap) { q_push(rx, (uint8_t)s); q_push(rx, (uint8_t)(s >> 8)); }
     }

@@ -1,0 +1,107 @@
+/*
+ * Part of the stand-in for the TDA-9 analyzer box (see ftd2xx.c): a channel between two running
+ * copies of the program on this machine, as two analyzers at the two ends of one line. It is
+ * not part of the analyzer or of the FTDI driver.
+ *
+ * The setting TDA9_CHANNEL names a file that both copies use (the same name in both). Without it
+ * the box loops its generator back into its meter, as one unit alone.
+ *
+ * The file holds two sides, A and B, one for each unit. The first copy that runs its sample
+ * stream claims side A, the next side B (a lock on byte 0 or 1 of the file, which the system drops
+ * when the copy ends); a third copy finds no side and loops back. A side is
+ *   int64  start        the first line slot the unit has sent since it last fell silent
+ *   int64  written      the slot after the last one it has sent
+ *   int16  line[RING]   what the unit sends, eight seconds of it: slot n is the sample sent at
+ *                       CLOCK_MONOTONIC time n / RATE seconds, kept at index n % RING
+ * in the machine's byte order. A unit holds each sample of its codec on the line for the slots of
+ * that tick (RATE is a multiple of the codec rates 8000 and 12800 Hz) and takes, as its ADC sample,
+ * the other side's slot of DELAY seconds before. A slot outside the other side's start..written
+ * (that unit was not running) is silence: the meter hears the line's noise floor.
+ *
+ * A box's codec runs on its own: while it is on a channel, a thread brings its stream up to now
+ * every two milliseconds, also while the program does not poll it, so the line carries what the
+ * DAC plays when it plays it and DELAY covers the thread's step.
+ */
+#define _GNU_SOURCE
+#include <fcntl.h>
+#include <pthread.h>
+#include <stdint.h>
+#include <stdlib.h>
+#include <string.h>
+#include <sys/mman.h>
+#include <unistd.h>
+
+#define RATE 64000                  /* line slots a second */
+#define RING (8 * RATE)             /* line slots a side keeps */
+#define DELAY 0.1                   /* seconds from one side's line to the other's meter */
+
+typedef struct { int64_t start, written; int16_t line[RING]; } side;
+
+static char path[4096];
+static int fd = -1;
+static side *sides, *own, *far;
+static pthread_t codec_clock;
+
+uint32_t FT_GetStatus(uint32_t h, uint32_t *rx, uint32_t *tx, uint32_t *ev);
+
+/* The stream (handle 2 of ftd2xx.c) brought up to now, as its host's status query does. */
+static void *codec_run(void *arg)
+{
+    uint32_t rx, tx, ev;
+    for (;;) {
+        if (__atomic_load_n(&sides, __ATOMIC_RELAXED)) FT_GetStatus(2, &rx, &tx, &ev);
+        usleep(2000);
+    }
+    return arg;
+}
+
+static void leave(void)
+{
+    if (sides) munmap(sides, 2 * sizeof(side));
+    if (fd >= 0) close(fd);
+    sides = NULL; fd = -1; path[0] = 0;
+}
+
+/* Joins the channel that TDA9_CHANNEL names, or leaves the one it no longer names. */
+static void join(void)
+{
+    const char *name = getenv("TDA9_CHANNEL");
+    if (!name) name = "";
+    if (!strcmp(name, path)) return;
+    leave();
+    if (!*name || strlen(name) >= sizeof path) return;
+    strcpy(path, name);
+    fd = open(name, O_RDWR | O_CREAT, 0666);
+    if (fd < 0) return;
+    if (ftruncate(fd, 2 * sizeof(side)) == 0)
+        for (int i = 0; i < 2; i++) {
+            struct flock l = { .l_type = F_WRLCK, .l_whence = SEEK_SET, .l_start = i, .l_len = 1 };
+            if (fcntl(fd, F_SETLK, &l) == 0) {
+                side *map = mmap(NULL, 2 * sizeof(side), PROT_READ | PROT_WRITE, MAP_SHARED, fd, 0);
+                if (map == MAP_FAILED) break;
+                own = &map[i]; far = &map[1 - i];
+                sides = map;
+                if (!codec_clock) pthread_create(&codec_clock, NULL, codec_run, NULL);
+                return;
+            }
+        }
+    close(fd); fd = -1;                 /* no side: the name stays, so it is not tried again */
+}
+
+/* The codec tick at time t (seconds) with sample *s, at fs ticks a second. On a channel the sample
+   goes on the line and *s becomes what the other unit sent; returns 1 when that is silence.
+   Without a channel *s stays and 0 is returned. Called with ftd2xx.c's lock held. */
+int channel_line(double t, double fs, int16_t *s)
+{
+    join();
+    if (!sides) return 0;
+    int64_t from = (int64_t)(t * RATE), to = (int64_t)((t + 1 / fs) * RATE);
+    if (own->written < from - RATE / fs) own->start = from;  /* silent for more than a tick */
+    for (int64_t n = from; n < to; n++) own->line[n % RING] = *s;
+    __atomic_store_n(&own->written, to, __ATOMIC_RELEASE);
+
+    int64_t slot = (int64_t)((t - DELAY) * RATE), written = __atomic_load_n(&far->written, __ATOMIC_ACQUIRE);
+    if (slot >= written || slot < written - RING || slot < far->start) return 1;
+    *s = far->line[slot % RING];
+    return 0;
+}
