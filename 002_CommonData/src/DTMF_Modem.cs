@@ -276,9 +276,11 @@ namespace CommonData
             str_msg = str_msg + Val.ToString("d3");
         }
         //добавляет четырехбайтовое значение в сообщение (результат - 4 байта)
+        // A negative value (to -99) keeps the 4 symbols: its minus goes as "**", as the messages
+        // write it.
         public static void AddVal4ToMsg(ref string str_msg, int Val)
         {
-            str_msg = str_msg + Val.ToString("d4");
+            str_msg = str_msg + (Val < 0 ? Val.ToString("d2").Replace("-", "**") : Val.ToString("d4"));
         }
         //добавляет пятибайтовое значение в сообщение (результат - 5 байт)
         public static void AddVal5ToMsg(ref string str_msg, int Val)
@@ -595,9 +597,9 @@ namespace CommonData
                             rm.ID_exists = -1;
                         ReceiveTemplateMask[rm.ID_receive] = rm;
                     }
-                    // The 4-digit file number is parsed as short. A negative value skips the file
-                    // lookup and goes straight to the mask quote.
-                    short num_file = short.Parse(msg.Substring(k, 4)); k += 4;
+                    // The 4-symbol file number is parsed as short ("**" is its minus). A negative
+                    // value skips the file lookup and goes straight to the mask quote.
+                    short num_file = short.Parse(msg.Substring(k, 4).Replace("**", "-")); k += 4;
                     string file_name = "";
                     int file_idx = 0;
                     if (num_file > -1 && !Setting.Get_GenFileName(num_file, ref file_name, ref file_idx))
