@@ -486,6 +486,7 @@ namespace TreeListControl_PDA
                 CommonData.Setting.curTask = Convert.ToInt32(((TDataEx)CommonData.Setting.ParamValues[(int)eParamValues.Task]).curVal, CommonData.Setting.cultureRus);
                 DateTime dt_Start = DateTime.Now;
                 CommonData.Setting.DateStartCurrCycle = dt_Start.ToString(CommonData.Setting.cultureRus);
+                CommonData.Setting.StartRealCycle = Environment.TickCount;
 
                 if (!UpdateSettingSignals())
                 {

@@ -49,6 +49,7 @@ namespace TreeListControl_PDA
 	        // Stamped after the save, so it marks the start of the next cycle rather than the
 	        // saved one.
 	        CommonData.Setting.DateStartCurrCycle = DateTime.Now.ToString(CommonData.Setting.cultureRus);
+	        CommonData.Setting.StartRealCycle = Environment.TickCount;
 	    }
 
 		private void TimerStopMeasure_Tick(object sender, System.EventArgs e)
