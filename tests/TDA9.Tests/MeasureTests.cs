@@ -79,7 +79,7 @@ namespace TDA9.Tests
         }
 
         // The window goes on while it waits.
-        static bool Wait(Func<bool> done, int ms)
+        internal static bool Wait(Func<bool> done, int ms)
         {
             DateTime end = DateTime.Now.AddMilliseconds(ms);
             while (!done() && DateTime.Now < end)
@@ -95,7 +95,7 @@ namespace TDA9.Tests
             return float.Parse(row.Substring(row.IndexOf('=') + 1), Setting.cultureRus);
         }
 
-        static long Count(string database, string table)
+        internal static long Count(string database, string table)
         {
             using (SqliteConnection c = new SqliteConnection("Data Source=" + database))
             {

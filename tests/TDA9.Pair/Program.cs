@@ -1,0 +1,38 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using TreeListControl_PDA;
+
+namespace TDA9.Pair
+{
+    // Test helper: the second unit of the pair test. Copied with TDA9.exe into a folder of its
+    // own, it starts the program as its Main does and, once the main window is shown, presses the
+    // toolbar button named by its argument (as the tests' MainWindow.Press does).
+    static class Program
+    {
+        [STAThread]
+        static void Main(string[] args)
+        {
+            Timer press = new Timer();
+            press.Interval = 500;
+            press.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f is Form1 && f.Visible)
+                    {
+                        press.Stop();
+                        typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .Invoke(Field(f, "toolBar1"), new object[] { new ToolBarButtonClickEventArgs((ToolBarButton)Field(f, args[0])) });
+                        break;
+                    }
+            };
+            press.Start();
+            typeof(Form1).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        }
+
+        static object Field(Form f, string name)
+        {
+            return typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(f);
+        }
+    }
+}

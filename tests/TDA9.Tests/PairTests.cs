@@ -1,0 +1,102 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using CommonData;
+using Mono.Data.Sqlite;
+using TreeListControl_PDA;
+using Xunit;
+
+namespace TDA9.Tests
+{
+    // Two units on one channel of the device stand-in (TDA9_CHANNEL): this process is the passive
+    // unit B; the active unit A is a second process, the TDA9.Pair helper in a copy of the program
+    // with its own database and temp folder. Both run task 3, the DTMF modem, with 40 ms tones.
+    public class PairTests
+    {
+        static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
+
+        static object Query(string database, string sql, object value = null)
+        {
+            using (SqliteConnection c = new SqliteConnection("Data Source=" + database))
+            {
+                c.Open();
+                SqliteCommand q = new SqliteCommand(sql, c);
+                q.Parameters.AddWithValue("@v", value);
+                return q.ExecuteScalar();
+            }
+        }
+
+        static void Task3(string database)
+        {
+            Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = '3' WHERE ID_CHILD_PARAM = 17");
+        }
+
+        // J12: A's session reaches B, which lacks A's template: B asks for it, inserts it as sent
+        // by the active unit, saves its cycle (from the start A sent, by its own clock since) and
+        // loads the template.
+        [Fact]
+        public void ThePassiveUnitTakesTheSessionAndTemplateOfTheActiveUnitOverTheChannel()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "tda9-pair-" + Guid.NewGuid().ToString("N"));
+            string unitA = Path.Combine(dir, "A"), tmp = Path.Combine(dir, "tmp"), line = Path.Combine(dir, "line");
+            Directory.CreateDirectory(tmp);
+            Directory.CreateDirectory(Path.Combine(unitA, "RBF", "V311"));
+            foreach (string file in Directory.GetFiles(Folder))
+                if (new[] { ".exe", ".dll", ".so", ".config", ".ini" }.Contains(Path.GetExtension(file)))
+                    File.Copy(file, Path.Combine(unitA, Path.GetFileName(file)));
+            File.Copy(Path.Combine(Folder, "RBF", "V311", "TDA9_Top.rbf"), Path.Combine(unitA, "RBF", "V311", "TDA9_Top.rbf"));
+            string dbA = Path.Combine(unitA, "DataBase_TDA9.db"), ini = Path.Combine(unitA, "analyzer.ini");
+            File.Copy(MainWindow.ShippedDatabase, dbA);
+            Task3(dbA);
+            File.WriteAllText(ini, File.ReadAllText(ini).Replace("PULSE,60", "PULSE,40").Replace("PAUSE,60", "PAUSE,40"));
+
+            string db = MainWindow.CopyOfDatabase();
+            Task3(db);
+            Environment.SetEnvironmentVariable("TDA9_CHANNEL", line);
+            Form1 b = MainWindow.Open(db);
+            DTMF_Modem.Gen_Pulse_ms = DTMF_Modem.Gen_Pause_ms = 40;
+            Process a = null;
+            try
+            {
+                Assert.Equal("Внимание", MainWindow.NextMessage(() => MainWindow.Press(b, "Btn_PasStart"), DialogResult.Yes));
+                ProcessStartInfo start = new ProcessStartInfo("mono", "TDA9.Pair.exe Btn_Start");
+                start.WorkingDirectory = unitA;
+                start.UseShellExecute = false;
+                // A's output is read and dropped, so that it never waits on a full pipe.
+                start.RedirectStandardOutput = start.RedirectStandardError = true;
+                start.EnvironmentVariables["TMPDIR"] = tmp;
+                start.EnvironmentVariables["TDA9_CHANNEL"] = line;
+                DateTime started = DateTime.Now.AddSeconds(-1);
+                a = Process.Start(start);
+                a.BeginOutputReadLine();
+                a.BeginErrorReadLine();
+
+                Assert.True(MeasureTests.Wait(() => MeasureTests.Count(db, "Table_RES_CYCLE") > 0, 150000));
+                object sent = Query(dbA, "SELECT S_GUID FROM Table_TEMPLATE");
+                long id = (long)Query(db, "SELECT ID_TEMPLATE FROM Table_TEMPLATE WHERE COMMENT = 'передан от активного комплекса' AND S_GUID = @v", sent);
+                Assert.True(MeasureTests.Wait(() => Setting.curID_Template == id, 10000));
+                DateTime from = Convert.ToDateTime(Query(db, "SELECT DATETIME_START FROM Table_RES_CYCLE"), Setting.cultureRus);
+                DateTime to = Convert.ToDateTime(Query(db, "SELECT DATETIME_END FROM Table_RES_CYCLE"), Setting.cultureRus);
+                Assert.InRange(from, started, to);
+                Assert.InRange(to, from, DateTime.Now);
+
+                MainWindow.Press(b, "Btn_PasStart");
+                Assert.True(MeasureTests.Wait(() => MainWindow.Field<ToolBarButton>(b, "Btn_PasStart").ImageIndex == 21, 15000));
+            }
+            finally
+            {
+                if (a != null)
+                {
+                    a.Kill();
+                    a.WaitForExit();
+                }
+                MainWindow.Close(b);
+                Environment.SetEnvironmentVariable("TDA9_CHANNEL", null);
+                File.Delete(db);
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
