@@ -65,15 +65,21 @@ void calibrator_open(void)
     hook = -1;
 }
 
-/* The line input while the generator is off it: the noise sample plus the tone, in ADC counts of
-   the meter's range (0: +20 dBm, 1: 0 dBm, 2: -10 dBm) at the sample rate fs. */
-int16_t calibrator_tone(int16_t noise, double fs, int range)
+/* The peak, in ADC counts of the meter's range (0: +20 dBm, 1: 0 dBm, 2: -10 dBm), of a tone of
+   level_dBm on the line; the exchange (exchange.c) scales its tones with it too. */
+double line_tone_peak(double level_dBm, int range)
 {
     static const double gain_dB[3] = { 20, 0, -10 };
-    if (!on || fs <= 0) return noise;
     double scl_Vp1 = sqrt(2.0) * pow(10.0, (10.0 - 2.2185) / 20.0) / 32768.0;
-    double peak = sqrt(2.0) * pow(10.0, (level_dBm - 2.2185) / 20.0) / (scl_Vp1 * pow(10.0, gain_dB[range] / 20.0));
-    double s = noise + peak * sin(2 * M_PI * phase);
+    return sqrt(2.0) * pow(10.0, (level_dBm - 2.2185) / 20.0) / (scl_Vp1 * pow(10.0, gain_dB[range] / 20.0));
+}
+
+/* The line input while the generator is off it: the noise sample plus the tone, in ADC counts of
+   the meter's range at the sample rate fs. */
+int16_t calibrator_tone(int16_t noise, double fs, int range)
+{
+    if (!on || fs <= 0) return noise;
+    double s = noise + line_tone_peak(level_dBm, range) * sin(2 * M_PI * phase);
     phase += freq_Hz / fs;
     phase -= floor(phase);
     return s >= 32767 ? 32767 : s <= -32768 ? -32768 : (int16_t)lrint(s);

@@ -11,6 +11,7 @@
  * when the copy ends); a third copy finds no side and loops back. A side is
  *   int64  start        the first line slot the unit has sent since it last fell silent
  *   int64  written      the slot after the last one it has sent
+ *   byte   exchange[64] the unit's line as the telephone exchange keeps it (exchange.c)
  *   int16  line[RING]   what the unit sends, eight seconds of it: slot n is the sample sent at
  *                       CLOCK_MONOTONIC time n / RATE seconds, kept at index n % RING
  * in the machine's byte order. A unit holds each sample of its codec on the line for the slots of
@@ -35,7 +36,7 @@
 #define RING (8 * RATE)             /* line slots a side keeps */
 #define DELAY 0.1                   /* seconds from one side's line to the other's meter */
 
-typedef struct { int64_t start, written; int16_t line[RING]; } side;
+typedef struct { int64_t start, written; unsigned char exchange[64]; int16_t line[RING]; } side;
 
 static char path[4096];
 static int fd = -1;
@@ -104,4 +105,14 @@ int channel_line(double t, double fs, int16_t *s)
     if (slot >= written || slot < written - RING || slot < far->start) return 1;
     *s = far->line[slot % RING];
     return 0;
+}
+
+/* The bytes that the exchange (exchange.c) keeps for this unit's line (far 0) or the other unit's
+   (far 1), at time t: NULL off a channel, and for the other unit while it has sent nothing for a
+   second. */
+void *channel_exchange(double t, int far_side)
+{
+    if (!sides) return NULL;
+    if (!far_side) return own->exchange;
+    return __atomic_load_n(&far->written, __ATOMIC_ACQUIRE) >= (int64_t)((t - 1) * RATE) ? far->exchange : NULL;
 }

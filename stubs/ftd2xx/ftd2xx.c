@@ -16,7 +16,8 @@
  *     line's noise floor, random samples of -1, 0 and +1 (the noise signal reads about -92 dBm
  *     in the -10 dBm range), with the tone of the outside calibrator while it is on (calibrator.c).
  *     With the setting TDA9_CHANNEL the line goes to another copy of the program instead
- *     (channel.c): what this box sends, the other's ADC takes, and back.
+ *     (channel.c): what this box sends, the other's ADC takes, and back. With the setting
+ *     TDA9_EXCHANGE a telephone exchange is at the other end of the line (exchange.c).
  *
  * Low pins: bit0 SCL, bit1 SDA out, bit2 SDA in (nCONFIG while it is driven as an output),
  * bit3 nSTATUS, bit4 CONF_DONE, bit6 board power. High pins: bit3 reads 1 while the board is
@@ -42,7 +43,9 @@
  *       loop (off hook); 41 line status (0 = idle); 47 dial state (0 = ready); line measurement
  *       read from 48: status (bit 0x80 = offline), voltage code (high, low), current code
  *       (high, low). The line gives 48 V on hook, 8 V and 30 mA off hook, or the outside
- *       calibrator's voltage and current while it is on.
+ *       calibrator's voltage and current while it is on. With the exchange (exchange.c) the
+ *       line status, register 42 (the rings after which the module answers) and the pulse
+ *       dialling (43-46 and 48 on, 47 its state) work, and the line rings.
  * Other registers are plain memory that reads back what was written (power-on value 0). The
  * devices that CommonData names are among these: Ext1Control 16, ExtDevice 42, TDA9Control 94.
  */
@@ -114,7 +117,7 @@ void calibrator_line(int off_hook, double *u, double *i_mA);
 
 /* The line's noise floor while the generator is off it: -1, 0 or +1 (xorshift). */
 static uint32_t noise_state = 2463534242u;
-static int16_t line_noise(void)
+int16_t line_noise(void)
 {
     noise_state ^= noise_state << 13; noise_state ^= noise_state >> 17; noise_state ^= noise_state << 5;
     return (int16_t)(noise_state % 3) - 1;
@@ -128,6 +131,11 @@ static double since(const struct timespec *t)
 }
 
 int channel_line(double t, double fs, int16_t *s);   /* channel.c: two units on one line */
+/* exchange.c: a telephone exchange on the line */
+void exchange_open(uint8_t *pstn_regs);
+void exchange_write(int reg, uint8_t v);
+int16_t exchange_line(double t, double fs, int16_t sent, int16_t heard, int range);
+void exchange_ringing(double *u);
 
 static void restart_clock(void) { clock_gettime(CLOCK_MONOTONIC, &t0); produced = 0; }
 
@@ -162,7 +170,10 @@ static void stream_update(int force)
             if (s == 32767 || s == -32768) dac_ovl = 1;
         }
         if (!out_on) s = line_noise();
-        if (channel_line(t0.tv_sec + t0.tv_nsec / 1e9 + produced / fs, fs, &s)) s = line_noise();
+        double t = t0.tv_sec + t0.tv_nsec / 1e9 + produced / fs;
+        int16_t sent = s;
+        if (channel_line(t, fs, &s)) s = line_noise();
+        s = exchange_line(t, fs, sent, s, input_range());
         if (!out_on) s = calibrator_tone(s, fs, input_range());
         if (s == 32767 || s == -32768) adc_ovl = 1;
         if (rx->len + 2 <= rx->cap) { q_push(rx, (uint8_t)s); q_push(rx, (uint8_t)(s >> 8)); }
@@ -205,6 +216,7 @@ static void line_measure(void)
 {
     int off_hook = dev95.reg[40] & 0x10;
     double u = off_hook ? 8.0 : 48.0, i_mA = off_hook ? 30.0 : 0.0;
+    exchange_ringing(&u);
     calibrator_line(off_hook, &u, &i_mA);
     int cu = (int)(u / 0.006289308 + 15941 + 0.5);
     int ci = (int)((i_mA - u / 0.6) / 8.3337e-3 + 19999 + 0.5);
@@ -248,6 +260,7 @@ static uint8_t reg_read(regdev *d, int reg)
         int a = ch[1].rx.len / UNIT, f = dac.len / UNIT;
         return (a > 3 ? 3 : a) | (f > 3 ? 3 : f) << 2 | adc_ovl << 4 | dac_ovl << 5;
     }
+    if (d == &dev95 && reg >= 40 && reg <= 47) stream_update(1);
     if (d == &dev95 && reg >= 48 && reg <= 52) line_measure();
     return d->reg[reg];
 }
@@ -258,6 +271,7 @@ static void reg_write(regdev *d, int reg, uint8_t v)
     uint8_t old = d->reg[reg];
     if (d == &dev42 && reg == 6) return;
     d->reg[reg] = v;
+    if (d == &dev95) exchange_write(reg, v);
     if (d == &dev42 && reg == 5) {
         if (!(old & 1) && (v & 1)) set_rate_from_regs();
         if (v & 0x10) adc_ovl = 0;
@@ -424,6 +438,7 @@ uint32_t FT_Open(int index, uint32_t *handle)
         q_init(&c->rx, FIFO_SIZE);
         if (index == 1) stream_update(1), c->rx.len = 0;
         calibrator_open();
+        exchange_open(dev95.reg);
         *handle = index + 1;
         st = FT_OK;
     }
