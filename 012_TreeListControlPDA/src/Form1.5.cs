@@ -398,15 +398,14 @@ namespace TreeListControl_PDA
                         CalculateDistance(item, param);
                     }
 
-                    // Called before item.Tag is set, so it must take the parameter from the
-                    // argument rather than from the item.
-                    UpdateAdress(ParentItem, item, param);
-
                     item.Tag = param;
                     // The item is registered here before the check on ParamValues[17]. So when
                     // this row is parameter 17 itself, curTask is updated from its own value right
                     // away.
                     Setting.ParamValues[param.id_Param] = param;
+
+                    // Called once the parameter is registered, so the address line includes it.
+                    UpdateAdress(ParentItem, item, param);
 
                     // Colours are set after the item is added because the background is looked up
                     // by item.Level.
