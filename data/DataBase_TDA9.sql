@@ -426,7 +426,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 16, 0, 2, 1, '', '', '', '', 0, 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 31, 0, 3, 1, '00ч00м-23ч59м', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 33, 0, 4, 1, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 35, 0, 5, 1, '1', '1', '9999', '1', 0, 1, 1, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 13, 0, 6, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 13, 0, 6, 0, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 14, 0, 7, 0, '', '', '', '', 0, 1, 1, 0);
 -- сигналы задачи 4
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 58, 4, 1, 0, '1', '', '', '', 3, 2, 2, 0);
@@ -615,5 +615,312 @@ INSERT INTO Table_MASK VALUES (2, 'Шум: нижняя граница', 'Спе
 -- Привязка масок (ID_TASK, ID_SIGNAL, ID_PARAM, ID_MASK, ID_SORT)
 INSERT INTO Table_TASK_PARAM_MASK VALUES (4, 203, 7, 1, 1);
 INSERT INTO Table_TASK_PARAM_MASK VALUES (4, 203, 7, 2, 2);
+
+-- ---------------------------------------------------------------------------------------------
+-- issue 20, линия ТфОП и вызовы через станцию: занятие и освобождение линии, ответ станции,
+-- набор номера, СКПВ и ответ вызываемого (TDA5G, TDA9, АО), занято, отбой, входящий вызов, СПВ
+INSERT INTO Table_TASK VALUES (1, 'Нормирование вызова');
+INSERT INTO Table_TASK VALUES (2, 'Вызов на занятый номер');
+INSERT INTO Table_TASK VALUES (30, 'Ответ на вызов');
+INSERT OR IGNORE INTO Table_TASK VALUES (8, 'Нормирование вызова TDA9');
+
+-- сигналы
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (263, 'Занятие линии', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (308, 'Освобождение линии', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (269, 'Ответ станции', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (272, 'Набор номера', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (275, 'СКПВ и ответ TDA5G', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (895, 'СКПВ и ответ TDA9', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (405, 'СКПВ и ответ АО', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (278, 'Занято', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (281, 'Отбой', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (400, 'Входящий вызов', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (933, 'Разговорный тракт с вызовом СПВ', 1, 2, '=', '', '', 2);
+-- их фазы
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (264, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (309, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (270, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (273, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (276, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (896, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (406, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (279, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (282, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (401, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (934, 'Настройки', 0, 0, '', '', '', 2);
+-- их списки параметров измерения (разделы результатов)
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (265, 'Занятие линии', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (310, 'Освобождение линии', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (271, 'Ответ станции', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (274, 'Набор номера', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (277, 'СКПВ и ответ TDA5G', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (897, 'СКПВ и ответ TDA9', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (407, 'СКПВ и ответ АО', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (280, 'Занято', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (283, 'Отбой', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (402, 'Входящий вызов', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (935, 'Разговорный тракт с вызовом СПВ', 0, 0, '', '', '', 2);
+-- статистика вызовов в результатах (Form1: разделы 500-502 протокола)
+INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (500, 'Статистика вызовов', 0, 0, '', '', '', 2);
+INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (501, 'Результат вызова', 0, 0, '', '', '', 2);
+-- ответный тон АО (405): частота, наименьший уровень, длительность
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (408, 'Уровень тона АО, дБм', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (409, 'Частота тона АО, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (410, 'Длительность тона АО, с', 2, 9, '=', '', '0.00', 2);
+-- номер, который набирает 272 в задачах 1-3: адрес входящего (Б) из полей 181-187 (Form1.CalculateAddress)
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (181, 'Номер абонента', 0, 1, '=', '', '', 0);
+-- набор номера (272): импульсный (750) и тональный (770), номер - адрес входящего (Б)
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (750, 'Импульсный набор', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (752, 'Период импульсов, мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (753, 'Отношение разрыв/замыкание', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (754, 'Пауза перед цифрой, мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (755, 'Удержание линии (,), мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (770, 'Тональный набор (T)', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (772, 'Уровень НЧ, дБм', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (773, 'Уровень ВЧ, дБм', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (774, 'Частота НЧ 1, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (775, 'Частота НЧ 2, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (776, 'Частота НЧ 3, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (777, 'Частота НЧ 4, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (778, 'Частота ВЧ 1, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (779, 'Частота ВЧ 2, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (780, 'Частота ВЧ 3, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (781, 'Частота ВЧ 4, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (782, 'Длительность тона, мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (783, 'Пауза, мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (784, 'Удержание линии (,), мс', 1, 9, '=', '', '0', 2);
+
+-- сигналы задач: 1 - исходящий вызов по линии; 2 - вызов на занятый номер; 3 и 8 - вызов комплекса
+-- TDA9 (выключены: задача 3 - канал между комплексами); 30 - пассивный ответ на вызов
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 263, 1, 1, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 308, 1, 3, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 933, 1, 2, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 269, 1, 4, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 272, 1, 5, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 275, 1, 6, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 405, 1, 7, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 278, 1, 8, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 281, 1, 9, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 269, 2, 1, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 272, 2, 2, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 278, 2, 3, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 269, 3, 2, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 272, 3, 3, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 895, 3, 4, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 281, 3, 5, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 269, 8, 2, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 272, 8, 3, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 895, 8, 4, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 281, 8, 5, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 400, 30, 1, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 281, 30, 2, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (5, 181, 1, 4, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (5, 181, 2, 4, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (5, 181, 3, 4, 1, '', '', '', '', 0, 1, 1, 0);
+-- фаза (длительность, с) и список параметров каждого сигнала, во всех задачах
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (263, 264, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (263, 265, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (264, 61, 0, 1, 1, '9', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (308, 309, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (308, 310, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (309, 61, 0, 1, 1, '9', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (269, 270, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (269, 271, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (270, 61, 0, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (272, 273, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (272, 274, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (272, 750, 0, 3, 0, '', '', '', '', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (272, 770, 0, 4, 0, '', '', '', '', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (273, 61, 0, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (750, 752, 0, 1, 1, '100', '10', '1000', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (750, 753, 0, 2, 1, '1.5', '0.5', '3', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (750, 754, 0, 3, 1, '700', '0', '2550', '10', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (750, 755, 0, 4, 1, '3000', '0', '30000', '100', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 772, 0, 1, 1, '-10', '-60', '0', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 773, 0, 2, 1, '-8', '-60', '0', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 774, 0, 3, 1, '697', '300', '3400', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 775, 0, 4, 1, '770', '300', '3400', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 776, 0, 5, 1, '852', '300', '3400', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 777, 0, 6, 1, '941', '300', '3400', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 778, 0, 7, 1, '1209', '300', '3400', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 779, 0, 8, 1, '1336', '300', '3400', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 780, 0, 9, 1, '1477', '300', '3400', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 781, 0, 10, 1, '1633', '300', '3400', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 782, 0, 11, 1, '80', '30', '513', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 783, 0, 12, 1, '70', '30', '513', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (770, 784, 0, 13, 1, '3000', '0', '30000', '100', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (275, 276, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (275, 277, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (276, 61, 0, 1, 1, '15', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (895, 896, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (895, 897, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (896, 61, 0, 1, 1, '30', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (405, 406, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (405, 407, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (406, 61, 0, 1, 1, '40', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (406, 409, 0, 2, 1, '1000', '650', '1100', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (406, 408, 0, 3, 1, '-30', '-60', '0', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (406, 410, 0, 4, 1, '1', '0.2', '5', '0.01', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (278, 279, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (278, 280, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (279, 61, 0, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (281, 282, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (281, 283, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (282, 61, 0, 1, 1, '2', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (400, 401, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (400, 402, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (401, 61, 0, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (933, 934, 0, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (933, 935, 0, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (934, 61, 0, 1, 1, '20', '1', '86399', '1', 0, 1, 2, 0);
+-- статистика вызовов задачи 1 и результат вызова задачи 30 (пассивный старт вызовы не считает):
+-- в параметрах измерений шаблона (13) и в результатах (6)
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (13, 500, 1, 1, 0, '', '', '', '', 4, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (13, 501, 1, 2, 0, '', '', '', '', 4, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (13, 501, 30, 1, 0, '', '', '', '', 4, 1, 2, 0);
+-- результаты (6): списки параметров сигналов задач и статистика вызовов
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 500, 1, 1, 0, '', '', '', '', 4, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 501, 1, 2, 0, '', '', '', '', 4, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 265, 1, 3, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 310, 1, 4, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 935, 1, 5, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 271, 1, 6, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 274, 1, 7, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 277, 1, 8, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 407, 1, 9, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 280, 1, 10, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 283, 1, 11, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 271, 2, 1, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 274, 2, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 280, 2, 3, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 271, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 274, 3, 3, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 897, 3, 4, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 283, 3, 5, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 271, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 274, 8, 3, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 897, 8, 4, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 283, 8, 5, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 501, 30, 1, 0, '', '', '', '', 4, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 402, 30, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 283, 30, 3, 0, '', '', '', '', 1, 1, 2, 0);
+
+-- результаты измерителей линии и вызова (SIGNATURE - имя Calc.SetResult); TYPE_STAT 1 - статистика цикла
+INSERT INTO Table_MEAS_PARAM VALUES (400, 'Напряжение TG', 'В', 0, 9, '-150', '150', '0.1', '', '', 1, 0, 'TG_V', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (401, 'Напряжение RG', 'В', 0, 9, '-150', '150', '0.1', '', '', 1, 0, 'RG_V', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (402, 'Напряжение RT', 'В', 0, 9, '-150', '150', '0.1', '', '', 1, 0, 'RT_V', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (403, 'Ток шлейфа', 'мА', 0, 9, '-150', '150', '0.1', '', '', 1, 0, 'I_mA', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (404, 'Задержка ответа станции', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'OS_Delay_s', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (405, 'Частота ответа станции', 'Гц', 0, 9, '0', '3400', '1', '', '', 1, 0, 'OS_Freq_Hz', '0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (406, 'Уровень ответа станции', 'дБм', 0, 9, '-70', '20', '0.1', '', '', 1, 0, 'OS_Signal_dBm', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (407, 'Сигнал/шум ответа станции', 'дБ', 0, 9, '0', '100', '0.1', '', '', 1, 0, 'OS_SNR_dB', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (408, 'Время', 'с', 0, 9, '0', '86400', '0.1', '', '', 1, 0, 'Timer_s', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (409, 'Задержка СКПВ', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'SKPV_Delay_s', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (410, 'Частота СКПВ', 'Гц', 0, 9, '0', '3400', '1', '', '', 1, 0, 'SKPV_Freq_Hz', '0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (411, 'Уровень СКПВ', 'дБм', 0, 9, '-70', '20', '0.1', '', '', 1, 0, 'SKPV_Signal_dBm', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (412, 'Посылка СКПВ', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'SKPV_Pulse1_s', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (413, 'Период СКПВ', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'SKPV_Period_s', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (414, 'Задержка тона АО', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'AO_Delay_s', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (415, 'Частота тона АО', 'Гц', 0, 9, '0', '3400', '1', '', '', 1, 0, 'AO_Freq_Hz', '0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (416, 'Уровень тона АО', 'дБм', 0, 9, '-70', '20', '0.1', '', '', 1, 0, 'AO_Signal_dBm', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (417, 'Длительность тона АО', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'AO_Pulse1_s', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (418, 'Задержка сигнала Занято', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'Busy_Delay_s', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (419, 'Время отключения', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'Tm_DisConnect', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (420, 'Частота сигнала Занято', 'Гц', 0, 9, '0', '3400', '1', '', '', 1, 0, 'Busy_Freq_Hz', '0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (421, 'Уровень сигнала Занято', 'дБм', 0, 9, '-70', '20', '0.1', '', '', 1, 0, 'Busy_Signal_dBm', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (422, 'Период сигнала Занято', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'Busy_Period_s', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (423, 'Результат вызова', '', 2, 0, '', '', '', '', '', 1, 1, 'Result_Call', '', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (424, 'Напряжение при вызове', 'В', 0, 9, '-150', '150', '0.1', '', '', 1, 0, 'RT_CALL_V', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (425, 'Напряжение между посылками', 'В', 0, 9, '-150', '150', '0.1', '', '', 1, 0, 'RT_LINE_V', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (426, 'Вызывное напряжение', 'В', 0, 9, '0', '200', '0.1', '', '', 1, 0, 'Ampl_U_V', '0.0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (427, 'Период посылок вызова', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'SPV_Period_s', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (428, 'Посылка вызова', 'с', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'SPV_Pulse_s', '0.00', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (429, 'Вызовов', '', 0, 9, '0', '100000', '1', '', '', 1, 1, 'Count_Calls_cnt', '0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (430, 'Состоялось', '', 0, 9, '0', '100000', '1', '', '', 1, 1, 'Count_AccessCalls_cnt', '0', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (431, 'Потеряно', '', 0, 9, '0', '100000', '1', '', '', 1, 1, 'Count_LossCalls_cnt', '0', 3, '', '', 1);
+
+-- параметры измерений сигналов задач (ID, ID_TASK, ID_SIGNAL, ID_PARAM, ID_RESULT, ID_SORT, ...)
+-- задача 1
+INSERT INTO Table_TASK_MEASPARAM VALUES (400, 1, 263, 400, 265, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (401, 1, 263, 401, 265, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (402, 1, 263, 402, 265, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (403, 1, 308, 400, 310, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (404, 1, 308, 401, 310, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (405, 1, 308, 402, 310, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (406, 1, 308, 403, 310, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (407, 1, 933, 424, 935, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (408, 1, 933, 425, 935, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (409, 1, 933, 426, 935, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (410, 1, 933, 2, 935, 4, 2, '30', '20');
+INSERT INTO Table_TASK_MEASPARAM VALUES (411, 1, 933, 427, 935, 5, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (412, 1, 933, 428, 935, 6, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (413, 1, 269, 404, 271, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (414, 1, 269, 405, 271, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (415, 1, 269, 406, 271, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (416, 1, 269, 407, 271, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (417, 1, 272, 408, 274, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (418, 1, 275, 409, 277, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (419, 1, 275, 410, 277, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (420, 1, 275, 411, 277, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (421, 1, 275, 412, 277, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (422, 1, 275, 413, 277, 5, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (423, 1, 405, 409, 407, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (424, 1, 405, 410, 407, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (425, 1, 405, 411, 407, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (426, 1, 405, 412, 407, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (427, 1, 405, 413, 407, 5, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (428, 1, 405, 414, 407, 6, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (429, 1, 405, 415, 407, 7, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (430, 1, 405, 416, 407, 8, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (431, 1, 405, 417, 407, 9, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (432, 1, 278, 418, 280, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (433, 1, 278, 419, 280, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (434, 1, 278, 420, 280, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (435, 1, 278, 421, 280, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (436, 1, 278, 422, 280, 5, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (437, 1, 500, 429, 500, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (438, 1, 500, 430, 500, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (439, 1, 500, 431, 500, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (440, 1, 501, 423, 501, 1, 2, 'not use', 'not use');
+-- задача 2
+INSERT INTO Table_TASK_MEASPARAM VALUES (441, 2, 269, 404, 271, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (442, 2, 269, 405, 271, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (443, 2, 269, 406, 271, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (444, 2, 269, 407, 271, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (445, 2, 272, 408, 274, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (446, 2, 278, 418, 280, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (447, 2, 278, 419, 280, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (448, 2, 278, 420, 280, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (449, 2, 278, 421, 280, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (450, 2, 278, 422, 280, 5, 2, 'not use', 'not use');
+-- задачи 3 и 8
+INSERT INTO Table_TASK_MEASPARAM VALUES (451, 3, 269, 404, 271, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (452, 3, 269, 405, 271, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (453, 3, 269, 406, 271, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (454, 3, 269, 407, 271, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (455, 3, 272, 408, 274, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (456, 3, 895, 409, 897, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (457, 3, 895, 410, 897, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (458, 3, 895, 411, 897, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (459, 3, 895, 412, 897, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (460, 3, 895, 413, 897, 5, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (461, 8, 269, 404, 271, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (462, 8, 269, 405, 271, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (463, 8, 269, 406, 271, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (464, 8, 269, 407, 271, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (465, 8, 272, 408, 274, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (466, 8, 895, 409, 897, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (467, 8, 895, 410, 897, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (468, 8, 895, 411, 897, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (469, 8, 895, 412, 897, 4, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (470, 8, 895, 413, 897, 5, 2, 'not use', 'not use');
+-- задача 30
+INSERT INTO Table_TASK_MEASPARAM VALUES (471, 30, 400, 408, 402, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (472, 30, 501, 423, 501, 1, 2, 'not use', 'not use');
+-- отбой (281): время шага во всех его задачах
+INSERT INTO Table_TASK_MEASPARAM VALUES (473, 1, 281, 408, 283, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (474, 3, 281, 408, 283, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (475, 8, 281, 408, 283, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (476, 30, 281, 408, 283, 1, 2, 'not use', 'not use');
 
 COMMIT;
