@@ -20,7 +20,7 @@ namespace TDA9.Tests
         static readonly string Protocol = Path.Combine(Folder, "Protocol");
 
         readonly string db = MainWindow.CopyOfDatabase();
-        readonly string[] protocols = Directory.Exists(Protocol) ? Directory.GetDirectories(Protocol) : null;
+        readonly string[] protocols = Protocols();
         readonly Form1 f;
 
         public MeasureTests()
@@ -38,7 +38,17 @@ namespace TDA9.Tests
             MainWindow.Close(f);
             File.Delete(db);
             File.Delete(Path.Combine(Folder, "waveOut.wav"));
-            // The protocols of the runs.
+            DeleteProtocolsSince(protocols);
+        }
+
+        // The protocol folders beside the program, and the removal of those that runs added since.
+        internal static string[] Protocols()
+        {
+            return Directory.Exists(Protocol) ? Directory.GetDirectories(Protocol) : null;
+        }
+
+        internal static void DeleteProtocolsSince(string[] protocols)
+        {
             if (protocols == null && Directory.Exists(Protocol))
                 Directory.Delete(Protocol, true);
             else if (protocols != null)
@@ -90,7 +100,7 @@ namespace TDA9.Tests
             return done();
         }
 
-        static float Number(string row)
+        internal static float Number(string row)
         {
             return float.Parse(row.Substring(row.IndexOf('=') + 1), Setting.cultureRus);
         }

@@ -17,7 +17,7 @@ namespace TDA9.Tests
     {
         static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
 
-        static object Query(string database, string sql, object value = null)
+        internal static object Query(string database, string sql, object value = null)
         {
             using (SqliteConnection c = new SqliteConnection("Data Source=" + database))
             {
@@ -33,6 +33,43 @@ namespace TDA9.Tests
             Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = '3' WHERE ID_CHILD_PARAM = 17");
         }
 
+        // The active unit A in a folder of its own under dir: a copy of the program with the
+        // shipped database (returned in database), DTMF modem tones of 40 ms (this process's are
+        // set once its window is open).
+        internal static string SecondUnit(string dir, out string database)
+        {
+            string unitA = Path.Combine(dir, "A");
+            Directory.CreateDirectory(Path.Combine(dir, "tmp"));
+            Directory.CreateDirectory(Path.Combine(unitA, "RBF", "V311"));
+            foreach (string file in Directory.GetFiles(Folder))
+                if (new[] { ".exe", ".dll", ".so", ".config", ".ini" }.Contains(Path.GetExtension(file)))
+                    File.Copy(file, Path.Combine(unitA, Path.GetFileName(file)));
+            File.Copy(Path.Combine(Folder, "RBF", "V311", "TDA9_Top.rbf"), Path.Combine(unitA, "RBF", "V311", "TDA9_Top.rbf"));
+            string ini = Path.Combine(unitA, "analyzer.ini");
+            database = Path.Combine(unitA, "DataBase_TDA9.db");
+            File.Copy(MainWindow.ShippedDatabase, database);
+            File.WriteAllText(ini, File.ReadAllText(ini).Replace("PULSE,60", "PULSE,40").Replace("PAUSE,60", "PAUSE,40"));
+            return unitA;
+        }
+
+        // A's program started from its folder, on the channel line, pressing the button; with the
+        // exchange's setting when one is given.
+        internal static Process Start(string unitA, string line, string button, string exchange = null)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "TDA9.Pair.exe " + button);
+            start.WorkingDirectory = unitA;
+            start.UseShellExecute = false;
+            // A's output is read and dropped, so that it never waits on a full pipe.
+            start.RedirectStandardOutput = start.RedirectStandardError = true;
+            start.EnvironmentVariables["TMPDIR"] = Path.Combine(Path.GetDirectoryName(unitA), "tmp");
+            start.EnvironmentVariables["TDA9_CHANNEL"] = line;
+            if (exchange != null) start.EnvironmentVariables["TDA9_EXCHANGE"] = exchange;
+            Process a = Process.Start(start);
+            a.BeginOutputReadLine();
+            a.BeginErrorReadLine();
+            return a;
+        }
+
         // J12: A's session reaches B, which lacks A's template: B asks for it, inserts it as sent
         // by the active unit, saves its cycle (from the start A sent, by its own clock since) and
         // loads the template.
@@ -40,17 +77,9 @@ namespace TDA9.Tests
         public void ThePassiveUnitTakesTheSessionAndTemplateOfTheActiveUnitOverTheChannel()
         {
             string dir = Path.Combine(Path.GetTempPath(), "tda9-pair-" + Guid.NewGuid().ToString("N"));
-            string unitA = Path.Combine(dir, "A"), tmp = Path.Combine(dir, "tmp"), line = Path.Combine(dir, "line");
-            Directory.CreateDirectory(tmp);
-            Directory.CreateDirectory(Path.Combine(unitA, "RBF", "V311"));
-            foreach (string file in Directory.GetFiles(Folder))
-                if (new[] { ".exe", ".dll", ".so", ".config", ".ini" }.Contains(Path.GetExtension(file)))
-                    File.Copy(file, Path.Combine(unitA, Path.GetFileName(file)));
-            File.Copy(Path.Combine(Folder, "RBF", "V311", "TDA9_Top.rbf"), Path.Combine(unitA, "RBF", "V311", "TDA9_Top.rbf"));
-            string dbA = Path.Combine(unitA, "DataBase_TDA9.db"), ini = Path.Combine(unitA, "analyzer.ini");
-            File.Copy(MainWindow.ShippedDatabase, dbA);
+            string line = Path.Combine(dir, "line"), dbA;
+            string unitA = SecondUnit(dir, out dbA);
             Task3(dbA);
-            File.WriteAllText(ini, File.ReadAllText(ini).Replace("PULSE,60", "PULSE,40").Replace("PAUSE,60", "PAUSE,40"));
 
             string db = MainWindow.CopyOfDatabase();
             Task3(db);
@@ -61,17 +90,8 @@ namespace TDA9.Tests
             try
             {
                 Assert.Equal("Внимание", MainWindow.NextMessage(() => MainWindow.Press(b, "Btn_PasStart"), DialogResult.Yes));
-                ProcessStartInfo start = new ProcessStartInfo("mono", "TDA9.Pair.exe Btn_Start");
-                start.WorkingDirectory = unitA;
-                start.UseShellExecute = false;
-                // A's output is read and dropped, so that it never waits on a full pipe.
-                start.RedirectStandardOutput = start.RedirectStandardError = true;
-                start.EnvironmentVariables["TMPDIR"] = tmp;
-                start.EnvironmentVariables["TDA9_CHANNEL"] = line;
                 DateTime started = DateTime.Now.AddSeconds(-1);
-                a = Process.Start(start);
-                a.BeginOutputReadLine();
-                a.BeginErrorReadLine();
+                a = Start(unitA, line, "Btn_Start");
 
                 Assert.True(MeasureTests.Wait(() => MeasureTests.Count(db, "Table_RES_CYCLE") > 0, 150000));
                 object sent = Query(dbA, "SELECT S_GUID FROM Table_TEMPLATE");
