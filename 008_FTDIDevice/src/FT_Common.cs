@@ -306,10 +306,10 @@ namespace FTDI_Device
 			SetI2C_Value(dev, reg, val);
 		}
 
-		// Реле К6 (обход ФНЧ2)
+		// Реле К6 (обход ФНЧ2): бит 0x20 регистра реле, остальные реле фазы остаются
 		public static void CmdSetRelayK6(int dev, int reg, int val)
 		{
-			SetI2C_Value(dev, reg, val);
+			SetI2C_Value(dev, reg, (GetI2C_Value(dev, reg) & ~(int)TDA9_U.bypass) | val);
 		}
 		#endregion
 

@@ -11,7 +11,9 @@
  *   index 1 (channel B): the sample stream, raw 16-bit little-endian mono samples both ways.
  *     Bytes written go to the DAC FIFO; ADC samples come back in real time at the sample rate
  *     set in the codec registers: while the DAC runs, each tick plays the next DAC sample and
- *     the ADC takes it back (loopback), otherwise the ADC hears silence. The generator switch
+ *     the ADC takes what the line on the jack brings back of it in the meter's input range
+ *     (line.c), otherwise the ADC hears silence. When the DAC starts, its first sample comes
+ *     DAC_LEAD ticks into the ADC's stream since the FIFO reset. The generator switch
  *     (device 16, register 200, bit 0) takes the output off the line: the ADC then hears the
  *     line's noise floor, random samples of -1, 0 and +1 (the noise signal reads about -92 dBm
  *     in the -10 dBm range), with the tone of the outside calibrator while it is on (calibrator.c).
@@ -35,7 +37,9 @@
  *       power rails as 16-bit words (low byte first) from register 112 on, two registers a rail
  *       in the order of POWER_STATE_Enum: millivolts, except AKB (charge %), POWER_STATUS
  *       (status byte: external supply, battery in norm, charged) and FM_ISO_PW_ON (1 = on).
- *   94  line module LL: 37-38 MCU version, 90-93 serial number and hardware version.
+ *   94  line module LL: 37-38 MCU version, 90-93 serial number and hardware version; 40 relays,
+ *       bit 0x20 relay K6 (the second low-pass filter bypassed: the 0 dBm and -10 dBm ranges),
+ *       on at power-on.
  *   95  PSTN module: 37-38, 90-93 as above (hardware H3.21); 40 relays, bit 0x10 closes the
  *       loop (off hook); 41 line status (0 = idle); 47 dial state (0 = ready); line measurement
  *       read from 48: status (bit 0x80 = offline), voltage code (high, low), current code
@@ -62,6 +66,7 @@
 #define UNIT 240000                 /* status fill unit, bytes */
 #define FIFO_SIZE (4 * UNIT)        /* DAC FIFO and ADC queue, bytes */
 #define EEPROM_SIZE 4096
+#define DAC_LEAD 256                /* ADC ticks from the FIFO reset to the DAC's first sample */
 
 typedef struct { uint8_t *d; uint32_t cap, head, len; } queue;
 
@@ -101,7 +106,7 @@ static int scl = 1, sda = 1;
 /* stream */
 static double fs;
 static struct timespec t0, t_sent;
-static uint64_t produced;
+static uint64_t produced, dac_from;   /* ticks since the clock (re)started; the tick of the DAC's first sample */
 static queue dac;
 static int adc_ovl, dac_ovl;
 
@@ -109,6 +114,8 @@ static int adc_ovl, dac_ovl;
 void calibrator_open(void);
 int16_t calibrator_tone(int16_t noise, double fs, int range);
 void calibrator_line(int off_hook, double *u, double *i_mA);
+/* The line on the jack while the generator is on it (line.c). */
+int16_t line_adc(int16_t s, uint64_t tick, double fs, int range);
 
 /* The line's noise floor while the generator is off it: -1, 0 or +1 (xorshift). */
 static uint32_t noise_state = 2463534242u;
@@ -125,7 +132,7 @@ static double since(const struct timespec *t)
     return (n.tv_sec - t->tv_sec) + (n.tv_nsec - t->tv_nsec) / 1e9;
 }
 
-static void restart_clock(void) { clock_gettime(CLOCK_MONOTONIC, &t0); produced = 0; }
+static void restart_clock(void) { clock_gettime(CLOCK_MONOTONIC, &t0); produced = dac_from = 0; }
 
 static void set_rate_from_regs(void)
 {
@@ -152,12 +159,13 @@ static void stream_update(int force)
     for (; produced < due; produced++) {
         if (rx->len + 2 > rx->cap && (!dac_run || dac.len < 2)) { produced = due; break; }
         int16_t s = 0;
-        if (dac_run && dac.len >= 2) {
+        if (dac_run && produced >= dac_from && dac.len >= 2) {
             uint8_t lo = q_pop(&dac);
             s = (int16_t)(lo | q_pop(&dac) << 8);
             if (s == 32767 || s == -32768) dac_ovl = 1;
         }
         if (!out_on) s = calibrator_tone(line_noise(), fs, input_range());
+        else s = line_adc(s, produced, fs, input_range());
         if (s == 32767 || s == -32768) adc_ovl = 1;
         if (rx->len + 2 <= rx->cap) { q_push(rx, (uint8_t)s); q_push(rx, (uint8_t)(s >> 8)); }
     }
@@ -179,6 +187,7 @@ static void modules_reset(void)
     id(&dev93, 86, 1, 1, 0); id(&dev93, 90, 1, 1, 0); id(&dev93, 96, 1, 1, 0); id(&dev93, 102, 1, 1, 0); id(&dev93, 108, 1, 1, 0);
     for (int i = 0; i < 17; i++) put16(&dev93, 112 + 2 * i, rails[i]);
     dev94.reg[37] = 1; dev94.reg[38] = 0; id(&dev94, 90, 1, 1, 0);
+    dev94.reg[40] = 0x20;                                        /* K6: the 0 dBm range */
     dev95.reg[37] = 1; dev95.reg[38] = 0; id(&dev95, 90, 1, 3, 21);
 }
 
@@ -235,6 +244,14 @@ static regdev *find_dev(int addr)
     return NULL;
 }
 
+/* A register as the device holds it (0 while the board is off), for line.c. */
+uint8_t box_register(int addr, int reg)
+{
+    for (int i = 0; i < 5; i++)
+        if (devs[i]->addr == addr) return powered ? devs[i]->reg[reg] : 0;
+    return 0;
+}
+
 static uint8_t reg_read(regdev *d, int reg)
 {
     if (d == &dev42 && reg == 6) {
@@ -256,6 +273,13 @@ static void reg_write(regdev *d, int reg, uint8_t v)
         if (!(old & 1) && (v & 1)) set_rate_from_regs();
         if (v & 0x10) adc_ovl = 0;
         if (v & 0x20) dac_ovl = 0;
+    }
+    if (d == &dev42 && reg == 10 && (v & 1) && !(old & 1)) {   /* the DAC starts DAC_LEAD ticks in */
+        ch[1].rx.len = 0;
+        restart_clock();
+        t0.tv_nsec -= (long)(DAC_LEAD / fs * 1e9);
+        if (t0.tv_nsec < 0) t0.tv_nsec += 1000000000, t0.tv_sec--;
+        dac_from = DAC_LEAD;
     }
     if (d == &dev42 && reg == 10 && (v & 2)) {
         d->reg[10] = 0;
