@@ -328,7 +328,7 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (13, 'Параметры измере�
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (14, 'Сигналы', 0, 0, '', '', '', 1);
 -- параметры шаблона
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (16, 'Оператор связи', 0, 1, '=', '', '', 1);
-INSERT INTO Table_CYCLE_PARAM_SETT VALUES (17, 'Задача', 1, 2, '=', '14;6;', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (17, 'Задача', 1, 2, '=', '13;14;6;', '', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (31, 'Интервал запуска', 5, 11, '=', '', '{0:00}ч{1:00}м', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (33, 'Сообщение оператору', 0, 1, '=', '', '', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (35, 'Число измерений', 1, 9, '=', '', '0', 1);
@@ -426,7 +426,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 16, 0, 2, 1, '', '', '', '', 0, 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 31, 0, 3, 1, '00ч00м-23ч59м', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 33, 0, 4, 1, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 35, 0, 5, 1, '1', '1', '9999', '1', 0, 1, 1, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 13, 0, 6, 1, '', '', '', '', 0, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 13, 0, 6, 0, '', '', '', '', 0, 1, 1, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (3, 14, 0, 7, 0, '', '', '', '', 0, 1, 1, 0);
 -- сигналы задачи 4
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 58, 4, 1, 0, '1', '', '', '', 3, 2, 2, 0);
@@ -545,12 +545,12 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 872, 3, 1, 0, '', '', '', '', 1,
 
 -- Параметры измерений (ID_PARAM, NAME, DIMENSION, TYPE_PARAM, ID_TYPE_EDIT, MIN_VAL, MAX_VAL, DELTA, X_MIN_VAL, X_MAX_VAL,
 --                      SIZE, TYPE_STAT, SIGNATURE, FORMAT_VAL, LIST_FLAG_STATE, LIST_SETT_PARAMS, LIST_RES_PARAMS, ID_NAME_AXIS_X)
-INSERT INTO Table_MEAS_PARAM VALUES (1, 'Уровень', 'дБм', 0, 9, '-60', '20', '0.1', '', '', 1, 0, 'Signal_dBm', '0.00', 3, '84;85;', '84;85;238;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (2, 'Частота', 'Гц', 0, 9, '0', '6400', '1', '', '', 1, 0, 'Freq_Hz', '0.0', 3, '84;85;', '84;85;238;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (3, 'Затухание', 'дБ', 0, 9, '-30', '60', '0.1', '', '', 1, 0, 'Att_dB', '0.00', 3, '84;85;', '84;85;238;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (4, 'Сигнал/шум', 'дБ', 0, 9, '0', '100', '0.1', '', '', 1, 0, 'SNR_dB', '0.0', 3, '84;85;', '84;85;238;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (5, 'Шум', 'дБм', 0, 9, '-100', '0', '0.1', '', '', 1, 0, 'Noise_dBm', '0.0', 3, '84;85;', '84;85;238;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (6, 'Псофометрический шум', 'дБмп', 0, 9, '-100', '0', '0.1', '', '', 1, 0, 'NoisePs_dBm', '0.0', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (1, 'Уровень', 'дБм', 0, 9, '-60', '20', '0.1', '', '', 1, 0, 'Signal_dBm', '0.00', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (2, 'Частота', 'Гц', 0, 9, '0', '6400', '1', '', '', 1, 0, 'Freq_Hz', '0.0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (3, 'Затухание', 'дБ', 0, 9, '-30', '60', '0.1', '', '', 1, 0, 'Att_dB', '0.00', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (4, 'Сигнал/шум', 'дБ', 0, 9, '0', '100', '0.1', '', '', 1, 0, 'SNR_dB', '0.0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (5, 'Шум', 'дБм', 0, 9, '-100', '0', '0.1', '', '', 1, 0, 'Noise_dBm', '0.0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (6, 'Псофометрический шум', 'дБмп', 0, 9, '-100', '0', '0.1', '', '', 1, 0, 'NoisePs_dBm', '0.0', 7, '84;85;', '84;85;238;', 1);
 INSERT INTO Table_MEAS_PARAM VALUES (7, 'Спектр', 'дБм', 1, 7, '-120', '20', '10', '0', '6400', 256, 0, 'Spectr_dBm_25Hz', '0.0', 3, '84;85;', '84;85;238;', 2);
 INSERT INTO Table_MEAS_PARAM VALUES (8, 'Серийный номер', '', 2, 0, '', '', '', '', '', 1, 0, 'NN_analyzer', '', 3, '', '', 1);
 INSERT INTO Table_MEAS_PARAM VALUES (9, 'Версия аппаратуры', '', 2, 0, '', '', '', '', '', 1, 0, 'VHARD_analyzer', '', 3, '', '', 1);
@@ -560,12 +560,12 @@ INSERT INTO Table_MEAS_PARAM VALUES (12, 'Версия ПЛИС', '', 2, 0, '', 
 INSERT INTO Table_MEAS_PARAM VALUES (13, 'Калибровка', '', 2, 0, '', '', '', '', '', 1, 0, 'Calibrate_State', '', 3, '', '', 1);
 INSERT INTO Table_MEAS_PARAM VALUES (14, 'Дата калибровки', '', 2, 0, '', '', '', '', '', 1, 0, 'Calibrate_Date', '', 3, '', '', 1);
 INSERT INTO Table_MEAS_PARAM VALUES (15, 'Состояние', '', 2, 0, '', '', '', '', '', 1, 0, 'State_Signal', '', 3, '', '', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (500, 'Напряжение +', 'В', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'PlusVoltage', '0.00', 3, '84;85;', '84;85;238;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (501, 'Напряжение -', 'В', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'MinusVoltage', '0.00', 3, '84;85;', '84;85;238;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (502, 'Ток + 1', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'PlusAmper_1', '0.00', 3, '84;85;', '84;85;238;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (503, 'Ток - 1', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'MinusAmper_1', '0.00', 3, '84;85;', '84;85;238;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (504, 'Ток + 2', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'PlusAmper_2', '0.00', 3, '84;85;', '84;85;238;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (505, 'Ток - 2', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'MinusAmper_2', '0.00', 3, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (500, 'Напряжение +', 'В', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'PlusVoltage', '0.00', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (501, 'Напряжение -', 'В', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'MinusVoltage', '0.00', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (502, 'Ток + 1', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'PlusAmper_1', '0.00', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (503, 'Ток - 1', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'MinusAmper_1', '0.00', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (504, 'Ток + 2', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'PlusAmper_2', '0.00', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (505, 'Ток - 2', 'мА', 0, 9, '-100', '100', '0.1', '', '', 1, 0, 'MinusAmper_2', '0.00', 7, '84;85;', '84;85;238;', 1);
 
 -- Параметры измерений задач и сигналов (ID, ID_TASK, ID_SIGNAL, ID_PARAM, ID_RESULT, ID_SORT, DEF_FLAG_STATE, DEF_NORM_H, DEF_NORM_L)
 -- задача 4: уровень 1 кГц
@@ -615,5 +615,154 @@ INSERT INTO Table_MASK VALUES (2, 'Шум: нижняя граница', 'Спе
 -- Привязка масок (ID_TASK, ID_SIGNAL, ID_PARAM, ID_MASK, ID_SORT)
 INSERT INTO Table_TASK_PARAM_MASK VALUES (4, 203, 7, 1, 1);
 INSERT INTO Table_TASK_PARAM_MASK VALUES (4, 203, 7, 2, 2);
+
+-- issue 19, one-unit kinds and the rows all kinds share: task 8; the direction of a TDA9 signal's
+-- phases (25, over Table_DIRECT); near-end crosstalk 830 (task 8), echo 852, impedance 855 and
+-- asymmetry 879 (task 3), each measured on the sending side of one unit; the cycle's call
+-- statistics 500-502 of tasks 3 and 8 (MeterManage.Cycle_Measure_Calls, listed in the passport),
+-- with the session's results (Results_Seans)
+INSERT OR IGNORE INTO Table_TASK VALUES (8, 'Четырёхпроводный канал ТЧ между комплексами');
+INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (25, 'Направление', 1, 2, '=', '', '', 2);
+INSERT OR IGNORE INTO Table_QUERY VALUES (10, 'GetDirect', 'SELECT DIRECT_NAME, ID_DIRECT FROM Table_DIRECT ORDER BY ID_DIRECT', '');
+INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (219, 'Импульс, с', 2, 9, '=', '', '0.000', 2);
+INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (220, 'Пауза, с', 2, 9, '=', '', '0.000', 2);
+INSERT INTO Table_AXIS_X VALUES (10, 'Задержка', 'мс', '0');
+INSERT INTO Table_AXIS_X VALUES (11, 'Время', 'мс', '0.0');
+-- сигналы, их фазы ("Настройки") и списки параметров измерения
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (830, 'Переходное затухание на ближнем конце', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (831, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (832, 'Переходное затухание на ближнем конце', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (852, 'Эхо', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (853, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (854, 'Эхо', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (855, 'Входное сопротивление', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (856, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (857, 'Входное сопротивление', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (879, 'Асимметрия', 1, 2, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (880, 'Настройки', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (881, 'Асимметрия', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (500, 'Вызовы', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (501, 'Качество', 0, 0, '', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (502, 'Сеанс', 0, 0, '', '', '', 2);
+-- задача 8: переходное затухание на ближнем конце (передача с одного комплекса)
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 830, 8, 11, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (830, 831, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (830, 832, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (831, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (831, 25, 8, 2, 1, '2', '', '', '', 0, 10, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (831, 62, 8, 3, 1, '-10', '-60', '0', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (831, 64, 8, 4, 1, '2', '', '', '', 0, 4, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 832, 8, 11, 0, '', '', '', '', 1, 1, 2, 0);
+-- задача 3: эхо, входное сопротивление, асимметрия (двухпроводная линия, один комплекс)
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 852, 3, 18, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (852, 853, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (852, 854, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (853, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (853, 25, 3, 2, 1, '2', '', '', '', 0, 10, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (853, 62, 3, 3, 1, '-10', '-60', '0', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (853, 63, 3, 4, 1, '1020', '300', '3400', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (853, 219, 3, 5, 1, '0.1', '0.02', '1', '0.01', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (853, 220, 3, 6, 1, '0.4', '0.1', '1', '0.01', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (853, 64, 3, 7, 1, '2', '', '', '', 0, 4, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 855, 3, 19, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (855, 856, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (855, 857, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (856, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (856, 25, 3, 2, 1, '2', '', '', '', 0, 10, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (856, 62, 3, 3, 1, '-10', '-60', '0', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (856, 64, 3, 4, 1, '1', '', '', '', 0, 4, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 879, 3, 20, 0, '0', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (879, 880, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (879, 881, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (880, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (880, 25, 3, 2, 1, '2', '', '', '', 0, 10, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (880, 62, 3, 3, 1, '-10', '-60', '0', '0.1', 0, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (880, 64, 3, 4, 1, '2', '', '', '', 0, 4, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 854, 3, 18, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 857, 3, 19, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 881, 3, 20, 0, '', '', '', '', 1, 1, 2, 0);
+-- статистика вызовов цикла задач 3 и 8: списки параметров измерения шаблона (13) и их результаты (6)
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (13, 500, 3, 1, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (13, 501, 3, 2, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (13, 502, 3, 3, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (13, 500, 8, 1, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (13, 501, 8, 2, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (13, 502, 8, 3, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 500, 3, 90, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 501, 3, 91, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 502, 3, 92, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 500, 8, 90, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 501, 8, 91, 0, '', '', '', '', 4, 1, 1, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 502, 8, 92, 0, '', '', '', '', 4, 1, 1, 0);
+-- параметры измерений
+INSERT INTO Table_MEAS_PARAM VALUES (100, 'Затухание по частоте', 'дБ', 3, 7, '-10', '90', '10', '0', '4000', 38, 0, 'AFR_dB_Hz', '0.0', 3, '84;85;', '84;85;238;', 2);
+INSERT INTO Table_MEAS_PARAM VALUES (101, 'Модуль сопротивления', 'Ом', 3, 7, '0', '2000', '200', '0', '4000', 38, 0, 'Z_Om_Hz', '0', 3, '84;85;', '84;85;238;', 2);
+INSERT INTO Table_MEAS_PARAM VALUES (102, 'Фаза сопротивления', 'град', 3, 7, '-90', '90', '30', '0', '4000', 38, 0, 'Ph_grd_Hz', '0.0', 3, '84;85;', '84;85;238;', 2);
+INSERT INTO Table_MEAS_PARAM VALUES (103, 'Активное сопротивление', 'Ом', 3, 7, '0', '2000', '200', '0', '4000', 38, 0, 'R_Om_Hz', '0', 3, '84;85;', '84;85;238;', 2);
+INSERT INTO Table_MEAS_PARAM VALUES (104, 'Реактивное сопротивление', 'Ом', 3, 7, '-1000', '1000', '200', '0', '4000', 38, 0, 'X_Om_Hz', '0', 3, '84;85;', '84;85;238;', 2);
+INSERT INTO Table_MEAS_PARAM VALUES (105, 'Ёмкость', 'нФ', 3, 7, '0', '1000', '100', '0', '4000', 38, 0, 'C_Om_Hz', '0.0', 3, '84;85;', '84;85;238;', 2);
+INSERT INTO Table_MEAS_PARAM VALUES (106, 'Индуктивность', 'мкГн', 3, 7, '0', '1000', '100', '0', '4000', 38, 0, 'L_Om_Hz', '0.0', 3, '84;85;', '84;85;238;', 2);
+INSERT INTO Table_MEAS_PARAM VALUES (107, 'Эхо-сигнал', 'дБ', 3, 7, '-100', '0', '10', '-100', '400', 512, 0, 'Echo_dB', '0.0', 3, '84;85;', '84;85;238;', 11);
+INSERT INTO Table_MEAS_PARAM VALUES (108, 'Затухание эха', 'дБ', 0, 9, '0', '100', '0.1', '', '', 1, 0, 'Echo_Att_dB', '0.0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (109, 'Задержка эха', 'мс', 0, 9, '0', '1000', '1', '', '', 1, 0, 'Echo_Delay_ms', '0.0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (110, 'Затухание эха по задержке', 'дБ', 5, 7, '0', '60', '10', '0', '400', 1, 0, 'Echo_Rate_dB', '0.0', 3, '84;85;', '84;85;238;', 10);
+INSERT INTO Table_MEAS_PARAM VALUES (111, 'Запас затухания эха', 'дБ', 0, 9, '-60', '60', '0.1', '', '', 1, 0, 'ReservRate_dB', '0.0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (112, 'Осциллограмма', 'В', 3, 7, '-2', '2', '0.5', '0', '320', 4096, 0, 'Osc_V', '0.000', 3, '84;85;', '84;85;238;', 11);
+INSERT INTO Table_MEAS_PARAM VALUES (113, 'Вызовов', '', 0, 9, '0', '100000', '1', '', '', 1, 1, 'Count_Calls_cnt', '0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (114, 'Состоялось', '', 0, 9, '0', '100000', '1', '', '', 1, 1, 'Count_AccessCalls_cnt', '0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (115, 'Потеряно', '', 0, 9, '0', '100000', '1', '', '', 1, 1, 'Count_LossCalls_cnt', '0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (116, 'Потери вызовов', '%', 0, 9, '0', '100', '0.1', '', '', 1, 1, 'QSM', '0.0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (117, 'Класс качества', '', 0, 9, '0', '10', '1', '', '', 1, 1, 'Class_Cycle_Out', '0', 7, '84;85;', '84;85;238;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (118, 'Результат вызова', '', 2, 0, '', '', '', '', '', 1, 1, 'Result_Call', '', 3, '', '', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (119, 'Результаты сеанса', '', 2, 0, '', '', '', '', '', 1, 1, 'Results_Seans', '', 3, '', '', 1);
+-- параметры измерений задач и сигналов; нормы векторов - маски
+INSERT INTO Table_TASK_MEASPARAM VALUES (100, 8, 830, 100, 832, 1, 2, '0;', '10;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (101, 8, 830, 7, 832, 2, 2, '0;', '0;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (102, 8, 830, 15, 832, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (103, 3, 852, 108, 854, 1, 2, '100', '15');
+INSERT INTO Table_TASK_MEASPARAM VALUES (104, 3, 852, 109, 854, 2, 2, '1000', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (105, 3, 852, 111, 854, 3, 2, '60', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (106, 3, 852, 110, 854, 4, 2, '0;', '12;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (107, 3, 852, 107, 854, 5, 2, '0;', '0;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (108, 3, 852, 112, 854, 6, 2, '0;', '0;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (109, 3, 852, 2, 854, 7, 2, '3400', '300');
+INSERT INTO Table_TASK_MEASPARAM VALUES (110, 3, 852, 15, 854, 8, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (111, 3, 855, 101, 857, 1, 2, '13;', '14;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (112, 3, 855, 102, 857, 2, 2, '0;', '0;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (113, 3, 855, 103, 857, 3, 2, '0;', '0;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (114, 3, 855, 104, 857, 4, 2, '0;', '0;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (115, 3, 855, 105, 857, 5, 2, '0;', '0;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (116, 3, 855, 106, 857, 6, 2, '0;', '0;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (117, 3, 855, 7, 857, 7, 2, '0;', '0;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (118, 3, 855, 15, 857, 8, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (119, 3, 879, 100, 881, 1, 2, '0;', '11;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (120, 3, 879, 7, 881, 2, 2, '0;', '0;');
+INSERT INTO Table_TASK_MEASPARAM VALUES (121, 3, 879, 15, 881, 3, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (122, 3, 500, 113, 500, 1, 2, '100000', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (123, 3, 500, 114, 500, 2, 2, '100000', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (124, 3, 500, 115, 500, 3, 2, '100000', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (125, 3, 500, 116, 500, 4, 2, '10', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (126, 3, 501, 117, 501, 1, 2, '10', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (127, 3, 502, 118, 502, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (128, 3, 502, 119, 502, 2, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (129, 8, 500, 113, 500, 1, 2, '100000', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (130, 8, 500, 114, 500, 2, 2, '100000', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (131, 8, 500, 115, 500, 3, 2, '100000', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (132, 8, 500, 116, 500, 4, 2, '10', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (133, 8, 501, 117, 501, 1, 2, '10', '0');
+INSERT INTO Table_TASK_MEASPARAM VALUES (134, 8, 502, 118, 502, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (135, 8, 502, 119, 502, 2, 2, 'not use', 'not use');
+-- маски норм: переходное затухание и асимметрия не ниже порога, затухание эха по задержке, модуль
+-- входного сопротивления в границах
+INSERT INTO Table_MASK VALUES (10, 'Переходное затухание: нижняя граница', 'Не менее 55 дБ', 2, '0;4000;', '55;55;', 0, 'FE5F5453653E4C15B3BFF5397D3AE4DF', '20120710000000');
+INSERT INTO Table_MASK VALUES (11, 'Асимметрия: нижняя граница', 'Не менее 40 дБ', 2, '0;4000;', '40;40;', 0, '8D0ACC9D0F7647A6AABF0F2C62E953D4', '20120710000000');
+INSERT INTO Table_MASK VALUES (12, 'Эхо: нижняя граница', 'Затухание эха по задержке', 3, '0;25;100;', '10;21;42;', 0, '4ACAE4AF9F734F86985E75258098A70E', '20120710000000');
+INSERT INTO Table_MASK VALUES (13, 'Сопротивление: верхняя граница', 'Не более 1000 Ом', 2, '0;4000;', '1000;1000;', 0, '3DB6C92F00AA4F5291B74B07AB643275', '20120710000000');
+INSERT INTO Table_MASK VALUES (14, 'Сопротивление: нижняя граница', 'Не менее 400 Ом', 2, '0;4000;', '400;400;', 0, '5FDBEEC0C7134C36811DCBF0F8EA4323', '20120710000000');
+INSERT INTO Table_TASK_PARAM_MASK VALUES (8, 830, 100, 10, 1);
+INSERT INTO Table_TASK_PARAM_MASK VALUES (3, 879, 100, 11, 1);
+INSERT INTO Table_TASK_PARAM_MASK VALUES (3, 852, 110, 12, 1);
+INSERT INTO Table_TASK_PARAM_MASK VALUES (3, 855, 101, 13, 1);
+INSERT INTO Table_TASK_PARAM_MASK VALUES (3, 855, 101, 14, 2);
 
 COMMIT;

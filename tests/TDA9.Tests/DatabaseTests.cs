@@ -105,10 +105,11 @@ namespace TDA9.Tests
                 Assert.Equal(0, int.Parse(str.Substring(0, 2)) * 60 + int.Parse(str.Substring(3, 2)));
                 Assert.Equal(23 * 60 + 59, int.Parse(str.Substring(7, 2)) * 60 + int.Parse(str.Substring(10, 2)));
 
-                // Each result section of the task lists the same parameters as its signal.
+                // Each result section of the task lists the same parameters as its signal, or as
+                // the cycle's own list of the same id under 13 (ID_MEAS 4, the call statistics).
                 foreach (DataRow r in Settings(6, idTask).Select())
                 {
-                    Assert.Equal(1, Convert.ToInt32(r["ID_MEAS"]));
+                    Assert.Contains(Convert.ToInt32(r["ID_MEAS"]), new[] { 1, 4 });
                     int section = Convert.ToInt32(r["ID_CYCLE_PARAM"]);
                     Assert.True(ids.ContainsKey(section), "result " + section);
                     Assert.NotEmpty(MeasParams(idTask, " AND  (Table_TASK_MEASPARAM.ID_RESULT =" + section.ToString() + ") ").Rows);

@@ -22,6 +22,9 @@ namespace TDA9.Tests
             FormDriver.ProgramCulture();
             File.Copy(shipped, file);
             StatementParser.OpenDataBase(file);
+            // The library of the two noise masks.
+            StatementParser.UpdateSQLite("DELETE FROM Table_MASK WHERE ID_MASK > 2");
+            StatementParser.UpdateSQLite("DELETE FROM Table_TASK_PARAM_MASK WHERE ID_MASK > 2");
         }
 
         public void Dispose()
