@@ -350,10 +350,13 @@ namespace TreeListControl_PDA
                 }
                 // Children are filtered only for result listings. A measured value of type 0 is
                 // skipped when it has no reading (strNoMeters). Any other type except LISTEX is
-                // skipped when its norm is 0.
+                // skipped when its norm is 0, with its norm rows. The reading and its norm are
+                // those the run updates (the parameter's own data, UpdateItemResults).
                 if (Check_Res == false)
                 {
                     TDataEx data1 = (TDataEx)((ListViewItem)item2).Tag;
+                    MeasParam mp1 = data1 == null ? null : (MeasParam)Setting.MeasParamValues[data1.id_Param];
+                    if (mp1 != null) data1 = (TDataEx)mp1.d;
                     if ((data1 != null) && (data1.bMeasList == 0) && (data1.id_measParam > 0))
                     {
                         if (data1.typeParam == 0)
