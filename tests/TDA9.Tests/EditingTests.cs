@@ -76,6 +76,7 @@ namespace TDA9.Tests
             Control c = (Control)typeof(TreeListView).GetField("editor", Private).GetValue(F.treeListView1);
             if (c is NewPocketControls.ComBox) ((NewPocketControls.ComBox)c).SelectedValue = value.ToString();
             else if (c is NewPocketControls.UpDownSpinEdit) ((NewPocketControls.UpDownSpinEdit)c).Value = Convert.ToDecimal(value);
+            else if (c is NewPocketControls.TimeEdit) ((NewPocketControls.TimeEdit)c).Value = Convert.ToInt64(value);
             else c.Text = value.ToString();
             F.treeListView1.EndEditing(true);
             Application.DoEvents();
