@@ -115,7 +115,7 @@ void calibrator_open(void);
 int16_t calibrator_tone(int16_t noise, double fs, int range);
 void calibrator_line(int off_hook, double *u, double *i_mA);
 /* The line on the jack while the generator is on it (line.c). */
-int16_t line_adc(int16_t s, uint64_t tick, double fs, int range);
+int16_t line_adc(int16_t s, int16_t far, uint64_t tick, double fs, int range);
 
 /* The line's noise floor while the generator is off it: -1, 0 or +1 (xorshift). */
 static uint32_t noise_state = 2463534242u;
@@ -165,7 +165,7 @@ static void stream_update(int force)
             if (s == 32767 || s == -32768) dac_ovl = 1;
         }
         if (!out_on) s = calibrator_tone(line_noise(), fs, input_range());
-        else s = line_adc(s, produced, fs, input_range());
+        else s = line_adc(s, s, produced, fs, input_range());
         if (s == 32767 || s == -32768) adc_ovl = 1;
         if (rx->len + 2 <= rx->cap) { q_push(rx, (uint8_t)s); q_push(rx, (uint8_t)(s >> 8)); }
     }

@@ -36,7 +36,8 @@ namespace TDA9.Tests
         // The task chosen, its one signal on with phases of 2 s, Start, and the run to its end.
         void Run(int task, int signal)
         {
-            if (Setting.curTask != task) m.Edit(m.Row(Template, 17), task);
+            if (Convert.ToInt32(((DataStruct.TDataEx)m.Row(Template, 17).Tag).curVal) != task)
+                m.Edit(m.Row(Template, 17), task);
             foreach (TreeListViewItem s in m.Row(Template, 14).Items)
                 m.Edit(s, ((DataStruct.TDataEx)s.Tag).id_Param == signal ? 1 : 0);
             m.Edit(m.Row(m.Row(Template, signal), 61), 2);
