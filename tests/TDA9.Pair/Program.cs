@@ -7,12 +7,25 @@ namespace TDA9.Pair
 {
     // Test helper: the second unit of the pair test. Copied with TDA9.exe into a folder of its
     // own, it starts the program as its Main does and, once the main window is shown, presses the
-    // toolbar button named by its argument (as the tests' MainWindow.Press does).
+    // toolbar button named by its argument (as the tests' MainWindow.Press does), answering Yes to
+    // the question it asks (the passive start's).
     static class Program
     {
         [STAThread]
         static void Main(string[] args)
         {
+            Timer answer = new Timer();
+            answer.Interval = 200;
+            answer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f.GetType().Name == "MessageBoxForm")
+                    {
+                        answer.Stop();
+                        f.DialogResult = DialogResult.Yes;
+                        break;
+                    }
+            };
             Timer press = new Timer();
             press.Interval = 500;
             press.Tick += delegate
@@ -21,6 +34,7 @@ namespace TDA9.Pair
                     if (f is Form1 && f.Visible)
                     {
                         press.Stop();
+                        answer.Start();
                         typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.Instance | BindingFlags.NonPublic)
                             .Invoke(Field(f, "toolBar1"), new object[] { new ToolBarButtonClickEventArgs((ToolBarButton)Field(f, args[0])) });
                         break;

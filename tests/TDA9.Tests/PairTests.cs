@@ -33,6 +33,52 @@ namespace TDA9.Tests
             Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = '3' WHERE ID_CHILD_PARAM = 17");
         }
 
+        // The second unit's folder under dir: a copy of the program with the given database and
+        // DTMF modem tones of 40 ms.
+        internal static string Unit(string dir, string database)
+        {
+            string unit = Path.Combine(dir, "unit");
+            Directory.CreateDirectory(Path.Combine(unit, "RBF", "V311"));
+            foreach (string file in Directory.GetFiles(Folder))
+                if (new[] { ".exe", ".dll", ".so", ".config", ".ini" }.Contains(Path.GetExtension(file)))
+                    File.Copy(file, Path.Combine(unit, Path.GetFileName(file)));
+            File.Copy(Path.Combine(Folder, "RBF", "V311", "TDA9_Top.rbf"), Path.Combine(unit, "RBF", "V311", "TDA9_Top.rbf"));
+            File.Copy(database, Path.Combine(unit, "DataBase_TDA9.db"));
+            string ini = Path.Combine(unit, "analyzer.ini");
+            File.WriteAllText(ini, File.ReadAllText(ini).Replace("PULSE,60", "PULSE,40").Replace("PAUSE,60", "PAUSE,40"));
+            return unit;
+        }
+
+        // The second unit started in its folder with its own temp folder, on the channel named
+        // line, pressing the named button. Its output is read and dropped, so that it never waits
+        // on a full pipe.
+        internal static Process Start(string unit, string tmp, string line, string button)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "TDA9.Pair.exe " + button);
+            start.WorkingDirectory = unit;
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = start.RedirectStandardError = true;
+            start.EnvironmentVariables["TMPDIR"] = tmp;
+            start.EnvironmentVariables["TDA9_CHANNEL"] = line;
+            Process p = Process.Start(start);
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            return p;
+        }
+
+        // The second unit ended, the first closed, the channel left.
+        internal static void End(Process unit, Form1 f, string dir)
+        {
+            if (unit != null)
+            {
+                unit.Kill();
+                unit.WaitForExit();
+            }
+            MainWindow.Close(f);
+            Environment.SetEnvironmentVariable("TDA9_CHANNEL", null);
+            Directory.Delete(dir, true);
+        }
+
         // J12: A's session reaches B, which lacks A's template: B asks for it, inserts it as sent
         // by the active unit, saves its cycle (from the start A sent, by its own clock since) and
         // loads the template.
@@ -40,17 +86,10 @@ namespace TDA9.Tests
         public void ThePassiveUnitTakesTheSessionAndTemplateOfTheActiveUnitOverTheChannel()
         {
             string dir = Path.Combine(Path.GetTempPath(), "tda9-pair-" + Guid.NewGuid().ToString("N"));
-            string unitA = Path.Combine(dir, "A"), tmp = Path.Combine(dir, "tmp"), line = Path.Combine(dir, "line");
+            string tmp = Path.Combine(dir, "tmp"), line = Path.Combine(dir, "line");
             Directory.CreateDirectory(tmp);
-            Directory.CreateDirectory(Path.Combine(unitA, "RBF", "V311"));
-            foreach (string file in Directory.GetFiles(Folder))
-                if (new[] { ".exe", ".dll", ".so", ".config", ".ini" }.Contains(Path.GetExtension(file)))
-                    File.Copy(file, Path.Combine(unitA, Path.GetFileName(file)));
-            File.Copy(Path.Combine(Folder, "RBF", "V311", "TDA9_Top.rbf"), Path.Combine(unitA, "RBF", "V311", "TDA9_Top.rbf"));
-            string dbA = Path.Combine(unitA, "DataBase_TDA9.db"), ini = Path.Combine(unitA, "analyzer.ini");
-            File.Copy(MainWindow.ShippedDatabase, dbA);
+            string unitA = Unit(dir, MainWindow.ShippedDatabase), dbA = Path.Combine(unitA, "DataBase_TDA9.db");
             Task3(dbA);
-            File.WriteAllText(ini, File.ReadAllText(ini).Replace("PULSE,60", "PULSE,40").Replace("PAUSE,60", "PAUSE,40"));
 
             string db = MainWindow.CopyOfDatabase();
             Task3(db);
@@ -61,17 +100,8 @@ namespace TDA9.Tests
             try
             {
                 Assert.Equal("Внимание", MainWindow.NextMessage(() => MainWindow.Press(b, "Btn_PasStart"), DialogResult.Yes));
-                ProcessStartInfo start = new ProcessStartInfo("mono", "TDA9.Pair.exe Btn_Start");
-                start.WorkingDirectory = unitA;
-                start.UseShellExecute = false;
-                // A's output is read and dropped, so that it never waits on a full pipe.
-                start.RedirectStandardOutput = start.RedirectStandardError = true;
-                start.EnvironmentVariables["TMPDIR"] = tmp;
-                start.EnvironmentVariables["TDA9_CHANNEL"] = line;
                 DateTime started = DateTime.Now.AddSeconds(-1);
-                a = Process.Start(start);
-                a.BeginOutputReadLine();
-                a.BeginErrorReadLine();
+                a = Start(unitA, tmp, line, "Btn_Start");
 
                 Assert.True(MeasureTests.Wait(() => MeasureTests.Count(db, "Table_RES_CYCLE") > 0, 150000));
                 object sent = Query(dbA, "SELECT S_GUID FROM Table_TEMPLATE");
@@ -87,15 +117,8 @@ namespace TDA9.Tests
             }
             finally
             {
-                if (a != null)
-                {
-                    a.Kill();
-                    a.WaitForExit();
-                }
-                MainWindow.Close(b);
-                Environment.SetEnvironmentVariable("TDA9_CHANNEL", null);
+                End(a, b, dir);
                 File.Delete(db);
-                Directory.Delete(dir, true);
             }
         }
     }
