@@ -106,7 +106,7 @@ namespace TDA9.Tests
                 Assert.Equal(23 * 60 + 59, int.Parse(str.Substring(7, 2)) * 60 + int.Parse(str.Substring(10, 2)));
 
                 // Each result section of the task lists the same parameters as its signal, or as
-                // the call statistics (4) in the template's measurement parameters.
+                // the cycle's own list of the same id under 13 (ID_MEAS 4, the call statistics).
                 foreach (DataRow r in Settings(6, idTask).Select())
                 {
                     Assert.Contains(Convert.ToInt32(r["ID_MEAS"]), new[] { 1, 4 });

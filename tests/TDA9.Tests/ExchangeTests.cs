@@ -92,21 +92,26 @@ namespace TDA9.Tests
         // The second unit: the pair helper in a copy of the program under dir, on the channel line.
         Process SecondUnit(string line, string exchange, string button, int task, string number, int[] signals, params object[] rows)
         {
-            string dbA;
-            string unitA = PairTests.SecondUnit(dir, out dbA);
+            string tmp = Path.Combine(dir, "tmp"), dbA = MainWindow.CopyOfDatabase();
+            Directory.CreateDirectory(tmp);
             Defaults(dbA, task, number, signals, rows);
-            return PairTests.Start(unitA, line, button, exchange);
+            string unit = PairTests.Unit(dir, dbA);
+            File.Delete(dbA);
+            return PairTests.Start(unit, tmp, line, button, exchange);
         }
 
-        static void Stop(Process a)
+        // The second unit ended, this one closed, the exchange left.
+        void End(Process a)
         {
-            a.Kill();
-            a.WaitForExit();
+            PairTests.End(a, f, dir);
+            f = null;
         }
+
+        string DatabaseOfA { get { return Path.Combine(dir, "unit", "DataBase_TDA9.db"); } }
 
         string ProtocolOfA()
         {
-            return File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "A", "Protocol"), "*.prt", SearchOption.AllDirectories).Single());
+            return File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "unit", "Protocol"), "*.prt", SearchOption.AllDirectories).Single());
         }
 
         // One unit, pulse dialling: on hook the exchange's battery on each pair of wires, off hook
@@ -160,15 +165,14 @@ namespace TDA9.Tests
             try
             {
                 Assert.True(MeasureTests.Wait(() => Button("Btn_PasStart").ImageIndex == 21, 90000));
-                Assert.Equal(new[] { "Результат вызова=Вызов состоялся" }, Results(501));
+                Assert.Equal(new[] { "Результат вызова=Вызов состоялся" }, Results(502));
                 Saved("Вызов состоялся");
 
-                string dbA = Path.Combine(dir, "A", "DataBase_TDA9.db");
-                Assert.True(MeasureTests.Wait(() => MeasureTests.Count(dbA, "Table_RES_CYCLE") == 1, 30000));
+                Assert.True(MeasureTests.Wait(() => MeasureTests.Count(DatabaseOfA, "Table_RES_CYCLE") == 1, 30000));
                 string prt = ProtocolOfA();
                 Assert.Contains("Частота СКПВ,Гц=425", prt);
                 Assert.Contains("Период СКПВ,с=5.00", prt);
-                using (SqliteConnection c = new SqliteConnection("Data Source=" + dbA))
+                using (SqliteConnection c = new SqliteConnection("Data Source=" + DatabaseOfA))
                 {
                     c.Open();
                     SqliteDataReader r = new SqliteCommand("SELECT DATETIME_START, DATETIME_END FROM Table_RES_CYCLE", c).ExecuteReader();
@@ -179,7 +183,7 @@ namespace TDA9.Tests
             }
             finally
             {
-                Stop(a);
+                End(a);
             }
         }
 
@@ -206,15 +210,14 @@ namespace TDA9.Tests
                 Assert.Equal(8f, Value(Results(310), "Напряжение RT"), 1);
                 Saved("Вызов состоялся", ringing[0]);
 
-                string dbA = Path.Combine(dir, "A", "DataBase_TDA9.db");
-                Assert.True(MeasureTests.Wait(() => MeasureTests.Count(dbA, "Table_RES_CYCLE") == 1, 30000));
+                Assert.True(MeasureTests.Wait(() => MeasureTests.Count(DatabaseOfA, "Table_RES_CYCLE") == 1, 30000));
                 string prt = ProtocolOfA();
                 foreach (string row in new[] { "Частота СКПВ,Гц=425", "Частота тона АО,Гц=1000", "Длительность тона АО,с=1.0", "Период сигнала Занято,с=0.70", "Результат вызова=Вызов состоялся" })
                     Assert.Contains(row, prt);
             }
             finally
             {
-                Stop(a);
+                End(a);
             }
         }
     }

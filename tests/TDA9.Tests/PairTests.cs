@@ -33,41 +33,51 @@ namespace TDA9.Tests
             Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = '3' WHERE ID_CHILD_PARAM = 17");
         }
 
-        // The active unit A in a folder of its own under dir: a copy of the program with the
-        // shipped database (returned in database), DTMF modem tones of 40 ms (this process's are
-        // set once its window is open).
-        internal static string SecondUnit(string dir, out string database)
+        // The second unit's folder under dir: a copy of the program with the given database and
+        // DTMF modem tones of 40 ms.
+        internal static string Unit(string dir, string database)
         {
-            string unitA = Path.Combine(dir, "A");
-            Directory.CreateDirectory(Path.Combine(dir, "tmp"));
-            Directory.CreateDirectory(Path.Combine(unitA, "RBF", "V311"));
+            string unit = Path.Combine(dir, "unit");
+            Directory.CreateDirectory(Path.Combine(unit, "RBF", "V311"));
             foreach (string file in Directory.GetFiles(Folder))
                 if (new[] { ".exe", ".dll", ".so", ".config", ".ini" }.Contains(Path.GetExtension(file)))
-                    File.Copy(file, Path.Combine(unitA, Path.GetFileName(file)));
-            File.Copy(Path.Combine(Folder, "RBF", "V311", "TDA9_Top.rbf"), Path.Combine(unitA, "RBF", "V311", "TDA9_Top.rbf"));
-            string ini = Path.Combine(unitA, "analyzer.ini");
-            database = Path.Combine(unitA, "DataBase_TDA9.db");
-            File.Copy(MainWindow.ShippedDatabase, database);
+                    File.Copy(file, Path.Combine(unit, Path.GetFileName(file)));
+            File.Copy(Path.Combine(Folder, "RBF", "V311", "TDA9_Top.rbf"), Path.Combine(unit, "RBF", "V311", "TDA9_Top.rbf"));
+            File.Copy(database, Path.Combine(unit, "DataBase_TDA9.db"));
+            string ini = Path.Combine(unit, "analyzer.ini");
             File.WriteAllText(ini, File.ReadAllText(ini).Replace("PULSE,60", "PULSE,40").Replace("PAUSE,60", "PAUSE,40"));
-            return unitA;
+            return unit;
         }
 
-        // A's program started from its folder, on the channel line, pressing the button; with the
-        // exchange's setting when one is given.
-        internal static Process Start(string unitA, string line, string button, string exchange = null)
+        // The second unit started in its folder with its own temp folder, on the channel named
+        // line, pressing the named button, on the exchange of the device stand-in when its setting
+        // is given. Its output is read and dropped, so that it never waits on a full pipe.
+        internal static Process Start(string unit, string tmp, string line, string button, string exchange = null)
         {
             ProcessStartInfo start = new ProcessStartInfo("mono", "TDA9.Pair.exe " + button);
-            start.WorkingDirectory = unitA;
+            start.WorkingDirectory = unit;
             start.UseShellExecute = false;
-            // A's output is read and dropped, so that it never waits on a full pipe.
             start.RedirectStandardOutput = start.RedirectStandardError = true;
-            start.EnvironmentVariables["TMPDIR"] = Path.Combine(Path.GetDirectoryName(unitA), "tmp");
+            start.EnvironmentVariables["TMPDIR"] = tmp;
             start.EnvironmentVariables["TDA9_CHANNEL"] = line;
             if (exchange != null) start.EnvironmentVariables["TDA9_EXCHANGE"] = exchange;
-            Process a = Process.Start(start);
-            a.BeginOutputReadLine();
-            a.BeginErrorReadLine();
-            return a;
+            Process p = Process.Start(start);
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            return p;
+        }
+
+        // The second unit ended, the first closed, the channel left.
+        internal static void End(Process unit, Form1 f, string dir)
+        {
+            if (unit != null)
+            {
+                unit.Kill();
+                unit.WaitForExit();
+            }
+            MainWindow.Close(f);
+            Environment.SetEnvironmentVariable("TDA9_CHANNEL", null);
+            Directory.Delete(dir, true);
         }
 
         // J12: A's session reaches B, which lacks A's template: B asks for it, inserts it as sent
@@ -77,8 +87,9 @@ namespace TDA9.Tests
         public void ThePassiveUnitTakesTheSessionAndTemplateOfTheActiveUnitOverTheChannel()
         {
             string dir = Path.Combine(Path.GetTempPath(), "tda9-pair-" + Guid.NewGuid().ToString("N"));
-            string line = Path.Combine(dir, "line"), dbA;
-            string unitA = SecondUnit(dir, out dbA);
+            string tmp = Path.Combine(dir, "tmp"), line = Path.Combine(dir, "line");
+            Directory.CreateDirectory(tmp);
+            string unitA = Unit(dir, MainWindow.ShippedDatabase), dbA = Path.Combine(unitA, "DataBase_TDA9.db");
             Task3(dbA);
 
             string db = MainWindow.CopyOfDatabase();
@@ -91,7 +102,7 @@ namespace TDA9.Tests
             {
                 Assert.Equal("Внимание", MainWindow.NextMessage(() => MainWindow.Press(b, "Btn_PasStart"), DialogResult.Yes));
                 DateTime started = DateTime.Now.AddSeconds(-1);
-                a = Start(unitA, line, "Btn_Start");
+                a = Start(unitA, tmp, line, "Btn_Start");
 
                 Assert.True(MeasureTests.Wait(() => MeasureTests.Count(db, "Table_RES_CYCLE") > 0, 150000));
                 object sent = Query(dbA, "SELECT S_GUID FROM Table_TEMPLATE");
@@ -107,15 +118,8 @@ namespace TDA9.Tests
             }
             finally
             {
-                if (a != null)
-                {
-                    a.Kill();
-                    a.WaitForExit();
-                }
-                MainWindow.Close(b);
-                Environment.SetEnvironmentVariable("TDA9_CHANNEL", null);
+                End(a, b, dir);
                 File.Delete(db);
-                Directory.Delete(dir, true);
             }
         }
     }
