@@ -100,7 +100,7 @@ namespace TDA9.Tests
             return PairTests.Start(unit, tmp, line, button, exchange);
         }
 
-        // The second unit ended, this one closed, the exchange left.
+        // The second unit ended and this one closed, as in PairTests.
         void End(Process a)
         {
             PairTests.End(a, f, dir);
