@@ -109,9 +109,18 @@ namespace TDA9.Tests
 
         string DatabaseOfA { get { return Path.Combine(dir, "unit", "DataBase_TDA9.db"); } }
 
+        // A's protocol once A has saved its cycle and written the protocol's end (after the
+        // database's commit).
         string ProtocolOfA()
         {
-            return File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "unit", "Protocol"), "*.prt", SearchOption.AllDirectories).Single());
+            string protocol = Path.Combine(dir, "unit", "Protocol"), prt = "";
+            Assert.True(MeasureTests.Wait(() =>
+            {
+                string[] files = Directory.Exists(protocol) ? Directory.GetFiles(protocol, "*.prt", SearchOption.AllDirectories) : new string[0];
+                prt = files.Length == 1 ? File.ReadAllText(files[0]) : "";
+                return MeasureTests.Count(DatabaseOfA, "Table_RES_CYCLE") == 1 && prt.Contains("Результат вызова=");
+            }, 30000));
+            return prt;
         }
 
         // One unit, pulse dialling: on hook the exchange's battery on each pair of wires, off hook
@@ -168,7 +177,6 @@ namespace TDA9.Tests
                 Assert.Equal(new[] { "Результат вызова=Вызов состоялся" }, Results(502));
                 Saved("Вызов состоялся");
 
-                Assert.True(MeasureTests.Wait(() => MeasureTests.Count(DatabaseOfA, "Table_RES_CYCLE") == 1, 30000));
                 string prt = ProtocolOfA();
                 Assert.Contains("Частота СКПВ,Гц=425", prt);
                 Assert.Contains("Период СКПВ,с=5.00", prt);
@@ -210,7 +218,6 @@ namespace TDA9.Tests
                 Assert.Equal(8f, Value(Results(310), "Напряжение RT"), 1);
                 Saved("Вызов состоялся", ringing[0]);
 
-                Assert.True(MeasureTests.Wait(() => MeasureTests.Count(DatabaseOfA, "Table_RES_CYCLE") == 1, 30000));
                 string prt = ProtocolOfA();
                 foreach (string row in new[] { "Частота СКПВ,Гц=425", "Частота тона АО,Гц=1000", "Длительность тона АО,с=1.0", "Период сигнала Занято,с=0.70", "Результат вызова=Вызов состоялся" })
                     Assert.Contains(row, prt);
