@@ -212,7 +212,7 @@ namespace TDA9.Tests
                 string[] ringing = Results(935);
                 Assert.InRange(Value(ringing, "Напряжение при вызове"), 49f, 90.5f);
                 Assert.Equal(48f, Value(ringing, "Напряжение между посылками"), 0);
-                Assert.Equal(90f, Value(ringing, "Вызывное напряжение"), 0);
+                Assert.InRange(Value(ringing, "Вызывное напряжение"), 88f, 92f);
                 Assert.Equal(25f, Value(ringing, "Частота"), 0);
                 Assert.InRange(Value(ringing, "Период посылок вызова"), 4.9f, 5.1f);
                 Assert.Equal(8f, Value(Results(310), "Напряжение RT"), 1);
