@@ -17,7 +17,7 @@ namespace TDA9.Tests
     {
         static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
 
-        static object Query(string database, string sql, object value = null)
+        internal static object Query(string database, string sql, object value = null)
         {
             using (SqliteConnection c = new SqliteConnection("Data Source=" + database))
             {
@@ -50,9 +50,9 @@ namespace TDA9.Tests
         }
 
         // The second unit started in its folder with its own temp folder, on the channel named
-        // line, pressing the named button. Its output is read and dropped, so that it never waits
-        // on a full pipe.
-        internal static Process Start(string unit, string tmp, string line, string button)
+        // line, pressing the named button, on the exchange of the device stand-in when its setting
+        // is given. Its output is read and dropped, so that it never waits on a full pipe.
+        internal static Process Start(string unit, string tmp, string line, string button, string exchange = null)
         {
             ProcessStartInfo start = new ProcessStartInfo("mono", "TDA9.Pair.exe " + button);
             start.WorkingDirectory = unit;
@@ -60,6 +60,7 @@ namespace TDA9.Tests
             start.RedirectStandardOutput = start.RedirectStandardError = true;
             start.EnvironmentVariables["TMPDIR"] = tmp;
             start.EnvironmentVariables["TDA9_CHANNEL"] = line;
+            if (exchange != null) start.EnvironmentVariables["TDA9_EXCHANGE"] = exchange;
             Process p = Process.Start(start);
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
