@@ -38,8 +38,8 @@ namespace Meter	{
 				Calc.Echo_fal_nrm=Calc.Echo_Pulse_sz;
 				Calc.Echo_dBm=new float[Calc.Echo_sz];
 				Calc.Echo_ms=new float[Calc.Echo_sz];
-				// Нормали
-				if(MetPar.Val["Echo_dB"] != null)	{
+				// Нормали: заново только в фазе, где сигнал меряет (849 - прием, 852 - передача)
+				if(MetPar.Val["Echo_dB"] != null && DataPhase.Gen_On == (DataSignal.id_Signal == 852))	{
 				Calc.SetArr(Calc.Echo_ms, Calc.Echo_dBm, Calc.Echo_sz, "Echo_dB");	}
 				// сброс
 				for(int i=0; i < Calc.Echo_sz; i++)	{
