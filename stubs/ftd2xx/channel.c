@@ -15,8 +15,17 @@
  *                       CLOCK_MONOTONIC time n / RATE seconds, kept at index n % RING
  * in the machine's byte order. A unit holds each sample of its codec on the line for the slots of
  * that tick (RATE is a multiple of the codec rates 8000 and 12800 Hz) and takes, as its ADC sample,
- * the other side's slot of DELAY seconds before. A slot outside the other side's start..written
- * (that unit was not running) is silence: the meter hears the line's noise floor.
+ * the other side's slot of DELAY seconds before, in the meter's input range: a line sample is on
+ * the scale of the 0 dB range (the generator writes its DAC on that scale), and in the range of
+ * gain g = +20, 0 or -10 dB the meter's count is 10^(-g/20) times it, clipped at the full scale.
+ * A slot outside the other side's start..written (that unit was not running) is silence: the
+ * meter hears the line's noise floor.
+ *
+ * The line has an echo path: each end's hybrid returns into the line a part of what reaches it,
+ * ECHO_DB below (its echo return loss), so a unit puts on the line what it sends plus that part of
+ * what it receives. What a unit sends comes back to it from the far end 2 DELAY later, ECHO_DB
+ * down (the talker's echo), and reaches the far meter once more after another round trip, twice
+ * ECHO_DB down (the listener's echo, which the echo between two units measures).
  *
  * A box's codec runs on its own: while it is on a channel, a thread brings its stream up to now
  * every two milliseconds, also while the program does not poll it, so the line carries what the
@@ -24,6 +33,7 @@
  */
 #define _GNU_SOURCE
 #include <fcntl.h>
+#include <math.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
@@ -34,6 +44,7 @@
 #define RATE 64000                  /* line slots a second */
 #define RING (8 * RATE)             /* line slots a side keeps */
 #define DELAY 0.1                   /* seconds from one side's line to the other's meter */
+#define ECHO_DB 30.0                /* echo return loss of each end's hybrid */
 
 typedef struct { int64_t start, written; int16_t line[RING]; } side;
 
@@ -88,20 +99,28 @@ static void join(void)
     close(fd); fd = -1;                 /* no side: the name stays, so it is not tried again */
 }
 
-/* The codec tick at time t (seconds) with sample *s, at fs ticks a second. On a channel the sample
-   goes on the line and *s becomes what the other unit sent; returns 1 when that is silence.
+static int16_t clip(double v) { return v >= 32767 ? 32767 : v <= -32768 ? -32768 : (int16_t)lrint(v); }
+
+/* The codec tick at time t (seconds) with sample *s, at fs ticks a second, the meter in input range
+   `range` (0: +20 dBm, 1: 0 dBm, 2: -10 dBm). On a channel the sample goes on the line with the
+   echo of what arrives, and *s becomes what the other unit sent; returns 1 when that is silence.
    Without a channel *s stays and 0 is returned. Called with ftd2xx.c's lock held. */
-int channel_line(double t, double fs, int16_t *s)
+int channel_line(double t, double fs, int16_t *s, int range)
 {
+    static const double gain_dB[3] = { 20, 0, -10 };
     join();
     if (!sides) return 0;
+    int64_t slot = (int64_t)((t - DELAY) * RATE), written = __atomic_load_n(&far->written, __ATOMIC_ACQUIRE);
+    int silent = slot >= written || slot < written - RING || slot < far->start;
+    double in = silent ? 0 : far->line[slot % RING];
+
     int64_t from = (int64_t)(t * RATE), to = (int64_t)((t + 1 / fs) * RATE);
     if (own->written < from - RATE / fs) own->start = from;  /* silent for more than a tick */
-    for (int64_t n = from; n < to; n++) own->line[n % RING] = *s;
+    double out = *s + in * pow(10.0, -ECHO_DB / 20);
+    for (int64_t n = from; n < to; n++) own->line[n % RING] = clip(out);
     __atomic_store_n(&own->written, to, __ATOMIC_RELEASE);
 
-    int64_t slot = (int64_t)((t - DELAY) * RATE), written = __atomic_load_n(&far->written, __ATOMIC_ACQUIRE);
-    if (slot >= written || slot < written - RING || slot < far->start) return 1;
-    *s = far->line[slot % RING];
+    if (silent) return 1;
+    *s = clip(in * pow(10.0, -gain_dB[range] / 20));
     return 0;
 }

@@ -127,7 +127,7 @@ static double since(const struct timespec *t)
     return (n.tv_sec - t->tv_sec) + (n.tv_nsec - t->tv_nsec) / 1e9;
 }
 
-int channel_line(double t, double fs, int16_t *s);   /* channel.c: two units on one line */
+int channel_line(double t, double fs, int16_t *s, int range);   /* channel.c: two units on one line */
 
 static void restart_clock(void) { clock_gettime(CLOCK_MONOTONIC, &t0); produced = 0; }
 
@@ -162,7 +162,7 @@ static void stream_update(int force)
             if (s == 32767 || s == -32768) dac_ovl = 1;
         }
         if (!out_on) s = line_noise();
-        if (channel_line(t0.tv_sec + t0.tv_nsec / 1e9 + produced / fs, fs, &s)) s = line_noise();
+        if (channel_line(t0.tv_sec + t0.tv_nsec / 1e9 + produced / fs, fs, &s, input_range())) s = line_noise();
         if (!out_on) s = calibrator_tone(s, fs, input_range());
         if (s == 32767 || s == -32768) adc_ovl = 1;
         if (rx->len + 2 <= rx->cap) { q_push(rx, (uint8_t)s); q_push(rx, (uint8_t)(s >> 8)); }
