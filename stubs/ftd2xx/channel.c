@@ -15,11 +15,10 @@
  *                       CLOCK_MONOTONIC time n / RATE seconds, kept at index n % RING
  * in the machine's byte order. A unit holds each sample of its codec on the line for the slots of
  * that tick (RATE is a multiple of the codec rates 8000 and 12800 Hz) and takes, as its ADC sample,
- * the other side's slot of DELAY seconds before, in the meter's input range: a line sample is on
- * the scale of the 0 dB range (the generator writes its DAC on that scale), and in the range of
- * gain g = +20, 0 or -10 dB the meter's count is 10^(-g/20) times it, clipped at the full scale.
- * A slot outside the other side's start..written (that unit was not running) is silence: the
- * meter hears the line's noise floor.
+ * the other side's slot of DELAY seconds before, which the line on its jack (line.c) brings to the
+ * meter in the meter's input range, also while its generator is off the line. A slot outside the
+ * other side's start..written (that unit was not running) is silence: the meter hears the line's
+ * noise floor.
  *
  * The line has an echo path: each end's hybrid returns into the line a part of what reaches it,
  * ECHO_DB below (its echo return loss), so a unit puts on the line what it sends plus that part of
@@ -101,15 +100,14 @@ static void join(void)
 
 static int16_t clip(double v) { return v >= 32767 ? 32767 : v <= -32768 ? -32768 : (int16_t)lrint(v); }
 
-/* The codec tick at time t (seconds) with sample *s, at fs ticks a second, the meter in input range
-   `range` (0: +20 dBm, 1: 0 dBm, 2: -10 dBm). On a channel the sample goes on the line with the
-   echo of what arrives, and *s becomes what the other unit sent; returns 1 when that is silence.
-   Without a channel *s stays and 0 is returned. Called with ftd2xx.c's lock held. */
-int channel_line(double t, double fs, int16_t *s, int range)
+/* The codec tick at time t (seconds) with sample *s, at fs ticks a second. On a channel the sample
+   goes on the line with the echo of what arrives, and *s becomes what the other unit sent; returns
+   1 when that is silence, 0 otherwise. Without a channel *s stays and -1 is returned. Called with
+   ftd2xx.c's lock held. */
+int channel_line(double t, double fs, int16_t *s)
 {
-    static const double gain_dB[3] = { 20, 0, -10 };
     join();
-    if (!sides) return 0;
+    if (!sides) return -1;
     int64_t slot = (int64_t)((t - DELAY) * RATE), written = __atomic_load_n(&far->written, __ATOMIC_ACQUIRE);
     int silent = slot >= written || slot < written - RING || slot < far->start;
     double in = silent ? 0 : far->line[slot % RING];
@@ -121,6 +119,6 @@ int channel_line(double t, double fs, int16_t *s, int range)
     __atomic_store_n(&own->written, to, __ATOMIC_RELEASE);
 
     if (silent) return 1;
-    *s = clip(in * pow(10.0, -gain_dB[range] / 20));
+    *s = far->line[slot % RING];
     return 0;
 }
