@@ -215,8 +215,10 @@ namespace TreeListControl_PDA {
           } 
           else {
             idxSignal = -1;
-            // In passive start the cycles go on past cntMax, and the count keeps growing.
+            // In passive start the cycles go on past cntMax, and the count keeps growing; each
+            // call's results are saved, as the active unit saves its last one when it stops.
             if(CommonData.Setting.bPassiveStart) {
+              OnSaveResult();
               CommonData.Setting.curr_cnt++;
               CommonData.Setting.SyncSignal_timeStart_ms = 0;
               OnChangedCycle();

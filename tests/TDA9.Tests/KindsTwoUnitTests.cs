@@ -87,6 +87,10 @@ namespace TDA9.Tests
                 Assert.Equal(1, MeasureTests.Count(db, "Table_RES_CYCLE"));
                 foreach (int kind in kinds)
                     Assert.True(Count(db, kind) > 0, kind.ToString());
+                // B, which goes on waiting for the next session, saves the call it ran with A.
+                Assert.True(MeasureTests.Wait(() => Directory.GetFiles(Path.Combine(unit, "Protocol"), "*.prt", SearchOption.AllDirectories)
+                    .Any(p => File.ReadAllText(p).Contains("Вызов номер 1")), 20000));
+                Assert.Equal(1, MeasureTests.Count(Path.Combine(unit, "DataBase_TDA9.db"), "Table_RES_CYCLE"));
             }
             finally
             {
