@@ -42,7 +42,7 @@ uint8_t box_register(int addr, int reg);   /* ftd2xx.c */
 
 static int16_t sent[HISTORY];          /* what the generator sent, by tick */
 static uint64_t last_tick = UINT64_MAX;
-static int far_open, peer;
+static int far_open;
 
 /* The meter's sample at tick `tick` of the stream (fs samples a second) while the generator sends
    s and the channel brings far (s itself with no channel), in the meter's range (0: +20 dBm,
@@ -52,10 +52,11 @@ int16_t line_adc(int16_t s, int16_t far, uint64_t tick, double fs, int range)
     static const double gain_dB[3] = { 20, 0, -10 };
     if (tick != last_tick + 1) {                      /* the stream (re)started: a new line */
         memset(sent, 0, sizeof sent);
-        const char *f = getenv("TDA9_LINE"), *c = getenv("TDA9_CHANNEL");
+        const char *f = getenv("TDA9_LINE");
         far_open = f && !strcmp(f, "open");
-        peer = c && *c;
     }
+    const char *c = getenv("TDA9_CHANNEL");           /* read as channel.c does, on every tick */
+    int peer = c && *c;
     last_tick = tick;
     sent[tick % HISTORY] = s;
     double v;
