@@ -832,7 +832,7 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (816, 'Настройки', 0, 0, '', 
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (817, 'Нелинейные искажения', 0, 0, '', '', '', 2);
 
 -- Уровень 1 кГц (840, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 840, 3, 2, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 840, 3, 21, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (840, 841, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (840, 842, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (841, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -840,9 +840,9 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (841, 25, 3, 2, 1, '1', '', '', '', 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (841, 62, 3, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (841, 63, 3, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (841, 64, 3, 5, 1, '1', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 842, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 842, 3, 21, 0, '', '', '', '', 1, 1, 2, 0);
 -- Амплитудная характеристика (843, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 843, 3, 3, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 843, 3, 22, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (843, 844, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (843, 845, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (844, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -851,9 +851,9 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (844, 62, 3, 3, 1, '-10', '-60', '10
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (844, 63, 3, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (844, 785, 3, 5, 1, '-30|10;-20|10;-10|10;', '', '', '', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (844, 64, 3, 6, 1, '2', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 845, 3, 3, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 845, 3, 22, 0, '', '', '', '', 1, 1, 2, 0);
 -- Частотные характеристики (846, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 846, 3, 4, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 846, 3, 23, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (846, 847, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (846, 848, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (847, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -861,9 +861,9 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (847, 25, 3, 2, 1, '1', '', '', '', 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (847, 62, 3, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (847, 80, 3, 4, 1, '1000', '0', '3800', '100', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (847, 64, 3, 5, 1, '1', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 848, 3, 4, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 848, 3, 23, 0, '', '', '', '', 1, 1, 2, 0);
 -- Эхо между комплексами (849, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 849, 3, 5, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 849, 3, 24, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (849, 850, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (849, 851, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (850, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -873,16 +873,16 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (850, 63, 3, 4, 1, '1020', '300', '3
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (850, 219, 3, 5, 1, '0.1', '0.02', '1', '0.01', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (850, 220, 3, 6, 1, '0.5', '0.3', '1', '0.01', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (850, 64, 3, 7, 1, '2', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 851, 3, 5, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 851, 3, 24, 0, '', '', '', '', 1, 1, 2, 0);
 -- Шум (858, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 858, 3, 6, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 858, 3, 25, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (858, 859, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (858, 860, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (859, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (859, 64, 3, 2, 1, '2', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 860, 3, 6, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 860, 3, 25, 0, '', '', '', '', 1, 1, 2, 0);
 -- Шум квантования (861, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 861, 3, 7, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 861, 3, 26, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (861, 862, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (861, 863, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (862, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -890,9 +890,9 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (862, 25, 3, 2, 1, '1', '', '', '', 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (862, 62, 3, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (862, 785, 3, 4, 1, '-30|10;-20|10;-10|10;', '', '', '', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (862, 64, 3, 5, 1, '2', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 863, 3, 7, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 863, 3, 26, 0, '', '', '', '', 1, 1, 2, 0);
 -- Нелинейные искажения (864, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 864, 3, 8, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 864, 3, 27, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (864, 865, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (864, 866, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (865, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -900,9 +900,9 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (865, 25, 3, 2, 1, '1', '', '', '', 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (865, 62, 3, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (865, 785, 3, 4, 1, '-30|10;-20|10;-10|10;', '', '', '', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (865, 64, 3, 5, 1, '2', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 866, 3, 8, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 866, 3, 27, 0, '', '', '', '', 1, 1, 2, 0);
 -- Уровень 1 кГц (800, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 800, 8, 2, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 800, 8, 12, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (800, 801, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (800, 802, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (801, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -910,9 +910,9 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (801, 25, 8, 2, 1, '1', '', '', '', 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (801, 62, 8, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (801, 63, 8, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (801, 64, 8, 5, 1, '1', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 802, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 802, 8, 12, 0, '', '', '', '', 1, 1, 2, 0);
 -- Амплитудная характеристика (809, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 809, 8, 3, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 809, 8, 13, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (809, 810, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (809, 811, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (810, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -921,9 +921,9 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (810, 62, 8, 3, 1, '-10', '-60', '10
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (810, 63, 8, 4, 1, '1020', '50', '6000', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (810, 785, 8, 5, 1, '-30|10;-20|10;-10|10;', '', '', '', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (810, 64, 8, 6, 1, '2', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 811, 8, 3, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 811, 8, 13, 0, '', '', '', '', 1, 1, 2, 0);
 -- Частотные характеристики (803, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 803, 8, 4, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 803, 8, 14, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (803, 804, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (803, 805, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (804, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -931,16 +931,16 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (804, 25, 8, 2, 1, '1', '', '', '', 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (804, 62, 8, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (804, 80, 8, 4, 1, '1000', '0', '3800', '100', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (804, 64, 8, 5, 1, '1', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 805, 8, 4, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 805, 8, 14, 0, '', '', '', '', 1, 1, 2, 0);
 -- Шум (806, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 806, 8, 5, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 806, 8, 15, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (806, 807, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (806, 808, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (807, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (807, 64, 8, 2, 1, '2', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 808, 8, 5, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 808, 8, 15, 0, '', '', '', '', 1, 1, 2, 0);
 -- Шум квантования (812, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 812, 8, 6, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 812, 8, 16, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (812, 813, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (812, 814, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (813, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -948,9 +948,9 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (813, 25, 8, 2, 1, '1', '', '', '', 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (813, 62, 8, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (813, 785, 8, 4, 1, '-30|10;-20|10;-10|10;', '', '', '', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (813, 64, 8, 5, 1, '2', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 814, 8, 6, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 814, 8, 16, 0, '', '', '', '', 1, 1, 2, 0);
 -- Нелинейные искажения (815, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 815, 8, 7, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 815, 8, 17, 0, '1', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (815, 816, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (815, 817, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (816, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -958,7 +958,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (816, 25, 8, 2, 1, '1', '', '', '', 
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (816, 62, 8, 3, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (816, 785, 8, 4, 1, '-30|10;-20|10;-10|10;', '', '', '', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (816, 64, 8, 5, 1, '2', '', '', '', 0, 4, 2, 0);
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 817, 8, 7, 0, '', '', '', '', 1, 1, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 817, 8, 17, 0, '', '', '', '', 1, 1, 2, 0);
 
 INSERT INTO Table_TASK_MEASPARAM VALUES (200, 3, 840, 1, 842, 1, 2, '0', '-20');
 INSERT INTO Table_TASK_MEASPARAM VALUES (201, 3, 840, 2, 842, 2, 2, '1030', '1010');
