@@ -179,8 +179,9 @@ static void stream_update(int force)
         if (!out_on) s = line_noise();
         double t = t0.tv_sec + t0.tv_nsec / 1e9 + produced / fs;
         int16_t sent = s;
-        if (channel_line(t, fs, &s)) s = line_noise();
-        if (!out_on) s = calibrator_tone(s, fs, input_range());
+        int chan = channel_line(t, fs, &s);
+        if (chan > 0) s = line_noise();
+        if (!out_on && chan < 0) s = calibrator_tone(s, fs, input_range());
         else s = line_adc(sent, s, produced, fs, input_range());
         s = exchange_line(t, fs, sent, s, input_range());
         if (s == 32767 || s == -32768) adc_ovl = 1;
