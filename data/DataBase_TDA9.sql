@@ -616,4 +616,103 @@ INSERT INTO Table_MASK VALUES (2, 'Шум: нижняя граница', 'Спе
 INSERT INTO Table_TASK_PARAM_MASK VALUES (4, 203, 7, 1, 1);
 INSERT INTO Table_TASK_PARAM_MASK VALUES (4, 203, 7, 2, 2);
 
+-- issue 19, DTMF, modem and P.862 kinds: DTMF 818 (task 8) and 867 (task 3) between two units and
+-- 700 in one unit (tasks 6, 27, 28); the DTMF modem 821 of task 8 and the form of the passive
+-- unit's results 824/873; P.862 speech quality by file transfer, 827 (task 8) and 876 (task 3)
+-- between two units, 837 in one unit, on the reference signal P862\NN.raw (836)
+INSERT OR IGNORE INTO Table_TASK VALUES (8, 'Четырёхпроводный канал ТЧ между комплексами');
+INSERT INTO Table_TASK VALUES (6, 'Четырёхпроводный канал ТЧ');
+INSERT INTO Table_TASK VALUES (27, 'Четырёхпроводный канал ТЧ, вариант 2');
+INSERT INTO Table_TASK VALUES (28, 'Четырёхпроводный канал ТЧ, вариант 3');
+INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (25, 'Направление', 1, 2, '=', '', '', 2);
+INSERT OR IGNORE INTO Table_QUERY VALUES (10, 'GetDirect', 'SELECT DIRECT_NAME, ID_DIRECT FROM Table_DIRECT ORDER BY ID_DIRECT', '');
+INSERT INTO Table_AXIS_X VALUES (30, 'Номер символа', '', '0');
+-- сигналы: X, фаза X+1 ("Настройки"), список параметров измерения X+2
+WITH s(id, name) AS (VALUES (700, 'DTMF'), (818, 'DTMF'), (867, 'DTMF'), (821, 'Модем DTMF'),
+    (824, 'Бланк ответа'), (873, 'Бланк ответа'), (827, 'Качество речи P.862'), (837, 'Качество речи P.862'),
+    (876, 'Качество речи P.862'))
+INSERT INTO Table_CYCLE_PARAM_SETT SELECT id, name, 1, 2, '=', '', '', 2 FROM s
+    UNION ALL SELECT id + 1, 'Настройки', 0, 0, '', '', '', 2 FROM s
+    UNION ALL SELECT id + 2, name, 0, 0, '', '', '', 2 FROM s;
+-- параметры фаз: символы DTMF, частоты групп (клавиатура 1 2 3 A / 4 5 6 B / 7 8 9 C / * 0 # D),
+-- импульс, пауза и пауза запятой; номер файла P.862, его уровень, частота, к которой отнесена АЧХ
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (703, 'Символы', 0, 1, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (707, 'Частота НЧ 1, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (708, 'Частота НЧ 2, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (709, 'Частота НЧ 3, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (710, 'Частота НЧ 4, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (711, 'Частота ВЧ 1, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (712, 'Частота ВЧ 2, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (713, 'Частота ВЧ 3, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (714, 'Частота ВЧ 4, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (715, 'Импульс, мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (716, 'Пауза, мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (717, 'Пауза запятой, мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (836, 'Файл P.862', 1, 9, '=', '', '00', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (899, 'Уровень файла, дБм', 2, 9, '=', '', '0.0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (80, 'Опорная частота АЧХ, Гц', 2, 9, '=', '', '0', 2);
+-- сигналы задач (по умолчанию в задачах 3 и 8 включён только модем) и их результаты (6)
+WITH s(id, task, sort, def) AS (VALUES (867, 3, 21, '0'), (876, 3, 22, '0'), (873, 3, 99, '0'),
+    (821, 8, 1, '1'), (818, 8, 21, '0'), (827, 8, 22, '0'), (824, 8, 99, '0'),
+    (700, 6, 1, '1'), (837, 6, 2, '1'), (700, 27, 1, '1'), (837, 27, 2, '1'), (700, 28, 1, '1'), (837, 28, 2, '1'))
+INSERT INTO Table_SECTION_CYCLE_SETT SELECT 14, id, task, sort, 0, def, '', '', '', 3, 2, 2, 0 FROM s
+    UNION ALL SELECT id, id + 1, task, 1, 0, '', '', '', '', 2, 1, 2, 0 FROM s
+    UNION ALL SELECT id, id + 2, task, 2, 0, '', '', '', '', 1, 1, 2, 0 FROM s
+    UNION ALL SELECT 6, id + 2, task, sort, 0, '', '', '', '', 1, 1, 2, 0 FROM s;
+-- фазы DTMF: направление (между комплексами) или генератор (один комплекс), затем посылка
+WITH p(id, task, param, def, query) AS (VALUES (819, 8, 25, '1', 10), (868, 3, 25, '1', 10),
+    (701, 6, 202, '1', 2), (701, 27, 202, '1', 2), (701, 28, 202, '1', 2)),
+  c(param, sort, def, min, max, step, query) AS (VALUES (61, 1, '2', '1', '86399', '1', 1),
+    (703, 3, '1234567890*#ABCD', '', '', '', 1), (705, 4, '-10', '-60', '10', '0.1', 1), (706, 5, '-8', '-60', '10', '0.1', 1),
+    (707, 6, '697', '300', '3400', '1', 1), (708, 7, '770', '300', '3400', '1', 1), (709, 8, '852', '300', '3400', '1', 1),
+    (710, 9, '941', '300', '3400', '1', 1), (711, 10, '1209', '300', '3400', '1', 1), (712, 11, '1336', '300', '3400', '1', 1),
+    (713, 12, '1477', '300', '3400', '1', 1), (714, 13, '1633', '300', '3400', '1', 1), (715, 14, '70', '20', '1000', '1', 1),
+    (716, 15, '70', '20', '1000', '1', 1), (717, 16, '500', '0', '5000', '1', 1), (64, 17, '1', '', '', '', 4))
+INSERT INTO Table_SECTION_CYCLE_SETT SELECT id, param, task, 2, 1, def, '', '', '', 0, query, 2, 0 FROM p
+    UNION ALL SELECT id, c.param, task, c.sort, 1, c.def, min, max, step, 0, c.query, 2, 0 FROM p, c;
+-- фазы P.862: направление или генератор, файл, его уровень, опорная частота АЧХ, диапазон входа
+WITH p(id, task, param, def, query) AS (VALUES (828, 8, 25, '2', 10), (877, 3, 25, '2', 10),
+    (838, 6, 202, '1', 2), (838, 27, 202, '1', 2), (838, 28, 202, '1', 2)),
+  c(param, sort, def, min, max, step, query) AS (VALUES (836, 2, '1', '0', '99', '1', 1),
+    (899, 3, '-10', '-40', '0', '0.1', 1), (80, 4, '1020', '300', '3400', '1', 1), (64, 5, '1', '', '', '', 4))
+INSERT INTO Table_SECTION_CYCLE_SETT SELECT id, param, task, 1, 1, def, '', '', '', 0, query, 2, 0 FROM p
+    UNION ALL SELECT id, c.param, task, c.sort, 1, c.def, min, max, step, 0, c.query, 2, 0 FROM p, c;
+-- фазы модема и бланка ответа: время, уровни групп частот DTMF, диапазон входа
+WITH p(id, task) AS (VALUES (822, 8), (825, 8), (874, 3)),
+  c(param, sort, def, min, max, step, query) AS (VALUES (61, 1, '60', '1', '86399', '1', 1),
+    (705, 2, '-10', '-60', '10', '0.1', 1), (706, 3, '-8', '-60', '10', '0.1', 1), (64, 4, '1', '', '', '', 4))
+INSERT INTO Table_SECTION_CYCLE_SETT SELECT id, param, task, sort, 1, def, min, max, step, 0, query, 2, 0 FROM p, c;
+-- параметры измерений (Met_DTMF и Met_P862*); затухание - 3, АЧХ - AFR_dB_Hz (общая с другими видами);
+-- 239 - норма, которую пассивный комплекс передаёт активному бланком ответа
+INSERT INTO Table_MEAS_PARAM VALUES (300, 'Принято символов', '%', 0, 9, '0', '100', '1', '', '', 1, 0, 'DTMF_Sym_prc', '0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (301, 'Мин. уровень', 'дБм', 0, 9, '-60', '10', '0.1', '', '', 1, 0, 'DTMF_MinLev_dBm', '0.0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (302, 'Разность уровней групп', 'дБ', 0, 9, '0', '60', '0.1', '', '', 1, 0, 'DTMF_MaxDeltaLev_dB', '0.0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (303, 'Отклонение частоты', '%', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'DTMF_MaxDeltaFreq_prc', '0.00', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (304, 'Мин. длительность посылки', 'мс', 0, 9, '0', '10000', '1', '', '', 1, 0, 'DTMF_MinTimeSend_ms', '0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (305, 'Мин. длительность паузы', 'мс', 0, 9, '0', '10000', '1', '', '', 1, 0, 'DTMF_MinTimePause_ms', '0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (306, 'Мин. сигнал/шум', 'дБ', 0, 9, '0', '100', '0.1', '', '', 1, 0, 'Min_SNR_dB', '0.0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (307, 'Символы', '', 5, 7, '0', '16', '1', '0', '16', 16, 0, 'DTMF_Sym_Npp', '0', 3, '84;85;', '84;85;238;239;', 30);
+INSERT INTO Table_MEAS_PARAM VALUES (310, 'MOS', '', 0, 9, '1', '4.5', '0.01', '', '', 1, 0, 'MOS', '0.00', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (311, 'Качество прослушивания', '', 0, 9, '1', '4.5', '0.01', '', '', 1, 0, 'LQ', '0.00', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (312, 'Искажённые кадры', '', 0, 9, '0', '10000', '1', '', '', 1, 0, 'P862_Err_cnt', '0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (313, 'Потерянные кадры', '', 0, 9, '0', '10000', '1', '', '', 1, 0, 'P862_Loss_cnt', '0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (314, 'Размах задержки', 'мс', 0, 9, '0', '1000', '0.1', '', '', 1, 0, 'P862_DelayAm_ms', '0.0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (315, 'СКО задержки', 'мс', 0, 9, '0', '1000', '0.1', '', '', 1, 0, 'P862_DelaySKO_ms', '0.0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (316, 'Задержка', 'мс', 5, 7, '0', '1000', '100', '0', '5', 256, 0, 'P862_Delayl_ms_s', '0.0', 3, '84;85;', '84;85;238;239;', 1);
+INSERT OR IGNORE INTO Table_MEAS_PARAM VALUES (100, 'Затухание по частоте', 'дБ', 3, 7, '-10', '90', '10', '0', '4000', 38, 0, 'AFR_dB_Hz', '0.0', 3, '84;85;', '84;85;238;', 2);
+-- параметры измерений задач и сигналов
+WITH s(id, task, signal) AS (VALUES (300, 8, 818), (309, 3, 867), (318, 6, 700), (327, 27, 700), (336, 28, 700)),
+  m(k, param, h, l) AS (VALUES (0, 15, 'not use', 'not use'), (1, 300, '100', '100'), (2, 301, '0', '-30'),
+    (3, 302, '6', '0'), (4, 303, '1.8', '0'), (5, 304, '1000', '40'), (6, 305, '1000', '40'), (7, 306, '100', '20'),
+    (8, 307, '0;', '0;'))
+INSERT INTO Table_TASK_MEASPARAM SELECT id + k, task, signal, param, signal + 2, k + 1, 2, h, l FROM s, m;
+WITH s(id, task, signal) AS (VALUES (345, 8, 827), (355, 3, 876), (365, 6, 837), (375, 27, 837), (385, 28, 837)),
+  m(k, param, h, l) AS (VALUES (0, 15, 'not use', 'not use'), (1, 310, '4.5', '3.5'), (2, 311, '4.5', '3.5'),
+    (3, 3, '20', '-5'), (4, 312, '10', '0'), (5, 313, '10', '0'), (6, 314, '50', '0'), (7, 315, '20', '0'),
+    (8, 100, '0;', '0;'), (9, 316, '0;', '0;'))
+INSERT INTO Table_TASK_MEASPARAM SELECT id + k, task, signal, param, signal + 2, k + 1, 2, h, l FROM s, m;
+INSERT INTO Table_TASK_MEASPARAM VALUES (395, 8, 821, 15, 823, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (396, 8, 824, 15, 826, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (397, 3, 873, 15, 875, 1, 2, 'not use', 'not use');
+
 COMMIT;

@@ -172,15 +172,15 @@ namespace CommonData
     }
 
     /// <summary>
-    /// Demodulator signal ids: the active side names them DIS_IP/DIS_DR, the passive side
-    /// DIS_UIP_IVKE/DIS_UDR_IVKE.
+    /// Demodulator signal ids: the DTMF modem sessions DIS_DR (task 8) and DIS_IP (task 3), on
+    /// both sides. The IVKE ones name sessions that this program has no signal for.
     /// </summary>
     public enum ID_Signal
     {
         DIS_DR = 821,
-        DIS_UDR_IVKE = 821,
+        DIS_UDR_IVKE = -821,
         DIS_IP = 870,
-        DIS_UIP_IVKE = 870,
+        DIS_UIP_IVKE = -870,
     }
 
     /// <summary>

@@ -190,29 +190,32 @@ int start_pesq_buff_struct(RESULT_INFO *r)
 	r->szDeg_logVAD_ret = level_VAD(d, szd, ds, Fs, r->Deg_logVAD, r->Deg_logVAD_s, r->Deg_VAD, r->szDeg_VAD, r->szDeg_logVAD);
 	State = 10;
 
-	/* coarse delay: cross-correlation of the power envelopes (one point per Downsample samples),
-	   then the sample lag around it */
+	/* coarse delay: cross-correlation of the power envelopes (16 ms windows, one point per
+	   Downsample samples), normalised by the received envelope it overlaps (the received signal
+	   also holds the DTMF marks around the reference), then the sample lag of the best normalised
+	   correlation within four points of it */
 	ns = szs / ds;
 	nd = szd / ds;
 	if (ns > 0 && nd > 0)
 	{
 		double *es = malloc(sizeof(double) * ns), *ed = malloc(sizeof(double) * nd);
-		for (i = 0; i < ns; ++i) es[i] = power_mW(s, szs, i * ds, ds);
-		for (i = 0; i < nd; ++i) ed[i] = power_mW(d, szd, i * ds, ds);
+		for (i = 0; i < ns; ++i) es[i] = power_mW(s, szs, i * ds, 4 * ds);
+		for (i = 0; i < nd; ++i) ed[i] = power_mW(d, szd, i * ds, 4 * ds);
 		for (lag = -ns + 1; lag < nd && !bExit; ++lag)
 		{
-			double c = 0;
+			double c = 0, e = 0;
 			for (i = 0; i < ns; ++i)
-				if (i + lag >= 0 && i + lag < nd) c += es[i] * ed[i + lag];
+				if (i + lag >= 0 && i + lag < nd) { c += es[i] * ed[i + lag]; e += ed[i + lag] * ed[i + lag]; }
+			if (e > 0) c /= sqrt(e);
 			if (c > best) { best = c; best_lag = lag; }
 		}
 		free(es);
 		free(ed);
 		best = -1e300;
 		lag = best_lag * ds;
-		for (k = (best_lag - 1) * ds; k <= (best_lag + 1) * ds && !bExit; ++k)
+		for (k = (best_lag - 4) * ds; k <= (best_lag + 4) * ds && !bExit; ++k)
 		{
-			double c = xcorr(s, szs, d, szd, 0, szs, k, 0);
+			double c = xcorr(s, szs, d, szd, 0, szs, k, 1);
 			if (c > best) { best = c; lag = k; }
 		}
 	}
