@@ -76,6 +76,7 @@ namespace TDA9.Tests
             Control c = (Control)typeof(TreeListView).GetField("editor", Private).GetValue(F.treeListView1);
             if (c is NewPocketControls.ComBox) ((NewPocketControls.ComBox)c).SelectedValue = value.ToString();
             else if (c is NewPocketControls.UpDownSpinEdit) ((NewPocketControls.UpDownSpinEdit)c).Value = Convert.ToDecimal(value);
+            else if (c is NewPocketControls.TimeEdit) ((NewPocketControls.TimeEdit)c).Value = Convert.ToInt64(value);
             else c.Text = value.ToString();
             F.treeListView1.EndEditing(true);
             Application.DoEvents();
@@ -83,8 +84,13 @@ namespace TDA9.Tests
 
         internal void DoubleTap(TreeListViewItem item)
         {
+            DoubleTap(F, item);
+        }
+
+        internal static void DoubleTap(Form1 f, TreeListViewItem item)
+        {
             Select(item);
-            typeof(ListView).GetMethod("OnDoubleClick", Private).Invoke(F.treeListView1, new object[] { EventArgs.Empty });
+            typeof(ListView).GetMethod("OnDoubleClick", Private).Invoke(f.treeListView1, new object[] { EventArgs.Empty });
             Application.DoEvents();
         }
 
