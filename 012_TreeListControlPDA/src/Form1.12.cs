@@ -1173,10 +1173,8 @@ namespace TreeListControl_PDA
 		public void StopMeasure(int idx_stop)
 		{
 			// iStartTimer records when the stop was requested; TimerStopMeasure performs the stop.
-			// A next cycle that is due to start (TimerSetNextCycle) does not start under the stop.
 			StateStopMeasure=idx_stop;	// 0-остановка в клчае выполнения 1-остановка по таймуауту
 			iStartTimer = Environment.TickCount;
-			TimerSetNextCycle.Enabled = false;
 			TimerStopMeasure.Enabled = true;
 		}
 
