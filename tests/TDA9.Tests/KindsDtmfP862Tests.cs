@@ -151,6 +151,13 @@ namespace TDA9.Tests
             }
             finally
             {
+                // B's passive run stopped, so that its window closes.
+                ToolBarButton passive = MainWindow.Field<ToolBarButton>(b, "Btn_PasStart");
+                if (passive.ImageIndex != 21)
+                {
+                    MainWindow.Press(b, "Btn_PasStart");
+                    MeasureTests.Wait(() => passive.ImageIndex == 21, 15000);
+                }
                 PairTests.End(a, b, dir);
                 File.Delete(db);
                 DTMF_Modem.Gen_Pulse_ms = pulse;
