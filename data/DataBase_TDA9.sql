@@ -621,11 +621,11 @@ INSERT INTO Table_TASK_PARAM_MASK VALUES (4, 203, 7, 2, 2);
 -- asymmetry 879 (task 3), each measured on the sending side of one unit; the cycle's call
 -- statistics 500-502 of tasks 3 and 8 (MeterManage.Cycle_Measure_Calls, listed in the passport),
 -- with the session's results (Results_Seans)
-INSERT OR IGNORE INTO Table_TASK VALUES (8, 'Четырёхпроводный канал ТЧ между комплексами');
-INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (25, 'Направление', 1, 2, '=', '', '', 2);
-INSERT OR IGNORE INTO Table_QUERY VALUES (10, 'GetDirect', 'SELECT DIRECT_NAME, ID_DIRECT FROM Table_DIRECT ORDER BY ID_DIRECT', '');
-INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (219, 'Импульс, с', 2, 9, '=', '', '0.000', 2);
-INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (220, 'Пауза, с', 2, 9, '=', '', '0.000', 2);
+INSERT INTO Table_TASK VALUES (8, 'Четырёхпроводный канал ТЧ между комплексами');
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (25, 'Направление', 1, 2, '=', '', '', 2);
+INSERT INTO Table_QUERY VALUES (10, 'GetDirect', 'SELECT DIRECT_NAME, ID_DIRECT FROM Table_DIRECT ORDER BY ID_DIRECT', '');
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (219, 'Импульс, с', 2, 9, '=', '', '0.000', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (220, 'Пауза, с', 2, 9, '=', '', '0.000', 2);
 INSERT INTO Table_AXIS_X VALUES (10, 'Задержка', 'мс', '0');
 INSERT INTO Table_AXIS_X VALUES (11, 'Время', 'мс', '0.0');
 -- сигналы, их фазы ("Настройки") и списки параметров измерения
@@ -1066,8 +1066,8 @@ INSERT INTO Table_TASK_MEASPARAM VALUES (476, 30, 281, 408, 283, 1, 2, 'not use'
 -- issue 19, two-unit level and spectrum kinds: the 1 kHz level (840, 800), the level steps O.132
 -- (843, 809), O.131 (861, 812) and O.42 (864, 815), the multitone frequency response (846, 803), the
 -- noise (858, 806) and the echo between two units (849); task 3 (870) and task 8 (821) pair them with
--- the far unit by the DTMF modem session. The rows that other parts add too go in with OR IGNORE.
-INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (80, 'Опорная частота АЧХ, Гц', 2, 9, '=', '', '0', 2);
+-- the far unit by the DTMF modem session.
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (80, 'Опорная частота АЧХ, Гц', 2, 9, '=', '', '0', 2);
 INSERT INTO Table_AXIS_X VALUES (20, 'Уровень', 'дБм0', '0.0');
 INSERT INTO Table_MEAS_PARAM VALUES (200, 'Затухание по уровню', 'дБ', 3, 7, '-10', '30', '10', '-60', '10', 3, 0, 'AmplCh_dBm0_dBm0', '0.00', 3, '84;85;', '84;85;238;', 20);
 INSERT INTO Table_MEAS_PARAM VALUES (201, 'Сигнал/шум по уровню', 'дБ', 3, 7, '0', '100', '10', '-60', '10', 3, 0, 'SNR_dB_dBm0', '0.0', 3, '84;85;', '84;85;238;', 20);
@@ -1075,19 +1075,6 @@ INSERT INTO Table_MEAS_PARAM VALUES (202, 'Искажения 2-го поряд�
 INSERT INTO Table_MEAS_PARAM VALUES (203, 'Искажения 3-го порядка', '%', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'K3_prc', '0.00', 7, '84;85;', '84;85;238;', 1);
 INSERT INTO Table_MEAS_PARAM VALUES (204, 'Искажения 3-го порядка по уровню', '%', 3, 7, '0', '10', '1', '-60', '10', 3, 0, 'K3_prc_dBm0', '0.00', 3, '84;85;', '84;85;238;', 20);
 INSERT INTO Table_MEAS_PARAM VALUES (205, 'Групповое время', 'мс', 3, 7, '-5', '5', '1', '0', '4000', 38, 0, 'GrD_ms_Hz', '0.00', 3, '84;85;', '84;85;238;', 2);
--- модем DTMF задачи 8 (сеанс связи комплексов), как 870 задачи 3
-INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (821, 'Модем DTMF', 1, 2, '=', '', '', 2);
-INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (822, 'Настройки', 0, 0, '', '', '', 2);
-INSERT OR IGNORE INTO Table_CYCLE_PARAM_SETT VALUES (823, 'Модем DTMF', 0, 0, '', '', '', 2);
-INSERT OR IGNORE INTO Table_SECTION_CYCLE_SETT VALUES (14, 821, 8, 1, 0, '1', '', '', '', 3, 2, 2, 0);
-INSERT OR IGNORE INTO Table_SECTION_CYCLE_SETT VALUES (821, 822, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
-INSERT OR IGNORE INTO Table_SECTION_CYCLE_SETT VALUES (821, 823, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
-INSERT OR IGNORE INTO Table_SECTION_CYCLE_SETT VALUES (822, 61, 8, 1, 1, '60', '1', '86399', '1', 0, 1, 2, 0);
-INSERT OR IGNORE INTO Table_SECTION_CYCLE_SETT VALUES (822, 705, 8, 2, 1, '-10', '-60', '10', '0.1', 0, 1, 2, 0);
-INSERT OR IGNORE INTO Table_SECTION_CYCLE_SETT VALUES (822, 706, 8, 3, 1, '-8', '-60', '10', '0.1', 0, 1, 2, 0);
-INSERT OR IGNORE INTO Table_SECTION_CYCLE_SETT VALUES (822, 64, 8, 4, 1, '1', '', '', '', 0, 4, 2, 0);
-INSERT OR IGNORE INTO Table_SECTION_CYCLE_SETT VALUES (6, 823, 8, 1, 0, '', '', '', '', 1, 1, 2, 0);
-INSERT INTO Table_TASK_MEASPARAM VALUES (272, 8, 821, 15, 823, 1, 2, 'not use', 'not use');
 -- сигналы, их фазы ("Настройки") и списки параметров измерения
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (840, 'Уровень 1 кГц', 1, 2, '=', '', '', 2);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (841, 'Настройки', 0, 0, '', '', '', 2);
@@ -1130,7 +1117,7 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (816, 'Настройки', 0, 0, '', 
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (817, 'Нелинейные искажения', 0, 0, '', '', '', 2);
 
 -- Уровень 1 кГц (840, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 840, 3, 21, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 840, 3, 21, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (840, 841, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (840, 842, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (841, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1140,7 +1127,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (841, 63, 3, 4, 1, '1020', '50', '60
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (841, 64, 3, 5, 1, '1', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 842, 3, 21, 0, '', '', '', '', 1, 1, 2, 0);
 -- Амплитудная характеристика (843, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 843, 3, 22, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 843, 3, 22, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (843, 844, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (843, 845, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (844, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1151,7 +1138,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (844, 785, 3, 5, 1, '-30|10;-20|10;-
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (844, 64, 3, 6, 1, '2', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 845, 3, 22, 0, '', '', '', '', 1, 1, 2, 0);
 -- Частотные характеристики (846, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 846, 3, 23, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 846, 3, 23, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (846, 847, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (846, 848, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (847, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1161,7 +1148,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (847, 80, 3, 4, 1, '1000', '0', '380
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (847, 64, 3, 5, 1, '1', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 848, 3, 23, 0, '', '', '', '', 1, 1, 2, 0);
 -- Эхо между комплексами (849, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 849, 3, 24, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 849, 3, 24, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (849, 850, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (849, 851, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (850, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1173,14 +1160,14 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (850, 220, 3, 6, 1, '0.5', '0.3', '1
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (850, 64, 3, 7, 1, '2', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 851, 3, 24, 0, '', '', '', '', 1, 1, 2, 0);
 -- Шум (858, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 858, 3, 25, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 858, 3, 25, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (858, 859, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (858, 860, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (859, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (859, 64, 3, 2, 1, '2', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 860, 3, 25, 0, '', '', '', '', 1, 1, 2, 0);
 -- Шум квантования (861, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 861, 3, 26, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 861, 3, 26, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (861, 862, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (861, 863, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (862, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1190,7 +1177,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (862, 785, 3, 4, 1, '-30|10;-20|10;-
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (862, 64, 3, 5, 1, '2', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 863, 3, 26, 0, '', '', '', '', 1, 1, 2, 0);
 -- Нелинейные искажения (864, задача 3)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 864, 3, 27, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 864, 3, 27, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (864, 865, 3, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (864, 866, 3, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (865, 61, 3, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1200,7 +1187,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (865, 785, 3, 4, 1, '-30|10;-20|10;-
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (865, 64, 3, 5, 1, '2', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 866, 3, 27, 0, '', '', '', '', 1, 1, 2, 0);
 -- Уровень 1 кГц (800, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 800, 8, 12, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 800, 8, 12, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (800, 801, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (800, 802, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (801, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1210,7 +1197,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (801, 63, 8, 4, 1, '1020', '50', '60
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (801, 64, 8, 5, 1, '1', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 802, 8, 12, 0, '', '', '', '', 1, 1, 2, 0);
 -- Амплитудная характеристика (809, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 809, 8, 13, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 809, 8, 13, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (809, 810, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (809, 811, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (810, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1221,7 +1208,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (810, 785, 8, 5, 1, '-30|10;-20|10;-
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (810, 64, 8, 6, 1, '2', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 811, 8, 13, 0, '', '', '', '', 1, 1, 2, 0);
 -- Частотные характеристики (803, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 803, 8, 14, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 803, 8, 14, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (803, 804, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (803, 805, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (804, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1231,14 +1218,14 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (804, 80, 8, 4, 1, '1000', '0', '380
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (804, 64, 8, 5, 1, '1', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 805, 8, 14, 0, '', '', '', '', 1, 1, 2, 0);
 -- Шум (806, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 806, 8, 15, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 806, 8, 15, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (806, 807, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (806, 808, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (807, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (807, 64, 8, 2, 1, '2', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 808, 8, 15, 0, '', '', '', '', 1, 1, 2, 0);
 -- Шум квантования (812, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 812, 8, 16, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 812, 8, 16, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (812, 813, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (812, 814, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (813, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1248,7 +1235,7 @@ INSERT INTO Table_SECTION_CYCLE_SETT VALUES (813, 785, 8, 4, 1, '-30|10;-20|10;-
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (813, 64, 8, 5, 1, '2', '', '', '', 0, 4, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (6, 814, 8, 16, 0, '', '', '', '', 1, 1, 2, 0);
 -- Нелинейные искажения (815, задача 8)
-INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 815, 8, 17, 0, '1', '', '', '', 3, 2, 2, 0);
+INSERT INTO Table_SECTION_CYCLE_SETT VALUES (14, 815, 8, 17, 0, '0', '', '', '', 3, 2, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (815, 816, 8, 1, 0, '', '', '', '', 2, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (815, 817, 8, 2, 0, '', '', '', '', 1, 1, 2, 0);
 INSERT INTO Table_SECTION_CYCLE_SETT VALUES (816, 61, 8, 1, 1, '10', '1', '86399', '1', 0, 1, 2, 0);
@@ -1336,5 +1323,99 @@ INSERT INTO Table_TASK_PARAM_MASK VALUES (3, 858, 7, 1, 1);
 INSERT INTO Table_TASK_PARAM_MASK VALUES (3, 858, 7, 2, 2);
 INSERT INTO Table_TASK_PARAM_MASK VALUES (8, 806, 7, 1, 1);
 INSERT INTO Table_TASK_PARAM_MASK VALUES (8, 806, 7, 2, 2);
+
+-- issue 19, DTMF, modem and P.862 kinds: DTMF 818 (task 8) and 867 (task 3) between two units and
+-- 700 in one unit (tasks 6, 27, 28); the DTMF modem 821 of task 8 and the form of the passive
+-- unit's results 824/873; P.862 speech quality by file transfer, 827 (task 8) and 876 (task 3)
+-- between two units, 837 in one unit, on the reference signal P862\NN.raw (836)
+INSERT INTO Table_TASK VALUES (6, 'Четырёхпроводный канал ТЧ');
+INSERT INTO Table_TASK VALUES (27, 'Четырёхпроводный канал ТЧ, вариант 2');
+INSERT INTO Table_TASK VALUES (28, 'Четырёхпроводный канал ТЧ, вариант 3');
+INSERT INTO Table_AXIS_X VALUES (30, 'Номер символа', '', '0');
+-- сигналы: X, фаза X+1 ("Настройки"), список параметров измерения X+2
+WITH s(id, name) AS (VALUES (700, 'DTMF'), (818, 'DTMF'), (867, 'DTMF'), (821, 'Модем DTMF'),
+    (824, 'Бланк ответа'), (873, 'Бланк ответа'), (827, 'Качество речи P.862'), (837, 'Качество речи P.862'),
+    (876, 'Качество речи P.862'))
+INSERT INTO Table_CYCLE_PARAM_SETT SELECT id, name, 1, 2, '=', '', '', 2 FROM s
+    UNION ALL SELECT id + 1, 'Настройки', 0, 0, '', '', '', 2 FROM s
+    UNION ALL SELECT id + 2, name, 0, 0, '', '', '', 2 FROM s;
+-- параметры фаз: символы DTMF, частоты групп (клавиатура 1 2 3 A / 4 5 6 B / 7 8 9 C / * 0 # D),
+-- импульс, пауза и пауза запятой; номер файла P.862, его уровень, частота, к которой отнесена АЧХ
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (703, 'Символы', 0, 1, '=', '', '', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (707, 'Частота НЧ 1, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (708, 'Частота НЧ 2, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (709, 'Частота НЧ 3, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (710, 'Частота НЧ 4, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (711, 'Частота ВЧ 1, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (712, 'Частота ВЧ 2, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (713, 'Частота ВЧ 3, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (714, 'Частота ВЧ 4, Гц', 2, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (715, 'Импульс, мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (716, 'Пауза, мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (717, 'Пауза запятой, мс', 1, 9, '=', '', '0', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (836, 'Файл P.862', 1, 9, '=', '', '00', 2);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (899, 'Уровень файла, дБм', 2, 9, '=', '', '0.0', 2);
+-- сигналы задач (по умолчанию в задачах 3 и 8 включён только модем) и их результаты (6)
+WITH s(id, task, sort, def) AS (VALUES (867, 3, 31, '0'), (876, 3, 32, '0'), (873, 3, 99, '0'),
+    (821, 8, 1, '1'), (818, 8, 31, '0'), (827, 8, 32, '0'), (824, 8, 99, '0'),
+    (700, 6, 1, '1'), (837, 6, 2, '1'), (700, 27, 1, '1'), (837, 27, 2, '1'), (700, 28, 1, '1'), (837, 28, 2, '1'))
+INSERT INTO Table_SECTION_CYCLE_SETT SELECT 14, id, task, sort, 0, def, '', '', '', 3, 2, 2, 0 FROM s
+    UNION ALL SELECT id, id + 1, task, 1, 0, '', '', '', '', 2, 1, 2, 0 FROM s
+    UNION ALL SELECT id, id + 2, task, 2, 0, '', '', '', '', 1, 1, 2, 0 FROM s
+    UNION ALL SELECT 6, id + 2, task, sort, 0, '', '', '', '', 1, 1, 2, 0 FROM s;
+-- фазы DTMF: направление (между комплексами) или генератор (один комплекс), затем посылка
+WITH p(id, task, param, def, query) AS (VALUES (819, 8, 25, '1', 10), (868, 3, 25, '1', 10),
+    (701, 6, 202, '1', 2), (701, 27, 202, '1', 2), (701, 28, 202, '1', 2)),
+  c(param, sort, def, min, max, step, query) AS (VALUES (61, 1, '2', '1', '86399', '1', 1),
+    (703, 3, '1234567890*#ABCD', '', '', '', 1), (705, 4, '-10', '-60', '10', '0.1', 1), (706, 5, '-8', '-60', '10', '0.1', 1),
+    (707, 6, '697', '300', '3400', '1', 1), (708, 7, '770', '300', '3400', '1', 1), (709, 8, '852', '300', '3400', '1', 1),
+    (710, 9, '941', '300', '3400', '1', 1), (711, 10, '1209', '300', '3400', '1', 1), (712, 11, '1336', '300', '3400', '1', 1),
+    (713, 12, '1477', '300', '3400', '1', 1), (714, 13, '1633', '300', '3400', '1', 1), (715, 14, '70', '20', '1000', '1', 1),
+    (716, 15, '70', '20', '1000', '1', 1), (717, 16, '500', '0', '5000', '1', 1), (64, 17, '1', '', '', '', 4))
+INSERT INTO Table_SECTION_CYCLE_SETT SELECT id, param, task, 2, 1, def, '', '', '', 0, query, 2, 0 FROM p
+    UNION ALL SELECT id, c.param, task, c.sort, 1, c.def, min, max, step, 0, c.query, 2, 0 FROM p, c;
+-- фазы P.862: направление или генератор, файл, его уровень, опорная частота АЧХ, диапазон входа
+WITH p(id, task, param, def, query) AS (VALUES (828, 8, 25, '2', 10), (877, 3, 25, '2', 10),
+    (838, 6, 202, '1', 2), (838, 27, 202, '1', 2), (838, 28, 202, '1', 2)),
+  c(param, sort, def, min, max, step, query) AS (VALUES (836, 2, '1', '0', '99', '1', 1),
+    (899, 3, '-10', '-40', '0', '0.1', 1), (80, 4, '1020', '300', '3400', '1', 1), (64, 5, '1', '', '', '', 4))
+INSERT INTO Table_SECTION_CYCLE_SETT SELECT id, param, task, 1, 1, def, '', '', '', 0, query, 2, 0 FROM p
+    UNION ALL SELECT id, c.param, task, c.sort, 1, c.def, min, max, step, 0, c.query, 2, 0 FROM p, c;
+-- фазы модема и бланка ответа: время, уровни групп частот DTMF, диапазон входа
+WITH p(id, task) AS (VALUES (822, 8), (825, 8), (874, 3)),
+  c(param, sort, def, min, max, step, query) AS (VALUES (61, 1, '60', '1', '86399', '1', 1),
+    (705, 2, '-10', '-60', '10', '0.1', 1), (706, 3, '-8', '-60', '10', '0.1', 1), (64, 4, '1', '', '', '', 4))
+INSERT INTO Table_SECTION_CYCLE_SETT SELECT id, param, task, sort, 1, def, min, max, step, 0, query, 2, 0 FROM p, c;
+-- параметры измерений (Met_DTMF и Met_P862*); затухание - 3, АЧХ - AFR_dB_Hz (общая с другими видами);
+-- 239 - норма, которую пассивный комплекс передаёт активному бланком ответа
+INSERT INTO Table_MEAS_PARAM VALUES (300, 'Принято символов', '%', 0, 9, '0', '100', '1', '', '', 1, 0, 'DTMF_Sym_prc', '0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (301, 'Мин. уровень', 'дБм', 0, 9, '-60', '10', '0.1', '', '', 1, 0, 'DTMF_MinLev_dBm', '0.0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (302, 'Разность уровней групп', 'дБ', 0, 9, '0', '60', '0.1', '', '', 1, 0, 'DTMF_MaxDeltaLev_dB', '0.0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (303, 'Отклонение частоты', '%', 0, 9, '0', '100', '0.01', '', '', 1, 0, 'DTMF_MaxDeltaFreq_prc', '0.00', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (304, 'Мин. длительность посылки', 'мс', 0, 9, '0', '10000', '1', '', '', 1, 0, 'DTMF_MinTimeSend_ms', '0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (305, 'Мин. длительность паузы', 'мс', 0, 9, '0', '10000', '1', '', '', 1, 0, 'DTMF_MinTimePause_ms', '0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (306, 'Мин. сигнал/шум', 'дБ', 0, 9, '0', '100', '0.1', '', '', 1, 0, 'Min_SNR_dB', '0.0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (307, 'Символы', '', 5, 7, '0', '16', '1', '0', '16', 16, 0, 'DTMF_Sym_Npp', '0', 3, '84;85;', '84;85;238;239;', 30);
+INSERT INTO Table_MEAS_PARAM VALUES (310, 'MOS', '', 0, 9, '1', '4.5', '0.01', '', '', 1, 0, 'MOS', '0.00', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (311, 'Качество прослушивания', '', 0, 9, '1', '4.5', '0.01', '', '', 1, 0, 'LQ', '0.00', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (312, 'Искажённые кадры', '', 0, 9, '0', '10000', '1', '', '', 1, 0, 'P862_Err_cnt', '0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (313, 'Потерянные кадры', '', 0, 9, '0', '10000', '1', '', '', 1, 0, 'P862_Loss_cnt', '0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (314, 'Размах задержки', 'мс', 0, 9, '0', '1000', '0.1', '', '', 1, 0, 'P862_DelayAm_ms', '0.0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (315, 'СКО задержки', 'мс', 0, 9, '0', '1000', '0.1', '', '', 1, 0, 'P862_DelaySKO_ms', '0.0', 7, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (316, 'Задержка', 'мс', 5, 7, '0', '1000', '100', '0', '5', 256, 0, 'P862_Delayl_ms_s', '0.0', 3, '84;85;', '84;85;238;239;', 1);
+-- параметры измерений задач и сигналов
+WITH s(id, task, signal) AS (VALUES (300, 8, 818), (309, 3, 867), (318, 6, 700), (327, 27, 700), (336, 28, 700)),
+  m(k, param, h, l) AS (VALUES (0, 15, 'not use', 'not use'), (1, 300, '100', '100'), (2, 301, '0', '-30'),
+    (3, 302, '6', '0'), (4, 303, '1.8', '0'), (5, 304, '1000', '40'), (6, 305, '1000', '40'), (7, 306, '100', '20'),
+    (8, 307, '0;', '0;'))
+INSERT INTO Table_TASK_MEASPARAM SELECT id + k, task, signal, param, signal + 2, k + 1, 2, h, l FROM s, m;
+WITH s(id, task, signal) AS (VALUES (345, 8, 827), (355, 3, 876), (365, 6, 837), (375, 27, 837), (385, 28, 837)),
+  m(k, param, h, l) AS (VALUES (0, 15, 'not use', 'not use'), (1, 310, '4.5', '3.5'), (2, 311, '4.5', '3.5'),
+    (3, 3, '20', '-5'), (4, 312, '10', '0'), (5, 313, '10', '0'), (6, 314, '50', '0'), (7, 315, '20', '0'),
+    (8, 100, '0;', '0;'), (9, 316, '0;', '0;'))
+INSERT INTO Table_TASK_MEASPARAM SELECT id + k, task, signal, param, signal + 2, k + 1, 2, h, l FROM s, m;
+INSERT INTO Table_TASK_MEASPARAM VALUES (395, 8, 821, 15, 823, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (396, 8, 824, 15, 826, 1, 2, 'not use', 'not use');
+INSERT INTO Table_TASK_MEASPARAM VALUES (397, 3, 873, 15, 875, 1, 2, 'not use', 'not use');
 
 COMMIT;

@@ -84,8 +84,13 @@ namespace TDA9.Tests
 
         internal void DoubleTap(TreeListViewItem item)
         {
+            DoubleTap(F, item);
+        }
+
+        internal static void DoubleTap(Form1 f, TreeListViewItem item)
+        {
             Select(item);
-            typeof(ListView).GetMethod("OnDoubleClick", Private).Invoke(F.treeListView1, new object[] { EventArgs.Empty });
+            typeof(ListView).GetMethod("OnDoubleClick", Private).Invoke(f.treeListView1, new object[] { EventArgs.Empty });
             Application.DoEvents();
         }
 

@@ -33,8 +33,8 @@ namespace TDA9.Tests
             Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = '3' WHERE ID_CHILD_PARAM = 17");
         }
 
-        // The second unit's folder under dir: a copy of the program with the given database and
-        // DTMF modem tones of 40 ms.
+        // The second unit's folder under dir: a copy of the program with the given database, the
+        // P.862 reference signal and DTMF modem tones of 40 ms.
         internal static string Unit(string dir, string database)
         {
             string unit = Path.Combine(dir, "unit");
@@ -43,6 +43,8 @@ namespace TDA9.Tests
                 if (new[] { ".exe", ".dll", ".so", ".config", ".ini" }.Contains(Path.GetExtension(file)))
                     File.Copy(file, Path.Combine(unit, Path.GetFileName(file)));
             File.Copy(Path.Combine(Folder, "RBF", "V311", "TDA9_Top.rbf"), Path.Combine(unit, "RBF", "V311", "TDA9_Top.rbf"));
+            Directory.CreateDirectory(Path.Combine(unit, "P862"));
+            File.Copy(Path.Combine(Folder, "P862", "01.raw"), Path.Combine(unit, "P862", "01.raw"));
             File.Copy(database, Path.Combine(unit, "DataBase_TDA9.db"));
             string ini = Path.Combine(unit, "analyzer.ini");
             File.WriteAllText(ini, File.ReadAllText(ini).Replace("PULSE,60", "PULSE,40").Replace("PAUSE,60", "PAUSE,40"));
