@@ -523,9 +523,8 @@ namespace CommonData
                             foreach (DictionaryEntry de in new_AddressValues)
                             {
                                 // This compares against cur_AddressValues indexed by the numeric
-                                // key. A key with no current value throws here, because the lookup
-                                // yields null.
-                                if (de.Value.ToString() != cur_AddressValues[int.Parse(de.Key.ToString())].ToString())
+                                // key. A field with no current value differs from the one received.
+                                if (de.Value.ToString() != Convert.ToString(cur_AddressValues[int.Parse(de.Key.ToString())]))
                                 {
                                     bSameAddress = false;
                                     break;
