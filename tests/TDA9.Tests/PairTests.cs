@@ -72,13 +72,13 @@ namespace TDA9.Tests
         // The second unit ended, the first closed, the channel left.
         internal static void End(Process unit, Form1 f, string dir)
         {
+            Environment.SetEnvironmentVariable("TDA9_CHANNEL", null);
             if (unit != null)
             {
-                unit.Kill();
+                if (!unit.HasExited) unit.Kill();
                 unit.WaitForExit();
             }
             MainWindow.Close(f);
-            Environment.SetEnvironmentVariable("TDA9_CHANNEL", null);
             Directory.Delete(dir, true);
         }
 
