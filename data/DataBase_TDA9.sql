@@ -294,7 +294,9 @@ INSERT INTO Table_QUERY VALUES (3, 'GetTask', 'SELECT NAME, ID_TASK FROM Table_T
 INSERT INTO Table_QUERY VALUES (4, 'GetMaxLev', 'SELECT NAME, VALUE FROM Table_MAX_LEV ORDER BY VALUE', '');
 
 -- Оси X
-INSERT INTO Table_AXIS_X VALUES (1, 'Время', 'с', '0.0');
+-- 1: время суток у графиков результата во времени ("Инд Хрон"); 3: время в секундах у кривых.
+INSERT INTO Table_AXIS_X VALUES (1, 'Время', 'ч:мин:с', 'HH:mm:ss');
+INSERT INTO Table_AXIS_X VALUES (3, 'Время', 'с', '0.0');
 INSERT INTO Table_AXIS_X VALUES (2, 'Частота', 'Гц', '0');
 
 -- Диапазоны входа измерителя
@@ -328,7 +330,7 @@ INSERT INTO Table_CYCLE_PARAM_SETT VALUES (13, 'Параметры измере�
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (14, 'Сигналы', 0, 0, '', '', '', 1);
 -- параметры шаблона
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (16, 'Оператор связи', 0, 1, '=', '', '', 1);
-INSERT INTO Table_CYCLE_PARAM_SETT VALUES (17, 'Задача', 1, 2, '=', '13;14;6;', '', 1);
+INSERT INTO Table_CYCLE_PARAM_SETT VALUES (17, 'Задача', 1, 2, '=', '4;5;13;14;6;', '', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (31, 'Интервал запуска', 5, 11, '=', '', '{0:00}ч{1:00}м', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (33, 'Сообщение оператору', 0, 1, '=', '', '', 1);
 INSERT INTO Table_CYCLE_PARAM_SETT VALUES (35, 'Число измерений', 1, 9, '=', '', '0', 1);
@@ -1402,7 +1404,7 @@ INSERT INTO Table_MEAS_PARAM VALUES (312, 'Искажённые кадры', '',
 INSERT INTO Table_MEAS_PARAM VALUES (313, 'Потерянные кадры', '', 0, 9, '0', '10000', '1', '', '', 1, 0, 'P862_Loss_cnt', '0', 7, '84;85;', '84;85;238;239;', 1);
 INSERT INTO Table_MEAS_PARAM VALUES (314, 'Размах задержки', 'мс', 0, 9, '0', '1000', '0.1', '', '', 1, 0, 'P862_DelayAm_ms', '0.0', 7, '84;85;', '84;85;238;239;', 1);
 INSERT INTO Table_MEAS_PARAM VALUES (315, 'СКО задержки', 'мс', 0, 9, '0', '1000', '0.1', '', '', 1, 0, 'P862_DelaySKO_ms', '0.0', 7, '84;85;', '84;85;238;239;', 1);
-INSERT INTO Table_MEAS_PARAM VALUES (316, 'Задержка', 'мс', 5, 7, '0', '1000', '100', '0', '5', 256, 0, 'P862_Delayl_ms_s', '0.0', 3, '84;85;', '84;85;238;239;', 1);
+INSERT INTO Table_MEAS_PARAM VALUES (316, 'Задержка', 'мс', 5, 7, '0', '1000', '100', '0', '5', 256, 0, 'P862_Delayl_ms_s', '0.0', 3, '84;85;', '84;85;238;239;', 3);
 -- параметры измерений задач и сигналов
 WITH s(id, task, signal) AS (VALUES (300, 8, 818), (309, 3, 867), (318, 6, 700), (327, 27, 700), (336, 28, 700)),
   m(k, param, h, l) AS (VALUES (0, 15, 'not use', 'not use'), (1, 300, '100', '100'), (2, 301, '0', '-30'),

@@ -440,6 +440,11 @@ namespace TDA9.Tests
                     FormDriver.Click(d, "btn_Do");
                     Assert.Empty(DbJob.Rows("SELECT * FROM Table_RES_SCN WHERE ID_RES_SCN=2"));
                     FormDriver.Click(d, "btn_del_all");
+                    // A tap on the emptied grid, then Отмена, which closes the dialog.
+                    MainWindow.Field<DataGrid>(d, "dataGrid1").Focus();
+                    FormDriver.Find<Button>(d, "button1").Focus();
+                    FormDriver.Click(d, "button1");
+                    Assert.False(d.Visible);
                 });
                 j.Menu("mItem_Result");
                 del.Check();

@@ -64,21 +64,31 @@ namespace TDA9.Tests
         // A tap on the selected row opens its editor (or its dialog, or the menu).
         internal void Tap(TreeListViewItem item)
         {
+            Tap(F, item);
+        }
+
+        internal static void Tap(Form1 f, TreeListViewItem item)
+        {
             Select(item);
-            typeof(TreeListView).GetMethod("BeginEditing", Private).Invoke(F.treeListView1, new object[] { item });
+            typeof(TreeListView).GetMethod("BeginEditing", Private).Invoke(f.treeListView1, new object[] { item });
             Application.DoEvents();
         }
 
         // The user sets the value in the row's editor and confirms it with Enter.
         internal void Edit(TreeListViewItem item, object value)
         {
-            Tap(item);
-            Control c = (Control)typeof(TreeListView).GetField("editor", Private).GetValue(F.treeListView1);
+            Edit(F, item, value);
+        }
+
+        internal static void Edit(Form1 f, TreeListViewItem item, object value)
+        {
+            Tap(f, item);
+            Control c = (Control)typeof(TreeListView).GetField("editor", Private).GetValue(f.treeListView1);
             if (c is NewPocketControls.ComBox) ((NewPocketControls.ComBox)c).SelectedValue = value.ToString();
             else if (c is NewPocketControls.UpDownSpinEdit) ((NewPocketControls.UpDownSpinEdit)c).Value = Convert.ToDecimal(value);
             else if (c is NewPocketControls.TimeEdit) ((NewPocketControls.TimeEdit)c).Value = Convert.ToInt64(value);
             else c.Text = value.ToString();
-            F.treeListView1.EndEditing(true);
+            f.treeListView1.EndEditing(true);
             Application.DoEvents();
         }
 

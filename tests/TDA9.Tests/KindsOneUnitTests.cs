@@ -131,6 +131,9 @@ namespace TDA9.Tests
             MeasParam level = (MeasParam)Setting.MeasParamValues[10001];
             Assert.Same(level, ((ChartForm)Setting.ChartForms["0_58_1"]).MeasParamValues[10001]);
             Assert.Contains(level.DrawTime.y.Cast<double>(), y => y > -10.1 && y < -9.9);
+            // Its time axis reads the clock time of the run.
+            DateTime run = DateTime.FromOADate(level.DrawTime.x.Cast<double>().Last());
+            Assert.StartsWith(run.ToString("HH:mm"), run.ToString(((ChartForm)Setting.ChartForms["0_58_1"]).fastChart1.AxisGrid.Format_X));
         }
 
         // The session's results: its repeats listed, the chosen one opened in the results.

@@ -564,6 +564,8 @@ namespace System.Windows.Forms
 				if(currencyManager.Count>0)
 					currencyManager.RemoveAt(currencyManager.Count-1);
 			} while(currencyManager.Count>0);
+			// The manager is told of the emptied list, as after a single delete.
+			currencyManager.Refresh();
 			dataGrid1.DataSource = listTable;
 			dataGrid1.Refresh();
 		}
