@@ -20,6 +20,8 @@ namespace Meter
         int SigAqs_Left_Flg;
         // накопитель времени работы распознавания сигнала DTMF
         float DTMF_rcgn_all_s;
+        // Флаг распознавания ответа TDA9
+        bool TDA9_rcgn_Flg;
         #endregion
 
         public Met_SKPV_TDA9()
@@ -41,6 +43,7 @@ namespace Meter
             Calc.SigRcgnBusyDelay_s = 0;
             // накопитель времени работы распознавания сигнала DTMF
             DTMF_rcgn_all_s = DataSignal.Timer_s - 2;
+            TDA9_rcgn_Flg = false;
             // состояние распознавания сигнала DTMF
             Calc.DTMF_sz = -1;
             // флаг инициализации процесса распознавания сигнала DTMF
@@ -168,8 +171,10 @@ namespace Meter
                                           Calc.SigRcgnBusy_Tim_s, Calc.SigRcgnBusy_SNR_dB, Calc.SigRcgnBusy__dF_Hz,
                                           3);
                 // A busy or overload tone is accepted only once the delay timer is positive and
-                // the level is above -60 dBm.
+                // the level is above -60 dBm, and only until the TDA9 answer is recognised: the
+                // busy tone that follows the far end's release is no lost call ("нет TDA9").
                 if (nb == 1
+                         && !TDA9_rcgn_Flg
                          && Calc.SigRcgnBusyDelay_s > 0
                          && Calc.Signal_Lev_dBm > -60f)
                 {
@@ -252,6 +257,7 @@ namespace Meter
                 // in this same call.
                 if (is_TDA9 == 2) //распознали командные  01,11 12,21,22
                 {//Есть TDA9
+                    TDA9_rcgn_Flg = true;
                     data.NextPhase = -1; // конец цикла измерений, переходим на следующий шаг
                     // The wait covers the sync time, 15 DTMF pulse-and-pause pairs and 1 s more.
                     // For example, a sync of 500 ms and pairs of 40+40 ms give 500 + 1200 + 1000 =

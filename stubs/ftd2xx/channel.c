@@ -29,7 +29,8 @@
  *
  * A box's codec runs on its own: while it is on a channel, a thread brings its stream up to now
  * every two milliseconds, also while the program does not poll it, so the line carries what the
- * DAC plays when it plays it and DELAY covers the thread's step.
+ * DAC plays when it plays it and DELAY covers the thread's step. The thread ends with the
+ * program.
  */
 #define _GNU_SOURCE
 #include <fcntl.h>
@@ -52,6 +53,7 @@ static char path[4096];
 static int fd = -1;
 static side *sides, *own, *far;
 static pthread_t codec_clock;
+static int clock_stop;
 
 uint32_t FT_GetStatus(uint32_t h, uint32_t *rx, uint32_t *tx, uint32_t *ev);
 
@@ -59,11 +61,20 @@ uint32_t FT_GetStatus(uint32_t h, uint32_t *rx, uint32_t *tx, uint32_t *ev);
 static void *codec_run(void *arg)
 {
     uint32_t rx, tx, ev;
-    for (;;) {
+    while (!__atomic_load_n(&clock_stop, __ATOMIC_ACQUIRE)) {
         if (__atomic_load_n(&sides, __ATOMIC_RELAXED)) FT_GetStatus(2, &rx, &tx, &ev);
         usleep(2000);
     }
     return arg;
+}
+
+/* The clock ends with its host: when the process exits or the library is unloaded, before its
+   code and data go. */
+__attribute__((destructor)) static void codec_end(void)
+{
+    if (!codec_clock) return;
+    __atomic_store_n(&clock_stop, 1, __ATOMIC_RELEASE);
+    pthread_join(codec_clock, NULL);
 }
 
 static void leave(void)

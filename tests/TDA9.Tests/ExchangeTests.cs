@@ -31,12 +31,10 @@ namespace TDA9.Tests
             MeasureTests.DeleteProtocolsSince(protocols);
         }
 
-        // The database's defaults: the task, the number that Набор номера dials (the called side's
-        // address), only the given signals of the task on, and more rows as (parent, row, value).
-        static void Defaults(string database, int task, string number, int[] signals, params object[] rows)
+        // The database's defaults: only the given signals of the task on, and more rows as
+        // (parent, row, value).
+        static void Defaults(string database, int task, int[] signals, params object[] rows)
         {
-            PairTests.Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = @v WHERE ID_CHILD_PARAM = 17", task.ToString());
-            PairTests.Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = @v WHERE ID_CHILD_PARAM IN (172, 181)", number);
             PairTests.Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = '0' WHERE ID_PARENT_PARAM = 14 AND ID_TASK = @v", task);
             foreach (int signal in signals)
                 PairTests.Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = '1' WHERE ID_PARENT_PARAM = 14 AND ID_CHILD_PARAM = " + signal + " AND ID_TASK = @v", task);
@@ -44,15 +42,20 @@ namespace TDA9.Tests
                 PairTests.Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = @v WHERE ID_PARENT_PARAM = " + rows[i] + " AND ID_CHILD_PARAM = " + rows[i + 1], rows[i + 2].ToString());
         }
 
-        // This unit on the exchange as the number given (and on the channel when one is given).
+        // This unit on the exchange as the number given (and on the channel when one is given):
+        // the task chosen in the tree, and the number that Набор номера dials (the called side's
+        // address) typed in its row.
         void Open(string exchange, string line, int task, string number, int[] signals, params object[] rows)
         {
             db = MainWindow.CopyOfDatabase();
-            Defaults(db, task, number, signals, rows);
+            Defaults(db, task, signals, rows);
             Environment.SetEnvironmentVariable("TDA9_EXCHANGE", exchange);
             Environment.SetEnvironmentVariable("TDA9_CHANNEL", line);
             f = MainWindow.Open(db);
-            DTMF_Modem.Gen_Pulse_ms = DTMF_Modem.Gen_Pause_ms = 40;
+            TreeListViewItem cycle = f.treeListView1.Items[0].Items[0];
+            Editing.Edit(f, f.treeListView1.GetItem(f.treeListView1.GetItem(cycle, 3), 17), task);
+            if (number.Length > 0)
+                Editing.Edit(f, f.treeListView1.GetItem(f.treeListView1.GetItem(cycle, 5), 181), number);
         }
 
         // The result rows of a section of the first cycle, as the tree shows them.
@@ -94,7 +97,9 @@ namespace TDA9.Tests
         {
             string tmp = Path.Combine(dir, "tmp"), dbA = MainWindow.CopyOfDatabase();
             Directory.CreateDirectory(tmp);
-            Defaults(dbA, task, number, signals, rows);
+            Defaults(dbA, task, signals, rows);
+            PairTests.Query(dbA, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = @v WHERE ID_CHILD_PARAM = 17", task.ToString());
+            PairTests.Query(dbA, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = @v WHERE ID_CHILD_PARAM IN (172, 181)", number);
             string unit = PairTests.Unit(dir, dbA);
             File.Delete(dbA);
             return PairTests.Start(unit, tmp, line, button, exchange);
@@ -178,8 +183,9 @@ namespace TDA9.Tests
                 Saved("Вызов состоялся");
 
                 string prt = ProtocolOfA();
+                Assert.Contains("Результат вызова=Вызов состоялся", prt);
                 Assert.Contains("Частота СКПВ,Гц=425", prt);
-                Assert.Contains("Период СКПВ,с=5.00", prt);
+                Assert.InRange(MeasureTests.Number(prt.Split('\n').First(l => l.Contains("Период СКПВ"))), 4.9f, 5.1f);
                 using (SqliteConnection c = new SqliteConnection("Data Source=" + DatabaseOfA))
                 {
                     c.Open();
@@ -214,7 +220,8 @@ namespace TDA9.Tests
                 Assert.Equal(48f, Value(ringing, "Напряжение между посылками"), 0);
                 Assert.InRange(Value(ringing, "Вызывное напряжение"), 88f, 92f);
                 Assert.Equal(25f, Value(ringing, "Частота"), 0);
-                Assert.InRange(Value(ringing, "Период посылок вызова"), 4.9f, 5.1f);
+                // The meter counts the period in whole frames of 128 ms (1024 samples at 8 kHz).
+                Assert.InRange(Value(ringing, "Период посылок вызова"), 4.87f, 5.13f);
                 Assert.Equal(8f, Value(Results(310), "Напряжение RT"), 1);
                 Saved("Вызов состоялся", ringing[0]);
 

@@ -136,8 +136,6 @@ namespace TDA9.Tests
 
             Environment.SetEnvironmentVariable("TDA9_CHANNEL", line);
             Form1 b = MainWindow.Open(db);
-            int pulse = DTMF_Modem.Gen_Pulse_ms, pause = DTMF_Modem.Gen_Pause_ms;
-            DTMF_Modem.Gen_Pulse_ms = DTMF_Modem.Gen_Pause_ms = 40;
             Process a = null;
             try
             {
@@ -160,8 +158,6 @@ namespace TDA9.Tests
                 }
                 PairTests.End(a, b, dir);
                 File.Delete(db);
-                DTMF_Modem.Gen_Pulse_ms = pulse;
-                DTMF_Modem.Gen_Pause_ms = pause;
                 DeleteProtocols(protocols);
             }
         }

@@ -71,7 +71,6 @@ namespace TDA9.Tests
             string unit = PairTests.Unit(dir, db);
             Environment.SetEnvironmentVariable("TDA9_CHANNEL", line);
             Form1 a = MainWindow.Open(db);
-            DTMF_Modem.Gen_Pulse_ms = DTMF_Modem.Gen_Pause_ms = 40;
             Process b = null;
             string[] protocols = Directory.Exists(Protocol) ? Directory.GetDirectories(Protocol) : new string[0];
             try

@@ -12,7 +12,7 @@ namespace TDA9.Tests
 {
     // Two units on one channel of the device stand-in (TDA9_CHANNEL): this process is the passive
     // unit B; the active unit A is a second process, the TDA9.Pair helper in a copy of the program
-    // with its own database and temp folder. Both run task 3, the DTMF modem, with 40 ms tones.
+    // with its own database and temp folder. Both run task 3, the DTMF modem.
     public class PairTests
     {
         static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
@@ -33,8 +33,8 @@ namespace TDA9.Tests
             Query(database, "UPDATE Table_SECTION_CYCLE_SETT SET DEF_VAL = '3' WHERE ID_CHILD_PARAM = 17");
         }
 
-        // The second unit's folder under dir: a copy of the program with the given database, the
-        // P.862 reference signal and DTMF modem tones of 40 ms.
+        // The second unit's folder under dir: a copy of the program with the given database and
+        // the P.862 reference signal.
         internal static string Unit(string dir, string database)
         {
             string unit = Path.Combine(dir, "unit");
@@ -46,20 +46,19 @@ namespace TDA9.Tests
             Directory.CreateDirectory(Path.Combine(unit, "P862"));
             File.Copy(Path.Combine(Folder, "P862", "01.raw"), Path.Combine(unit, "P862", "01.raw"));
             File.Copy(database, Path.Combine(unit, "DataBase_TDA9.db"));
-            string ini = Path.Combine(unit, "analyzer.ini");
-            File.WriteAllText(ini, File.ReadAllText(ini).Replace("PULSE,60", "PULSE,40").Replace("PAUSE,60", "PAUSE,40"));
             return unit;
         }
 
         // The second unit started in its folder with its own temp folder, on the channel named
         // line, pressing the named button, on the exchange of the device stand-in when its setting
-        // is given. Its output is read and dropped, so that it never waits on a full pipe.
+        // is given. Its output is read and dropped, so that it never waits on a full pipe; the end
+        // of its input presses its Выход.
         internal static Process Start(string unit, string tmp, string line, string button, string exchange = null)
         {
             ProcessStartInfo start = new ProcessStartInfo("mono", "TDA9.Pair.exe " + button);
             start.WorkingDirectory = unit;
             start.UseShellExecute = false;
-            start.RedirectStandardOutput = start.RedirectStandardError = true;
+            start.RedirectStandardInput = start.RedirectStandardOutput = start.RedirectStandardError = true;
             start.EnvironmentVariables["TMPDIR"] = tmp;
             start.EnvironmentVariables["TDA9_CHANNEL"] = line;
             if (exchange != null) start.EnvironmentVariables["TDA9_EXCHANGE"] = exchange;
@@ -67,6 +66,14 @@ namespace TDA9.Tests
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
             return p;
+        }
+
+        // Выход on the second unit, as its user presses it: its exit code.
+        internal static int Quit(Process unit)
+        {
+            unit.StandardInput.Close();
+            Assert.True(unit.WaitForExit(30000));
+            return unit.ExitCode;
         }
 
         // The second unit ended, the first closed, the channel left.
@@ -98,7 +105,6 @@ namespace TDA9.Tests
             Task3(db);
             Environment.SetEnvironmentVariable("TDA9_CHANNEL", line);
             Form1 b = MainWindow.Open(db);
-            DTMF_Modem.Gen_Pulse_ms = DTMF_Modem.Gen_Pause_ms = 40;
             Process a = null;
             try
             {
@@ -117,6 +123,8 @@ namespace TDA9.Tests
 
                 MainWindow.Press(b, "Btn_PasStart");
                 Assert.True(MeasureTests.Wait(() => MainWindow.Field<ToolBarButton>(b, "Btn_PasStart").ImageIndex == 21, 15000));
+                // A's Выход ends it cleanly.
+                Assert.Equal(0, Quit(a));
             }
             finally
             {
