@@ -11,9 +11,10 @@ using Xunit;
 namespace TDA9.Tests
 {
     // The tests of a subscriber line and of calls through the telephone exchange of the device
-    // stand-in (TDA9_EXCHANGE): copies of the shipped database with the task, its signals, the
-    // number dialled and other settings in their defaults; two units on one channel where the call
-    // needs them (this process is unit B, the pair helper's process unit A, as in PairTests).
+    // stand-in (TDA9_EXCHANGE): copies of the shipped database with the task's signals and other
+    // settings in their defaults (the second unit's task and number dialled too); two units on one
+    // channel where the call needs them (this process is unit B, the pair helper's process unit A,
+    // as in PairTests).
     public class ExchangeTests : IDisposable
     {
         readonly string[] protocols = MeasureTests.Protocols();
