@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using TreeListControl_PDA;
 
@@ -15,7 +14,7 @@ namespace TDA9.Pair
         [STAThread]
         static void Main(string[] args)
         {
-            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+            Timer answer = new Timer();
             answer.Interval = 200;
             answer.Tick += delegate
             {
@@ -27,7 +26,7 @@ namespace TDA9.Pair
                         break;
                     }
             };
-            System.Windows.Forms.Timer press = new System.Windows.Forms.Timer();
+            Timer press = new Timer();
             press.Interval = 500;
             press.Tick += delegate
             {
@@ -38,7 +37,7 @@ namespace TDA9.Pair
                         press.Stop();
                         answer.Start();
                         Press(f, args[0]);
-                        new Thread(() =>
+                        new System.Threading.Thread(() =>
                         {
                             Console.In.ReadToEnd();
                             f.BeginInvoke((MethodInvoker)delegate { Press(f, "Btn_Close"); });
