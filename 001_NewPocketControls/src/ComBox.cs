@@ -315,6 +315,14 @@ namespace NewPocketControls
 			{
 				components.Dispose();
 			}
+			if(disposing)
+			{
+				if(gr!=null)
+				{
+					gr.Dispose();
+					gr=null;
+				}
+			}
 			base.Dispose(disposing);
 		}
 
