@@ -126,8 +126,8 @@ namespace CommonData
                         char ch = ' ';
                         int t = 0;
 
-                        // Waits for the reply. It reads at most 10 characters, one every 200 ms,
-                        // stops at the first '@', and stops early if CTS drops.
+                        // Waits for the reply. It looks 10 times, every 200 ms, reads a character
+                        // when one has come, stops at the first '@', and stops early if CTS drops.
                         do
                         {
                             Thread.Sleep(200);
@@ -136,7 +136,10 @@ namespace CommonData
                                 break;
                             }
 
-                            Getch(ref ch);
+                            if (Port.BytesToRead > 0)
+                            {
+                                Getch(ref ch);
+                            }
                             t++;
                         } while (ch != '@' && t < 10);
                     }
