@@ -220,6 +220,7 @@ namespace CommonData
             for (int j = 0; j < k; j++)
             {
                 int ch = SymTable.IndexOf(Val[j]);
+                if (ch < 0) ch = SymTable.IndexOf('?');
                 AddVal3ToMsg(ref str_msg, ch);
             }
         }
@@ -231,6 +232,7 @@ namespace CommonData
             for (int j = 0; j < k; j++)
             {
                 int ch = SymTable.IndexOf(Val[j]);
+                if (ch < 0) ch = SymTable.IndexOf('?');
                 AddVal3ToMsg(ref str_msg, ch);
             }
         }
@@ -1562,10 +1564,11 @@ namespace CommonData
                         continue;
                     }
                     // Attribute 222 adds a class digit and attribute 239 adds a norm digit. Each
-                    // digit increments cnt on its own, so an entry with both counts twice.
+                    // entry increments cnt once, even when it carries both digits.
                     if (e.List_Attr.ContainsKey(222) || e.List_Attr.ContainsKey(239))
                     {
                         AddVal5ToMsg(ref msg, idx);
+                        cnt++;
                     }
                     if (e.List_Attr.ContainsKey(222))
                     {
@@ -1574,12 +1577,10 @@ namespace CommonData
                         if (Val != -1e+08f)
                             ncl = (int)Val;
                         msg +=ncl ;
-                        cnt++;
                     }
                     if (e.List_Attr.ContainsKey(239))
                     {
                         msg += ((int)r.Nrm_All).ToString();
-                        cnt++;
                     }
                 }
             }
@@ -1597,9 +1598,8 @@ namespace CommonData
             k += arr_result.Length;
 
             int i1 = 0;
-            // cnt counts digits, not entries, so an entry with both 222 and 239 is counted twice.
-            // The loop may then run more often than there are entries and read the zero padding as
-            // id 00000.
+            // cnt counts entries, one per parameter id, and each entry reads the digits its
+            // attributes call for.
             for (int j = 0; j < cnt; j++)
             {
                 int id_param = Int16.Parse(arr_result.Substring(i1, 5)); i1 += 5;
