@@ -400,6 +400,10 @@ namespace CommonData
                     }
                     break;
             }
+
+            CommonData.Result result = (CommonData.Result)Val[id_param];
+            result.Res = Res;
+            Val[id_param] = result;
         }
 
         /**********/
