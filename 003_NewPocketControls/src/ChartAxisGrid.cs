@@ -292,7 +292,7 @@ namespace NewPocketControls
 
 			// The exact ends min_tmp and max_tmp are kept as the first and last entries, so the
 			// date axis is not widened the way the numeric one is.
-			if (gridVal * firstGrid < min_tmp)
+			if (gridVal * firstGrid < min)
 			{
 				arr.Add(min_tmp);
 
