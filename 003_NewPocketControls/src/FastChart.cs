@@ -692,7 +692,7 @@ namespace NewPocketControls
                     }
                 else
                     {
-                    double cx2=System.Convert.ToDouble( X[i-1]);
+                    double cx2=System.Convert.ToDouble( i>0 ? X[i-1] : X[i]);
                     plist_arr.Add( DX+(int)( (y1-cx2)*Tx ));
                     plist_arr.Add( DY2 );
                     plist_arr.Add( DX+(int)( (y1-cx2)*Tx ));
