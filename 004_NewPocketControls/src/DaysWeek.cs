@@ -109,8 +109,10 @@ namespace NewPocketControls
 			for (int i = 0; i < 7; i++)
 			{
 				_days[i].On = true;
+				UpdateValueItem(i);
 			}
 			UpdateColor();
+			UpdateText();
 		}
 
 		/// <summary> 
