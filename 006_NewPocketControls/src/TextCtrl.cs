@@ -81,6 +81,7 @@ namespace NewPocketControls
 			txtCtrl.BackColor = _BackColor;
 			Controls.Add(txtCtrl);
 			txtCtrl.KeyPress += new KeyPressEventHandler(txtCtrl_KeyPress);
+			txtCtrl.KeyDown += new KeyEventHandler(txtCtrl_KeyDown);
 			txtCtrl.LostFocus += new System.EventHandler(txtCtrl_LostFocus);
 		}
 
