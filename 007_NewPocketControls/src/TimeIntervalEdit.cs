@@ -357,6 +357,7 @@ namespace NewPocketControls
 				}
 				else if (Intervals[3] > -1)	//есть секунды
 				{
+					Intervals[3] -= 4;
 					Maximum = (long)(System.Math.Pow(10, Intervals[3])-1);
 					ShiftIdx = Intervals[3] + 2;
 					_curIncrement = _time_sec;
@@ -396,6 +397,7 @@ namespace NewPocketControls
 			txtCtrl = new System.Windows.Forms.TextBox();
 			txtCtrl.BorderStyle = BorderStyle.None;
 			this.Controls.Add(txtCtrl);
+			Format = _format;
 
 			this.txtCtrl.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.txtCtrl_KeyPress);
 			this.txtCtrl.LostFocus += new System.EventHandler(this.txtCtrl_LostFocus);
@@ -685,7 +687,7 @@ namespace NewPocketControls
 				if (Intervals[3] > -1)
 					return String.Format(_format, val3, val4);
 				else
-					return String.Format(_format, val4);
+					return String.Format(_format, val3);
 	
 			}
 			else
