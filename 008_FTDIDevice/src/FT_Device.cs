@@ -393,8 +393,9 @@ namespace FTDI_Device
 		{
 			Status = FT_GetStatus(pvHandle, out RxBytes, out TxBytes, out EventDWord);
 			int n = (int)RxBytes;
-			// Nothing is read when the queue is empty. Otherwise exactly RxBytes are read, and
-			// ReadStr must be at least that large; NumRead is ignored.
+			// Nothing is read when the queue is empty. Otherwise RxBytes are read, capped at the
+			// length of ReadStr; NumRead is ignored.
+			if (n > ReadStr.Length) n = ReadStr.Length;
 			if (n == 0) {
 				BytesReturned = 0;
 				return;
@@ -975,10 +976,12 @@ namespace FTDI_Device
 			int i2c_to_device = 42;
 			int i2c_word_addr = 6;
 
-			NStat = (byte)Read_Location(i2c_word_addr, i2c_to_device);
+			int NStatRead = Read_Location(i2c_word_addr, i2c_to_device);
+			NStat = (byte)NStatRead;
+			if (NStatRead < 0) return ALARM;
 			Thread.Sleep(1);
-			// The overload checks run only when the I2C read left no error. A -1 return is cast to
-			// byte 0xFF and would otherwise set every flag.
+			// The overload checks run only when the I2C read left no error. A -1 return, which
+			// would set every flag as byte 0xFF, has ended the check above.
 			if (Status == 0)
 				if (!FTDI_Error) {
 					// ADC_Overload 3 и 4 биты
@@ -988,6 +991,7 @@ namespace FTDI_Device
 						if ((NStat & 0x03) > 0) AlarmADC++;
 						// Тестовый сброс сигнала overload АЦП через регистры
 						int RegValue = (int)Read_Location(5, i2c_to_device);
+						if (RegValue < 0) return 0;
 						Thread.Sleep(1);
 						// Bit 4 of register 5 is pulsed high and then low to clear the latched ADC
 						// overload. Bit 5 (below) does the same for the DAC.
@@ -1005,6 +1009,7 @@ namespace FTDI_Device
 						AlarmDAC ++;
 						// Тестовый сброс сигнала overload ЦАП через регистры
 						int RegValue = (int)Read_Location(5, i2c_to_device); 
+						if (RegValue < 0) return 0;
 						Thread.Sleep(1);
 						RegValue |= 0x20;
 						Write_Location(5, i2c_to_device, RegValue);
@@ -1024,7 +1029,7 @@ namespace FTDI_Device
 			int i2c_word_addr = 5;
 
 			int I2C_REG_5 = (int)Read_Location(5, i2c_to_device);
-			if (FTDI_Error) return;
+			if (FTDI_Error || I2C_REG_5 < 0) return;
 			// Bits 4 and 5 (0x30) are pulsed together to clear both overload latches in one
 			// read-modify-write.
 			I2C_REG_5 |= 0x30;  // 16+32
