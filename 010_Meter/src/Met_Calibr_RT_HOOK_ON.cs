@@ -203,9 +203,9 @@ namespace Meter
                                 Calc.SetResult("State_Signal", "", addStr + " Вне порога");
                             }
                          }
-                        // Fails when no stable reading has been found by 2 s before the step timer
-                        // ends.
-                        if (retCode == 0 && cur_T_s > data.Timer_ms / 1000f - 2)
+                        // Fails when no stable reading has been found in this phase by 2 s before
+                        // the timer ends.
+                        if (retCode == 0 && t_s_Phase > data.Timer_ms / 1000f - 2)
                         {
                             retCode = -1;
                         }
