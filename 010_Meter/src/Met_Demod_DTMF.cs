@@ -350,9 +350,9 @@ namespace Meter
 							{
 								if ( ((CommonData.DTMF_Modem.ID_ReceiveMask)de.Value).ID_exists == -1 )
 								{
-									cntMask++;
-									if ( cntMask > (CommonData.DTMF_Modem.cntModemSymbols - 4)/4 )
+									if ( cntMask >= (CommonData.DTMF_Modem.cntModemSymbols - 4)/4 )
 										break;
+									cntMask++;
 									CommonData.DTMF_Modem.AddVal4ToMsg(ref strMasks, (short)((CommonData.DTMF_Modem.ID_ReceiveMask)de.Value).ID_receive);
 								}
 							}
