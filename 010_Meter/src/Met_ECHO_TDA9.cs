@@ -139,11 +139,11 @@ namespace Meter	{
 		// определение отражения
 		int rpts = 4;
 		// Pulse level is the mean of the four periods just before the aligned drop.
-		i = Calc.Echo_fal_nrm - 1;
+		int	p = Calc.Echo_fal_nrm - 1;
 		a1 = 0;
-		for(; i >= Calc.Echo_fal_nrm - rpts; i--)
+		for(; p >= Calc.Echo_fal_nrm - rpts; p--)
 		{
-		a1 += Calc.Echo_dBm[i];
+		a1 += Calc.Echo_dBm[p];
 		}
 		a1 /= rpts;
 		// поиск импульса
@@ -167,7 +167,8 @@ namespace Meter	{
 		tyz += Calc.Echo_dBm[lenprepulse];
 		fal++;
 		}
-		tyz/=fal;
+		if(fal > 0)	tyz/=fal;
+		else	{ tyz = Calc.Echo_dBm[k]; continue; }
 		cr = l + 1 + rptsc2;
 		yz = Calc.Echo_dBm[l + 1];
 		// When the look-ahead would leave the frame, the echo level falls back to the mean of the
