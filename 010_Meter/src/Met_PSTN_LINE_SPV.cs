@@ -242,6 +242,8 @@ namespace Meter
                 // Half a frame (64 ms at 8 kHz) is taken off the pulse length, because framing
                 // makes detected bursts look longer.
                 Calc.Signal_Dur_s = Calc.Signal_Dur_s - SigRing_frm_sz / Setting.Analyzer_param.Fs_Hz / 2;
+                // The voltage history must reach back to both times before the burst is averaged.
+                if (dy1 == -100000000 || dy2 == -100000000) return;
                 // If any value moves past its tolerance (5 V, 2 Hz, 0.5 s period, 0.2 s pulse),
                 // the running mean restarts from this burst. This keeps averages from mixing
                 // different ring patterns.
