@@ -254,7 +254,7 @@ namespace Meter
                 }
 
                 // Finding TDA9 does not return early. The DTMF timeout below is still counted down
-                // in this same call.
+                // in this same call, from a budget that no longer runs out.
                 if (is_TDA9 == 2) //распознали командные  01,11 12,21,22
                 {//Есть TDA9
                     TDA9_rcgn_Flg = true;
@@ -263,6 +263,8 @@ namespace Meter
                     // For example, a sync of 500 ms and pairs of 40+40 ms give 500 + 1200 + 1000 =
                     // 2700 ms.
                     NextPhaseDelay(data, Calc.DTMF_sync_tm_ms + 15 * (CommonData.DTMF_Modem.Gen_Pulse_ms + CommonData.DTMF_Modem.Gen_Pause_ms) + 1000); // задержка
+                    // Once TDA9 is found, the DTMF budget no longer runs out.
+                    DTMF_rcgn_all_s = float.MaxValue;
                     // TDA9 was heard with no SKPV before it. This call counts as no SKPV with
                     // TDA9, but it is not counted as a lost call.
                     if (SigAqs_rcgn_Flg == 0) //распознали командные  01,11 12,21,22 и не получили ответ на нашу команду 25
