@@ -951,6 +951,7 @@ namespace Meter
 				#region "Измерение 3-х уведомительных сигналов"
 				case (int) SignalGen.enum_sig.I59_MTTS:
                 case (int)SignalGen.enum_sig.I248_MTTS:
+                case (int)SignalGen.enum_sig.I293_MTTS:
 					if (this.M_MTTS != null)
 					{
 						this.M_MTTS.ResettingPhase();
@@ -1003,6 +1004,7 @@ namespace Meter
 				#region "Измерение напряжения  1004Гц в АЛ"
 				case (int) SignalGen.enum_sig.I58_SIN:
 				case (int) SignalGen.enum_sig.I245_SIN:
+                case (int)SignalGen.enum_sig.I257_SIN:
                 case (int)SignalGen.enum_sig.I287_SIN:
 					if (this.M_SIN != null)
 					{
