@@ -271,7 +271,10 @@ namespace WaveLib
 			{
 				// The device is closed before the header memory is released.
 				if(m_WaveOut!=IntPtr.Zero)
+				{
+					Stop();
 					WaveOutHelper.Try(WaveNative.waveOutClose(m_WaveOut));
+				}
 
 				FreeBuffers();
 
@@ -288,19 +291,18 @@ namespace WaveLib
 		}
 
 		/// <summary>
-		/// Frees only the headers that are in the free queue at this moment.
+		/// Frees both headers, whether or not they are in the free queue at this moment.
 		/// </summary>
 		private void FreeBuffers()
 		{
-			IntPtr hdr = IntPtr.Zero;
 			Object lockObj;
 			lock(lockObj = mWaveHdrFreeQueue.SyncRoot)
 			{
-				while(mWaveHdrFreeQueue.Count>0)
-				{
-					hdr = (IntPtr)mWaveHdrFreeQueue.Dequeue();
-					freeWaveHdr(hdr);
-				}
+				mWaveHdrFreeQueue.Clear();
+				freeWaveHdr(hdr1);
+				freeWaveHdr(hdr2);
+				hdr1 = IntPtr.Zero;
+				hdr2 = IntPtr.Zero;
 			}
 		}
 
