@@ -430,6 +430,7 @@ namespace TreeListControl_PDA
                         // commas of 500 ms: (29500 - 1000) / 12 - 100 = 2275 ms pause, and 12 *
                         // (100 + 2275) + 1000 = 29500.
                         LenPause = (int)((DTMF_VALUE_32768ms - LenChar * LenMaxAll) / (float)countSymbols - LenSym);
+                        if (LenPause < 0) break;
                         _Param2 = (TDataEx)ItemLenPause.Tag;
                         _Param2.curVal = LenPause;
                         ItemLenPause.Tag = _Param2;
@@ -438,15 +439,17 @@ namespace TreeListControl_PDA
                     else if (id_param == 715)
                     {
                         LenSym = (int)((DTMF_VALUE_32768ms - LenChar * LenMaxAll) / (float)countSymbols - LenPause);
+                        if (LenSym < 0) break;
                         _Param3 = (TDataEx)ItemLenSym.Tag;
                         _Param3.curVal = LenSym;
                         ItemLenSym.Tag = _Param3;
                         ItemLenSym.Text = _Param3.Name + _Param3.Str_Delimiter + _Param3.curVal.ToString();
                     }
-                    else if (id_param == 717)
+                    else if (id_param == 717 && LenMaxAll > 0)
                     {
                         // Same 29500 ms target, solved for the comma length shared by all commas.
                         LenChar = (int)((DTMF_VALUE_32768ms - (LenPause + LenSym) * countSymbols) / (float)(LenMaxAll));
+                        if (LenChar < 0) break;
                         _Param4 = (TDataEx)ItemLenChar.Tag;
                         _Param4.curVal = LenChar;
                         ItemLenChar.Tag = _Param4;
