@@ -53,13 +53,13 @@ namespace TreeListControl_PDA
                     int idx_pos;
                     string tok_line = sr.ReadToEnd();
 
-                    // Doubled line breaks are collapsed once. A break at index 0 takes the else
-                    // branch below, which treats all remaining text as one final line.
+                    // Doubled line breaks are collapsed once. A break at index 0 yields an empty
+                    // line, and only text without any break is treated as one final line.
                     tok_line = tok_line.Replace("\r\n\r\n", "\r\n");
                     while (tok_line.Length > 0)
                     {
                         idx_pos = tok_line.IndexOf("\r\n");
-                        if (idx_pos > 0)
+                        if (idx_pos >= 0)
                         {                                                        
                             line = tok_line.Substring(0, idx_pos);
                             tok_line = tok_line.Remove(0, idx_pos + "\r\n".Length);
@@ -514,6 +514,7 @@ namespace TreeListControl_PDA
                 if (Start_Interval_Start>Start_Interval_End)
                 {
                     Start_Interval_End+=24*60;
+                    if (curTM < Start_Interval_Start) curTM += 24*60;
                 }
 
                 // Both ends are inclusive. A result of 0 tells GetNextCycle to try the next cycle;
