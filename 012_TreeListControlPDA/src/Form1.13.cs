@@ -538,7 +538,7 @@ namespace TreeListControl_PDA
 							        if(param.ResultValue.isNew || (id_signal != (int)ItemSignal.Idle 
                                                                     && id_signal != (int)ItemSignal.I && id_signal != (int)ItemSignal.Pause && id_signal != -1))
                                     {
-                                        if (!is_loge)
+                                        if (!is_loge && data.Format_Param.IndexOf("{0:") < 0)
                                             param.DrawTime.Add_Trim_Point(dateVal, System.Convert.ToDouble(data.curRes, CommonData.Setting.cultureRus));
                                         else
                                             param.DrawTime.Add_Trim_Point(dateVal, System.Convert.ToDouble(((float[])param.ResultValue.Res.Val)[0], CommonData.Setting.cultureRus));
