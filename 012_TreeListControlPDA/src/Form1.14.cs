@@ -702,6 +702,7 @@ namespace TreeListControl_PDA
             if (Setting.bUpdateScn && Setting.No_AutoSave_ScnTemplate == 1)
                 return;
 
+            bool bScnNew = false;
             try
             {
                 StatementParser.BeginTransaction("SaveAllResult");
@@ -715,6 +716,7 @@ namespace TreeListControl_PDA
                 if (this.bSaveScn)
                 {
                     Setting.ID_Result_Scn++;
+                    bScnNew = true;
                     Setting.InsertRow("Table_RES_SCN",
                         "ID_RES_SCN,ID_SCN,DATETIME_START",
                         Setting.ID_Result_Scn.ToString() + "," + ((TDataEx)((ListViewItem)this.ScnItem).Tag).id_curVal.ToString() + ",'"
@@ -787,6 +789,7 @@ namespace TreeListControl_PDA
                 }
                 
                 StatementParser.CommitTransaction("SaveAllResult");
+                bScnNew = false;
                 treeListView1.LastIdResScn = Setting.ID_Result_Scn;
 
                 // The files are written only after the commit. The end protocol is appended only
@@ -806,11 +809,15 @@ namespace TreeListControl_PDA
             }
 			catch
 			{
-				// On any failure the transaction is rolled back. bSaveScn is set so the scenario
-				// row is inserted on the next save, and ID_Result_Scn is decremented.
+				// On any failure the transaction is rolled back. If the scenario row was added in
+				// this uncommitted transaction, bSaveScn is set so it is inserted on the next save,
+				// and ID_Result_Scn is decremented.
 				StatementParser.RollBackTransaction("SaveAllResult");
-				this.bSaveScn = true;
-				CommonData.Setting.ID_Result_Scn--;
+				if (bScnNew)
+				{
+					this.bSaveScn = true;
+					CommonData.Setting.ID_Result_Scn--;
+				}
 			}
         }
 
