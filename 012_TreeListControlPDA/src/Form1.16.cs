@@ -948,7 +948,7 @@ namespace TreeListControl_PDA
                     while (text_test.Length > 0)
                     {
                         idx = text_test.IndexOf("\r\n");
-                        if (idx > 0)
+                        if (idx >= 0)
                         {
                             strLine = text_test.Substring(0, idx);
 
@@ -1008,7 +1008,7 @@ namespace TreeListControl_PDA
                             form_h = int.Parse(prm[ii].ToString().Trim());
                     }
 
-                    if (prm[ii].ToString().IndexOf("FORMMSG_BOUNDS") >= 0)
+                    if (ii < prm.Count && prm[ii].ToString().IndexOf("FORMMSG_BOUNDS") >= 0)
                     {
                         ii++;
                         if (ii < prm.Count)
