@@ -38,9 +38,9 @@ namespace TreeListControl_PDA
             foreach (DataRow r in ds.Tables[tbName].Rows)
             {
                 TreeListViewItem item = new TreeListViewItem();
-                // New children are drawn at once only under an expanded parent. Under a collapsed
-                // one they are added but stay hidden until it is expanded.
-                if (ParentItem.IsExpanded)
+                // New children are drawn at once at the root level or under an expanded parent.
+                // Under a collapsed one they are added but stay hidden until it is expanded.
+                if (ParentItem == null || ParentItem.IsExpanded)
                 {   // вывести новый итем если родитель -развернут
                     item.Visual = true;
                 }
@@ -438,11 +438,11 @@ namespace TreeListControl_PDA
                     }
 
                     // элемент ЗАДАЧИ
-                    if (((TDataEx)item.Parent.Tag).id_Param == 14)
+                    if (item.Parent != null && ((TDataEx)item.Parent.Tag).id_Param == 14)
                     {
                         // Only items directly under parameter 14 get the measurement-parameter
-                        // colouring, and only when their value is a whole number. item.Parent is
-                        // used without a check, so these items must have a parent.
+                        // colouring, and only when their value is a whole number. Root items
+                        // have no parent and are skipped.
                         GetColorMeasParam(item, int.Parse(param.curVal.ToString()));
                     }
                 }
@@ -598,7 +598,7 @@ namespace TreeListControl_PDA
                             int id_CycleParam = Convert.ToInt32(r2["ID_CYCLE_PARAM"]);
                             // LIST_SETT_PARAMS lists entries as id[dimension](format) separated by
                             // ";". The id is found by plain substring search.
-                            int pos = list_setting_params.IndexOf(
+                            int pos = IndexOfParamId(list_setting_params,
                                             id_CycleParam.ToString());
                             if (pos >= 0)
                             {
@@ -879,7 +879,7 @@ namespace TreeListControl_PDA
                             {
                                 int id_CycleParam = Convert.ToInt32(r2["ID_CYCLE_PARAM"]);
 
-                                int pos = list_setting_params.IndexOf(
+                                int pos = IndexOfParamId(list_setting_params,
                                     id_CycleParam.ToString());
 
                                 if (pos >= 0)
@@ -1309,6 +1309,23 @@ namespace TreeListControl_PDA
 
                 }
             }//foreach(DataRow dr in ds.Tables[tbName].Rows)
+        }
+
+        private static int IndexOfParamId(string list, string id)
+        {
+            int pos = list.IndexOf(id);
+            while (pos >= 0)
+            {
+                int end = pos + id.Length;
+                bool startOk = pos == 0 || list[pos - 1] == ';' || Char.IsWhiteSpace(list[pos - 1]);
+                bool endOk = end >= list.Length || !Char.IsDigit(list[end]);
+                if (startOk && endOk)
+                {
+                    return pos;
+                }
+                pos = list.IndexOf(id, pos + 1);
+            }
+            return -1;
         }
 
     }//class Form1
