@@ -46,9 +46,15 @@ namespace TreeListControl_PDA
                         defVal = this.GetDefVal(this.ds_Res_Scn, "TABLE_RESULT", d.id_Param, 0xde);
                         if ((defVal != null) && (defVal["VALUE"].ToString() != ""))
                         {
-                            // int.Parse with the current culture; non-integer text throws
-                            // FormatException.
-                            ResParam.Res.Class_All_R = int.Parse(defVal["VALUE"].ToString());
+                            // The no-meters marker is kept as -99999999, as in the other branches.
+                            if ((defVal["VALUE"].ToString() != CommonData.Setting.strNoMeters) && (defVal["VALUE"].ToString().IndexOf(CommonData.Setting.strNoMeters1) < 0))
+                            {
+                                ResParam.Res.Class_All_R = Convert.ToInt32(defVal["VALUE"], CommonData.Setting.cultureRus);
+                            }
+                            else
+                            {
+                                ResParam.Res.Class_All_R = -99999999;
+                            }
                         }
                         defVal = this.GetDefVal(this.ds_Res_Scn, "TABLE_RESULT", d.id_Param, 0xef);
                         if ((defVal != null) && (defVal["VALUE"].ToString() != ""))
