@@ -451,7 +451,7 @@ namespace TreeListControl_PDA
 		{
 			// Each removal shifts the remaining indices while SelectedIndices is read during the
 			// loop. Indices taken from a live selection are not fixed once an item is gone.
-			for(int i=0;i<lv_select.SelectedIndices.Count;i++)
+			for(int i=lv_select.SelectedIndices.Count-1;i>=0;i--)
 			{
                 lv_select.Items.Remove(lv_select.Items[lv_select.SelectedIndices[i]]);
 			}
