@@ -541,14 +541,18 @@ namespace TreeListControl_PDA
         {            
             if(!CommonData.Setting.bSaveResult) return;
             if(CommonData.Setting.bUpdateScn && CommonData.Setting.No_AutoSave_ScnTemplate == 1 ) return;// не сохраняем в таблицу результатов
+            bool bNewScn = false;
+            bool bCommitted = false;
             try
             {
                 StatementParser.BeginTransaction("SaveAllResult");
                 if (bSaveScn)
                 {
-                    // The scan id is advanced before its row is inserted. The catch block steps it
-                    // back and sets bSaveScn again, so the next call reinserts the scan row.
+                    // The scan id is advanced before its row is inserted. If this call fails before
+                    // commit, the catch block steps it back and sets bSaveScn again, so the next
+                    // call reinserts the scan row.
                     CommonData.Setting.ID_Result_Scn++; 
+                    bNewScn = true;
                     CommonData.Setting.InsertRow("Table_RES_SCN","ID_RES_SCN,ID_SCN,DATETIME_START",CommonData.Setting.ID_Result_Scn.ToString() + "," + ((DataStruct.TDataEx)ScnItem.Tag).id_curVal.ToString() +",'" + CommonData.Setting.DateStartScn + "'");
                     bSaveScn = false;                    
                 }
@@ -593,6 +597,7 @@ namespace TreeListControl_PDA
                     }//по измерительным параметрам
                 }// по группам параметров
                 StatementParser.CommitTransaction("SaveAllResult");
+                bCommitted = true;
                 // Set only after a successful commit.
                 treeListView1.LastIdResScn = CommonData.Setting.ID_Result_Scn;
                 
@@ -612,9 +617,15 @@ namespace TreeListControl_PDA
             }
             catch
             {
-                StatementParser.RollBackTransaction("SaveAllResult");
-                bSaveScn = true;
-                CommonData.Setting.ID_Result_Scn--;  
+                if (!bCommitted)
+                {
+                    StatementParser.RollBackTransaction("SaveAllResult");
+                    if (bNewScn)
+                    {
+                        bSaveScn = true;
+                        CommonData.Setting.ID_Result_Scn--;  
+                    }
+                }
             }
         }
 
