@@ -301,8 +301,8 @@ namespace TreeListControl_PDA
                                 bUpdateGetNodeTemplate = true;
                                 // A new template id means the scenario rows must be written again,
                                 // so this forces the scenario save that SaveScnToDataBase runs
-                                // next. The in-place branch keeps the id and clears the flag
-                                // instead.
+                                // next. The in-place branch keeps the id and leaves the flag as
+                                // it is.
                                 Setting.bUpdateScn = true;
                             }
                             catch
@@ -346,7 +346,6 @@ namespace TreeListControl_PDA
                             StatementParser.CommitTransaction("Update_Table_TEMPLATE");
                             Setting.bUpdateTemplate.State = false;
                             bUpdateGetNodeTemplate = true;
-                            Setting.bUpdateScn = false;
                         }
                         catch
                         {
@@ -369,7 +368,8 @@ namespace TreeListControl_PDA
 					try
 					{
 						StatementParser.BeginTransaction("Update_Table_TEMPLATE");
-						SaveNewTemplate(ref tmp_curID_Template,ref CurrIdx,d, new_name);
+						if (!SaveNewTemplate(ref tmp_curID_Template,ref CurrIdx,d, new_name))
+							throw new Exception();
 						StatementParser.CommitTransaction("Update_Table_TEMPLATE");
 						Setting.bUpdateTemplate.State = false;
 						bUpdateGetNodeTemplate = true;
@@ -535,11 +535,11 @@ namespace TreeListControl_PDA
             {//сценарий не существует
                 if (curID_Scn == 0)
                 {//Создать фиктивный Сценарий
-                    SaveBaseScn(ref CurrIdx, d);
+                    res = SaveBaseScn(ref CurrIdx, d);
                 }
                 else
                 {//Записать новый сценарий
-                    SaveNewScn(ref CurrIdx, d, new_name);
+                    res = SaveNewScn(ref CurrIdx, d, new_name);
                 }
                 Setting.GetNodeScn();
             }
@@ -704,12 +704,18 @@ namespace TreeListControl_PDA
                     }
                     // The database is closed while the file is copied and reopened afterwards.
                     CloseDataBase(false);//2007-01-24
-                    // SetAttributes replaces the whole set, so Hidden and any other attribute are
-                    // dropped and only Archive remains.
-                    File.SetAttributes(Setting.DBLocation, FileAttributes.Archive);
-                    // An existing target file is overwritten.
-                    File.Copy(orig_db, dlg.FileName, true);
-                    OpenDataBase();//2007-01-24
+                    try
+                    {
+                        // SetAttributes replaces the whole set, so Hidden and any other attribute are
+                        // dropped and only Archive remains.
+                        File.SetAttributes(Setting.DBLocation, FileAttributes.Archive);
+                        // An existing target file is overwritten.
+                        File.Copy(orig_db, dlg.FileName, true);
+                    }
+                    finally
+                    {
+                        OpenDataBase();//2007-01-24
+                    }
                     return;
                 }
                 // Reached when the chosen name is empty or equals the database being backed up.
