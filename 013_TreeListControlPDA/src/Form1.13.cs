@@ -299,13 +299,15 @@ namespace TreeListControl_PDA
                         if(norm_index>-1){
                             name_edge=list_res_param.Substring(norm_index);
                             int norm_index_1=name_edge.IndexOf(";");
-                            name_edge=name_edge.Substring(0,norm_index_1);
+                            if(norm_index_1>-1){
+                                name_edge=name_edge.Substring(0,norm_index_1);
+                            }
                             
                             int norm_index_2=name_edge.IndexOf("[");
                             norm_index_1=name_edge.IndexOf("]");
                             // Without a '[' after the start of the entry, the edge name stays
                             // empty.
-                            if(norm_index_2>0){
+                            if(norm_index_2>0 && norm_index_1>norm_index_2){
                                 name_edge=name_edge.Substring(norm_index_2+1,norm_index_1-norm_index_2-1);    
                             }else{
                                 name_edge="";
