@@ -53,10 +53,17 @@ namespace TreeListControl_PDA
                     drow_val = GetDefVal(ds_Res_Scn, "TABLE_RESULT", new object[] { d.id_Param, 222 });
                     if (drow_val != null && drow_val["VALUE"].ToString() != "")
                     {
-                        // Unlike the other branches, there is no strNoMeters check here; int.Parse
-                        // throws FormatException on any non-integer text.
-                        ResParam.Res.Class_All_R  = 
-                            int.Parse(drow_val["VALUE"].ToString());
+                        // As in the other branches, a VALUE equal to strNoMeters, or containing
+                        // strNoMeters1, is stored as the marker -99999999 instead of being converted.
+                        if (drow_val["VALUE"].ToString() != CommonData.Setting.strNoMeters && drow_val["VALUE"].ToString().IndexOf(CommonData.Setting.strNoMeters1) < 0)
+                        {
+                            ResParam.Res.Class_All_R  = 
+                                Convert.ToInt32(drow_val["VALUE"], CommonData.Setting.cultureRus);
+                        }
+                        else
+                        {
+                            ResParam.Res.Class_All_R  = -99999999;
+                        }
                     }                    
                     drow_val = GetDefVal(ds_Res_Scn, "TABLE_RESULT", new object[] { d.id_Param, 239 });
                     if (drow_val != null && drow_val["VALUE"].ToString() != "")
