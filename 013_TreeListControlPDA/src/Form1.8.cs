@@ -34,14 +34,13 @@ namespace TreeListControl_PDA
         string currentLine;
         int commentPos;
         string settinsFile = streamReader.ReadToEnd();
-        // Doubled line breaks are collapsed so that an empty line does not give a break at
-        // position 0. A break at position 0 falls to the else branch, which takes all remaining
-        // text as one line.
+        // Doubled line breaks are collapsed once. A break at position 0 yields an empty line,
+        // and only text without any break is taken as one final line.
         settinsFile = settinsFile.Replace("\r\n\r\n", "\r\n");
         while (settinsFile.Length > 0)
         {
           commentPos = settinsFile.IndexOf("\r\n");
-          if (commentPos > 0)
+          if (commentPos >= 0)
           {
             currentLine = settinsFile.Substring(0, commentPos);
             settinsFile = settinsFile.Remove(0, commentPos + 2);
@@ -389,6 +388,10 @@ namespace TreeListControl_PDA
         if (lowInterval > upInterval)
         {
           upInterval += 24 * 60;
+          if (curMin < lowInterval)
+          {
+            curMin += 24 * 60;
+          }
         }
         // The bounds are whole minutes and both are inclusive. Outside the window this returns 0
         // before any device or file is touched.
