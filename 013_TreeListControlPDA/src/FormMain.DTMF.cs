@@ -361,6 +361,7 @@ namespace TreeListControl_PDA
                         // Solves the duration formula for the signal length at 29500. 200 symbols,
                         // a 50 ms pause and no commas give 29500/200 - 50 = 97 ms, truncated.
                         DTMF_Dur_Signal_ms = (int)((max_len_DTMF_tone_ms - DTMF_Dur_Fix_Pause_ms * count_spec_sym) / count_sym - DTMF_Dur_Pause_ms);
+                        if (DTMF_Dur_Signal_ms < 0) break;
                         curData = (TDataEx)DTMF_Dur_Signal_ms_Item.Tag;
                         curData.curVal = (int)DTMF_Dur_Signal_ms;
                         DTMF_Dur_Signal_ms_Item.Tag = curData;
@@ -369,6 +370,7 @@ namespace TreeListControl_PDA
                     else if (id_param == 715)
                     {
                         DTMF_Dur_Pause_ms = (int)((max_len_DTMF_tone_ms - DTMF_Dur_Fix_Pause_ms * count_spec_sym) / count_sym - DTMF_Dur_Signal_ms);
+                        if (DTMF_Dur_Pause_ms < 0) break;
                         curData = (TDataEx)DTMF_Dur_Pause_ms_Item.Tag;
                         curData.curVal = DTMF_Dur_Pause_ms;
                         DTMF_Dur_Pause_ms_Item.Tag = curData;
@@ -377,7 +379,9 @@ namespace TreeListControl_PDA
                     else if (id_param == 717)
                     {
                         // The same formula, solved for the fixed pause.
+                        if (count_spec_sym == 0) break;
                         DTMF_Dur_Fix_Pause_ms = (int)((max_len_DTMF_tone_ms - (DTMF_Dur_Pause_ms + DTMF_Dur_Signal_ms) * count_sym) / count_spec_sym);
+                        if (DTMF_Dur_Fix_Pause_ms < 0) break;
                         curData = (TDataEx)DTMF_Dur_Fix_Pause_ms_Item.Tag;
                         curData.curVal = DTMF_Dur_Fix_Pause_ms;
                         DTMF_Dur_Fix_Pause_ms_Item.Tag = curData;
