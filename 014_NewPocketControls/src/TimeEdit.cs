@@ -25,8 +25,8 @@ namespace NewPocketControls
 		private Rectangle _rcText;
 		private int SelStart = 0;
 		/// <summary>
-		/// These are the letter indexes in the rendered text, or -1 when a unit is absent. All stay
-		/// -1 until Format is assigned.
+		/// These are the letter indexes in the rendered text, or -1 when a unit is absent. The
+		/// constructor assigns the default Format, which sets them.
 		/// </summary>
 		private int[] Intervals = new int[]{-1, -1, -1, -1}; //день, час, минуту, секунду.
 		//Свойства
@@ -144,6 +144,7 @@ namespace NewPocketControls
 					return;
 				}
 				if(Intervals[3] > -1){
+					Intervals[3] -= 4; //-4 для обнуления
 					Maximum = ((long)Math.Pow(10, Intervals[3]) - 1);
 					_curIncrement = 1;
 					return;
@@ -213,6 +214,7 @@ namespace NewPocketControls
 			txtCtrl.KeyPress += new System.Windows.Forms.KeyPressEventHandler(txtCtrl_KeyPress);
 			txtCtrl.LostFocus += new System.EventHandler(txtCtrl_LostFocus);
 			txtCtrl.KeyDown += new System.Windows.Forms.KeyEventHandler(txtCtrl_KeyDown);
+			Format = _format;
 		}
 
 		#region Component Designer generated code
