@@ -495,7 +495,7 @@ namespace System.Windows.Forms
 				{
                     // Only sibling folders count as clashes for a rename. The node being edited is
                     // excluded so keeping the same name is allowed.
-                    int ID = CheckNodes(selNode.Parent, NodeName, true, selNode);
+                    int ID = (selNode.Parent == null) ? -1 : CheckNodes(selNode.Parent, NodeName, true, selNode);
                     if (ID == -1)
                     {
                         tv.Enabled = true;
@@ -553,7 +553,6 @@ namespace System.Windows.Forms
             if (nodeSave == null)
                 return;
             NameObj = nodeSave.FullPath + "\\" + NameBox.Text;
-            dlgRes = DialogResult.OK;
             // Records are matched on "label/value", so an entry with the same label but a
             // different suffix is not a clash. A clash returns the existing id, which the caller
             // reuses for an overwrite. -2 signals a new entry.
@@ -561,11 +560,13 @@ namespace System.Windows.Forms
             if (ID == -1)
             {
                 ID = -2;
+                dlgRes = DialogResult.OK;
                 this.DialogResult = dlgRes;
             }
             else if(MessageBox.Show( "Объект " + NameBox.Text + " уже существует. Перезаписать?", "Предупреждение", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1)==DialogResult.Yes)
             {
                 nodeSave.Expand();
+                dlgRes = DialogResult.OK;
                 this.DialogResult = dlgRes;
             }
         }
@@ -710,6 +711,7 @@ namespace System.Windows.Forms
                 // The node is attached before the database work because CutRec, CopyScn and the
                 // others build the stored NAME from copyNode.FullPath, which needs the new parent.
                 // Every failure path removes it again.
+                copyNode = (TreeNode)copyNode.Clone();
                 selNode.Nodes.Add(copyNode);
                 selNode.Expand();
                 // A cut only renames the stored records to their new path inside one transaction.
@@ -899,9 +901,16 @@ namespace System.Windows.Forms
             foreach (TreeNode nodeCurrent1 in node.Nodes)
             {
                 if ((int)nodeCurrent1.Tag == -1)
-                    CopyPack(nodeCurrent1);
+                {
+                    if (!CopyPack(nodeCurrent1))
+                        return false;
+                }
                 else
-                    CopyRec(nodeCurrent1);
+                {
+                    if (!CopyRec(nodeCurrent1))
+                        return false;
+                    nodeCurrent1.Tag = LastIndex;
+                }
             }
             return true;
         }
