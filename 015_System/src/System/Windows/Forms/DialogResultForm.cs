@@ -453,6 +453,8 @@ namespace System.Windows.Forms
 			catch 
 			{
 				StatementParser.RollBackTransaction("DeleteResult");
+				MessageBox.Show("Ошибка удаления результата!","Внимание!");
+				return;
 			}
 			// The grid is unbound while the row is removed from the list, then bound again so it
 			// redraws with the shorter list.
@@ -555,6 +557,8 @@ namespace System.Windows.Forms
 			catch
 			{
 				StatementParser.RollBackTransaction("DeleteResult");
+				MessageBox.Show("Ошибка удаления результатов!","Внимание!");
+				return;
 			}
 			dataGrid1.DataSource = null;
 
@@ -636,7 +640,17 @@ namespace System.Windows.Forms
 				ID_Scn = rowResScn.ID_Scn;
 				NameObj = rowResScn.NAME;
 				Res_DATETIME_START = rowResScn.DATETIME_START;
-                ExportToAnyDb(i, currencyManager.Count);
+                try
+                {
+                    ExportToAnyDb(i, currencyManager.Count);
+                }
+                catch
+                {
+                    Cursor.Current = Cursors.Default;
+                    OnAfterExport(new EventArgs());
+                    MessageBox.Show("Ошибка экспорта в другую БД!","Внимание!");
+                    return;
+                }
                 // Integer percentage after each finished result. For example, i = 2 and Count = 4
                 // gives 75, and the last result gives 100.
                 OnBeforeExport(new BeforeExportEventArgs((i+1) * 100 / currencyManager.Count));
@@ -668,7 +682,17 @@ namespace System.Windows.Forms
 			Cursor.Current = Cursors.WaitCursor;
 			Application.DoEvents();
 			OnBeforeExport(new BeforeExportEventArgs(0));
-			ExportToAnyDb(0, 1);
+			try
+			{
+				ExportToAnyDb(0, 1);
+			}
+			catch
+			{
+				Cursor.Current = Cursors.Default;
+				OnAfterExport(new EventArgs());
+				MessageBox.Show("Ошибка экспорта в другую БД!","Внимание!");
+				return;
+			}
 			Cursor.Current = Cursors.Default;
 			OnAfterExport(new EventArgs());
 		}
@@ -957,6 +981,7 @@ namespace System.Windows.Forms
 				catch 
 				{
 					StatementParser.RollBackTransaction("CopyResult");
+					throw;
 				}
 			} 
 			finally 
