@@ -56,6 +56,7 @@ namespace NewPocketControls
 			
 			_pen		= new Pen(Color.Black, 1);			
 			_drawBrush	= new SolidBrush(Color.Black);
+			_curIncrement	= _defIncrement;
 			
 			FillBrush	= new SolidBrush(_BackColor);
 			
@@ -262,6 +263,8 @@ namespace NewPocketControls
 				{
 					_scienceFmt = true;
 				}
+				else
+					_scienceFmt = false;
 				this.Text	= _value.ToString(_format, cultureRus);
 			}
 			get {return _format;}
