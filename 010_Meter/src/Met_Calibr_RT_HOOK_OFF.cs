@@ -281,7 +281,7 @@ namespace Meter
 
                         // A phase times out 2 s before its configured duration ends, which leaves
                         // time to raise the abort message inside the phase.
-                        if ((retCode == 0) && (cur_T_s > data.Timer_ms / 1000.0f - 2.0f))
+                        if ((retCode == 0) && (t_s_Phase > data.Timer_ms / 1000.0f - 2.0f))
                         {
                             retCode = -1;
                         }
