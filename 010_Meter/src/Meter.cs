@@ -558,7 +558,7 @@ public class Met_ECHO: Met_{
                         int L1, L2, endL1, endL2;
                         endL1 = v;
                         // a_sum averages up to Echo_Pulse_sz points between ptr0 and v. On the
-                        // first pass v equals ptr0, so sF is 0 and the division yields NaN.
+                        // first pass v equals ptr0, so sF is 0 and the pass takes only v's level.
                         endL2 = endL1 - Calc.Echo_Pulse_sz;
                         if (endL2 < ptr0) endL2 = ptr0;
                         L2 = endL2;
@@ -569,7 +569,8 @@ public class Met_ECHO: Met_{
                             sF++;
                             L2++;
                         }
-                        a_sum /= sF;
+                        if (sF > 0) a_sum /= sF;
+                        else { a_sum = Calc.Echo_dBm[v]; continue; }
                         L1 = v + 1;
                         L2 = L1 + N_win;
                         a_int = Calc.Echo_dBm[L1];
