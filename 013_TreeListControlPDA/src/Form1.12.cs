@@ -621,7 +621,7 @@ namespace TreeListControl_PDA {
 					string strLine;
 					while (strContent.Length > 0) {
 						indEOLN = strContent.IndexOf("\r\n");
-						if (indEOLN > 0) {
+						if (indEOLN >= 0) {
 							strLine = strContent.Substring(0, indEOLN);
 							strContent = strContent.Remove(0, indEOLN + 2);
 						} else {
@@ -666,7 +666,7 @@ namespace TreeListControl_PDA {
 							form_Height = int.Parse(strList[i].ToString().Trim());
 						}
 					}
-					if (strList[i].ToString().IndexOf("FORMMSG_BOUNDS") >= 0) {
+					if (i < strList.Count && strList[i].ToString().IndexOf("FORMMSG_BOUNDS") >= 0) {
 						i++;
 						if (i < strList.Count) {
 							formMsg_Left = int.Parse(strList[i].ToString().Trim());
