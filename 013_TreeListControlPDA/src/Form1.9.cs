@@ -598,7 +598,7 @@ namespace TreeListControl_PDA
                                              (id_signal == 837) ||
                                              (id_signal == -1)))
                                             MeasPar.DrawTime.Add_Trim_Point(dblDt, -1e8);
-                                        else if (!bExistNotMeters)
+                                        else if (!bExistNotMeters && element.Format_Param.IndexOf("{0:") < 0)
                                             MeasPar.DrawTime.Add_Trim_Point(dblDt, Convert.ToDouble(element.curRes, CommonData.Setting.cultureRus));
                                         else
                                             MeasPar.DrawTime.Add_Trim_Point(dblDt, Convert.ToDouble(((float[])MeasPar.ResultValue.Res.Val)[0], CommonData.Setting.cultureRus));
