@@ -273,9 +273,11 @@ namespace TreeListControl_PDA
 					// Id 0, a template never named, gets a temporary name, as a scenario does. A
 					// negative id gets new_name.
 					if (tmp_curID_Template == 0)
-						this.SaveBaseTemplate(ref tmp_curID_Template, ref CurrIdx, d);
+						flag = this.SaveBaseTemplate(ref tmp_curID_Template, ref CurrIdx, d);
 					else
-						this.SaveNewTemplate(ref tmp_curID_Template, ref CurrIdx, d, new_name);
+						flag = this.SaveNewTemplate(ref tmp_curID_Template, ref CurrIdx, d, new_name);
+					if (!flag)
+						throw new Exception();
 					StatementParser.CommitTransaction("Update_Table_TEMPLATE");
 					Setting.bUpdateTemplate.State = false;
 					bUpdateGetNodeTemplate = true;
@@ -410,9 +412,9 @@ namespace TreeListControl_PDA
 			{
 				// Id 0 gets a temporary name. A negative id gets new_name.
 				if (curID_Scn == 0)
-					this.SaveBaseScn(ref CurrIdx, tag);
+					flag = this.SaveBaseScn(ref CurrIdx, tag);
 				else
-					this.SaveNewScn(ref CurrIdx, tag, new_name);
+					flag = this.SaveNewScn(ref CurrIdx, tag, new_name);
 				Setting.GetNodeScn();
 			}
 			return flag;
@@ -534,8 +536,14 @@ namespace TreeListControl_PDA
 			if (dialogFileBrowser.FileName.Length > 0 && dialogFileBrowser.FileName != file_Database)
 			{
 				StatementParser.CloseDataBase();
-				File.Copy(file_Database, dialogFileBrowser.FileName, true);
-				this.OpenDataBase();
+				try
+				{
+					File.Copy(file_Database, dialogFileBrowser.FileName, true);
+				}
+				finally
+				{
+					this.OpenDataBase();
+				}
 				return;
 			}
 			MessageBox.Show("Выбранное имя совпадает с именем резервируемой БД!", "Ошибка!");
