@@ -449,25 +449,25 @@ namespace TreeListControl_PDA
 				}
 				else
 				{
-					index_attr = res_param.IndexOf(id_attr.ToString());
+					index_attr = IndexOfParamId(res_param, id_attr.ToString());
 				}
 
 				if (index_attr > -1)
 				{
 
 					// Worked example: for LIST_RES_PARAMS "86[Ом];84[Ом];" and id 86 the text is
-					// cut to "86[Ом]", '[' is at 2 and ']' at 5, giving "Ом". Each entry must end
-					// with ';', because IndexOf otherwise returns -1 and Substring throws.
+					// cut to "86[Ом]", '[' is at 2 and ']' at 5, giving "Ом". An entry without
+					// ';' is read to the end of the list.
 					string dimension = res_param.Substring(index_attr);
 
 					int letter_index = dimension.IndexOf(";");
-					dimension = dimension.Substring(0, letter_index);
+					if (letter_index > -1) dimension = dimension.Substring(0, letter_index);
 					int start_dim = dimension.IndexOf("[");
 					letter_index = dimension.IndexOf("]");
 
 					// A '[' only counts after the attribute number. An entry with no brackets
 					// leaves the unit empty.
-					if (start_dim > 0)
+					if (start_dim > 0 && letter_index > start_dim)
 					{
 						dimension =  dimension.Substring(start_dim + 1, letter_index - start_dim - 1);
 					}
