@@ -305,8 +305,8 @@ namespace TreeListControl_PDA
 						int PosScob =  -1;
 						// The unit is the bracketed text in the entry for 84, or for 85 when 84 is
 						// absent, read up to the next ";". For example, "84[dB];238" gives "dB".
-						// The entry must end with ";", otherwise Substring throws. A "[" at
-						// position 0, or no "[" at all, leaves the unit empty.
+						// An entry without ";" is read to the end of the list. A "[" at position 0,
+						// no "[" at all, or no "]" after it, leaves the unit empty.
 						PosScob =  LIST_RES_PARAMS.IndexOf(84.ToString());
 						if (PosScob == -1) 
 							PosScob =  LIST_RES_PARAMS.IndexOf(85.ToString());
@@ -315,10 +315,10 @@ namespace TreeListControl_PDA
 						{
 							dimens2 = LIST_RES_PARAMS.Substring(PosScob);
 							int PosPoin = dimens2.IndexOf(";");
-							dimens2 = dimens2.Substring(0, PosPoin);
+							if (PosPoin > -1) dimens2 = dimens2.Substring(0, PosPoin);
 							int Pozq1 = dimens2.IndexOf("[");
 							PosPoin = dimens2.IndexOf("]");
-							if (Pozq1>0) dimens2 = dimens2.Substring(Pozq1+1,PosPoin-Pozq1-1);
+							if (Pozq1>0 && PosPoin>Pozq1) dimens2 = dimens2.Substring(Pozq1+1,PosPoin-Pozq1-1);
 							else dimens2 = "";
 						}
 						SL_HeaderGraph.Add(dimens_X);
