@@ -4,7 +4,9 @@
  * 1/100 s, so the file always holds what has been heard so far. A buffer that is played out, or
  * returned by waveOutReset, is reported done with MM_WOM_DONE: with CALLBACK_WINDOW the callback
  * handle is a window of the Microsoft.WindowsCE.Forms stand-in, whose handle is the address of its
- * window procedure, so it is called as one. */
+ * window procedure, so it is called as one. The thread that plays runs only while buffers are
+ * queued: Mono takes in a thread that calls managed code and waits for it when the program exits,
+ * so an idle device holds no thread. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
@@ -69,6 +71,7 @@ typedef struct {
     int fd;
     uint32_t data_bytes;   /* samples in the file so far */
     pthread_t thread;
+    int playing;           /* the thread runs; one that has ended is joined before the next */
     pthread_mutex_t lock;
     pthread_cond_t cond;
     QUEUED *first, *last;
@@ -126,9 +129,7 @@ static void *play(void *arg)
         struct timespec now;
         uint32_t done;
 
-        while (!wo->quit && !wo->first)
-            pthread_cond_wait(&wo->cond, &wo->lock);
-        if (wo->quit)
+        if (wo->quit || !wo->first)
             break;
         hdr = wo->first->hdr;
         resets = wo->reset_count;
@@ -157,6 +158,7 @@ static void *play(void *arg)
         send_done(wo, hdr);
         pthread_mutex_lock(&wo->lock);
     }
+    wo->playing = 0;
     pthread_mutex_unlock(&wo->lock);
     return NULL;
 }
@@ -209,11 +211,6 @@ int waveOutOpen(void **phwo, int uDeviceID, const WAVEFORMATEX *pwfx, void *dwCa
     pthread_condattr_setclock(&ca, CLOCK_MONOTONIC);
     pthread_cond_init(&wo->cond, &ca);
     pthread_condattr_destroy(&ca);
-    if (pthread_create(&wo->thread, NULL, play, wo) != 0) {
-        close(wo->fd);
-        free(wo);
-        return MMSYSERR_NOMEM;
-    }
     *phwo = wo;
     return MMSYSERR_NOERROR;
 }
@@ -252,6 +249,19 @@ int waveOutWrite(void *hwo, WAVEHDR *pwh, uint32_t cbwh)
     else
         wo->first = q;
     wo->last = q;
+    if (!wo->playing) {
+        if (wo->thread)
+            pthread_join(wo->thread, NULL);
+        wo->thread = 0;
+        if (pthread_create(&wo->thread, NULL, play, wo) != 0) {
+            wo->first = wo->last = NULL;
+            pthread_mutex_unlock(&wo->lock);
+            free(q);
+            pwh->dwFlags &= ~WHDR_INQUEUE;
+            return MMSYSERR_NOMEM;
+        }
+        wo->playing = 1;
+    }
     pthread_cond_broadcast(&wo->cond);
     pthread_mutex_unlock(&wo->lock);
     return MMSYSERR_NOERROR;
@@ -291,7 +301,8 @@ int waveOutClose(void *hwo)
     wo->quit = 1;
     pthread_cond_broadcast(&wo->cond);
     pthread_mutex_unlock(&wo->lock);
-    pthread_join(wo->thread, NULL);
+    if (wo->thread)
+        pthread_join(wo->thread, NULL);
     close(wo->fd);
     pthread_mutex_destroy(&wo->lock);
     pthread_cond_destroy(&wo->cond);
