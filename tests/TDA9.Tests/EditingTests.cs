@@ -217,7 +217,13 @@ namespace TDA9.Tests
                 save.Check();
                 Assert.StartsWith("Сцен.=scn1/", m.Scn.Text);
 
+                // Saved again under that name, the overwrite refused: the stored scenario stays.
                 MainWindow.Press(m.F, "Btn_Add");
+                Boxes no = new Boxes(DialogResult.No);
+                save = new Modal<DialogForm>(f => Editing.SaveAs(f, "scn1"));
+                m.Menu(m.Scn, "menuSaveAs_Click");
+                save.Check();
+                no.Check("Предупреждение");
                 Modal<DialogForm> open = new Modal<DialogForm>(f => Editing.Open(f, "scn1/"));
                 m.Menu(m.Scn, "menuOpen_Click");
                 open.Check();

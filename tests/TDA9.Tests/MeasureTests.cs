@@ -118,6 +118,9 @@ namespace TDA9.Tests
         [Fact]
         public void ActiveStartMeasuresTheCycleShowsAndSavesItsResults()
         {
+            // A start window across midnight holds the present time on its after-midnight side.
+            DateTime now = DateTime.Now;
+            Editing.Edit(f, Row(31), now.AddMinutes(2).ToString("HH'ч'mm'м'") + "-" + now.AddMinutes(1).ToString("HH'ч'mm'м'"));
             MainWindow.Press(f, "Btn_Start");
             Assert.Equal(2, Button("Btn_Start").ImageIndex);
             Assert.True(Wait(() => FT_Common.I2C_Connect, 3000));

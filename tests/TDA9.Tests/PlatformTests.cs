@@ -62,5 +62,16 @@ namespace TDA9.Tests
             Assert.True(watch.ElapsedMilliseconds < 900);
             Assert.True(new FileInfo(Path.Combine(Folder, "waveOut.wav")).Length < 44 + 16000);
         }
+
+        // A player let go while its buffer plays stops it and closes the device.
+        [Fact]
+        public void DisposeStopsAndClosesAPlayingPlayer()
+        {
+            WaveOutPlayer player = new WaveOutPlayer(new WaveFormat(8000, 16, 1));
+            player.AddNewData(new byte[16000], 16000);
+            Assert.Equal(1, player.all_cnt);
+            player.Dispose();
+            Assert.True(new FileInfo(Path.Combine(Folder, "waveOut.wav")).Length < 44 + 16000);
+        }
     }
 }
