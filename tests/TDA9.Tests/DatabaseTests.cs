@@ -37,25 +37,25 @@ namespace TDA9.Tests
             return ds.Tables[table];
         }
 
-        // Form1.6.cs OpenDataset: the settings rows of a section for a task.
+        // Form1.DatabaseReading.cs OpenDataset: the settings rows of a section for a task.
         private DataTable Settings(int Section, int Task)
         {
             return Query(" SELECT  Table_SECTION_CYCLE_SETT.DEF_VAL AS DEF_VAL, Table_SECTION_CYCLE_SETT.ID_SORT AS ID_SORT , Table_SECTION_CYCLE_SETT.NO_CHILD AS NO_CHILD  ,Table_SECTION_CYCLE_SETT.MIN_VAL AS MIN_VAL, Table_SECTION_CYCLE_SETT.MAX_VAL AS MAX_VAL ,Table_SECTION_CYCLE_SETT.DELTA AS DELTA ,Table_SECTION_CYCLE_SETT.ID_MEAS AS ID_MEAS ,Table_CYCLE_PARAM_SETT.NAME AS NAME, Table_CYCLE_PARAM_SETT.ID_CYCLE_PARAM AS ID_CYCLE_PARAM, Table_CYCLE_PARAM_SETT.TYPE_VALUE AS TYPE_VALUE  ,Table_CYCLE_PARAM_SETT.ID_TYPE_EDIT AS ID_TYPE_EDIT, Table_CYCLE_PARAM_SETT.STR_DELIMITER AS STR_DELIMITER , Table_CYCLE_PARAM_SETT.DEPEND_PARAM AS DEPEND_PARAM  ,Table_CYCLE_PARAM_SETT.FORMAT_VAL AS FORMAT_VAL  ,Table_CYCLE_PARAM_SETT.TYPE_UPDATE AS TYPE_UPDATE  ,Table_QUERY.TEXT_QUERY AS TEXT_QUERY,Table_QUERY.NAME AS QUERY_NAME,Table_QUERY.PARAM_QUERY AS PARAM_QUERY ,Table_Color.CODE_COLOR AS CODE_COLOR FROM Table_SECTION_CYCLE_SETT INNER JOIN Table_CYCLE_PARAM_SETT ON Table_CYCLE_PARAM_SETT.ID_CYCLE_PARAM=Table_SECTION_CYCLE_SETT.ID_CHILD_PARAM  INNER JOIN Table_QUERY ON Table_SECTION_CYCLE_SETT.ID_STR_QUERY=Table_QUERY.ID_STR_QUERY  INNER JOIN Table_Color ON Table_SECTION_CYCLE_SETT.ID_COLOR=Table_COLOR.ID_COLOR  WHERE Table_SECTION_CYCLE_SETT.ID_PARENT_PARAM =" + Section.ToString() + " AND  (Table_SECTION_CYCLE_SETT.ID_TASK= 0 OR  Table_SECTION_CYCLE_SETT.ID_TASK=" + Task.ToString() + ") " + "" + " ORDER BY Table_SECTION_CYCLE_SETT.ID_SORT", "Table_Settings");
         }
 
-        // Form1.6.cs OpenDataset: the measured parameters of a task, filtered by signal or result.
+        // Form1.DatabaseReading.cs OpenDataset: the measured parameters of a task, filtered by signal or result.
         private DataTable MeasParams(int Task, string fltr)
         {
             return Query(" SELECT Table_MEAS_PARAM.NAME, Table_MEAS_PARAM.ID_PARAM, Table_TASK_MEASPARAM.ID, Table_MEAS_PARAM.LIST_FLAG_STATE  ,Table_MEAS_PARAM.TYPE_PARAM, Table_MEAS_PARAM.ID_TYPE_EDIT  ,Table_MEAS_PARAM.MIN_VAL, Table_MEAS_PARAM.MAX_VAL  ,Table_MEAS_PARAM.DELTA  ,Table_MEAS_PARAM.SIZE  ,Table_MEAS_PARAM.TYPE_STAT  ,Table_MEAS_PARAM.SIGNATURE  ,Table_MEAS_PARAM.X_MIN_VAL, Table_MEAS_PARAM.X_MAX_VAL  ,Table_MEAS_PARAM.FORMAT_VAL  ,Table_MEAS_PARAM.LIST_SETT_PARAMS  ,Table_MEAS_PARAM.LIST_RES_PARAMS  ,Table_MEAS_PARAM.DIMENSION, Table_TASK_MEASPARAM.ID_SORT  ,Table_TASK_MEASPARAM.DEF_FLAG_STATE,Table_TASK_MEASPARAM.DEF_NORM_H, Table_TASK_MEASPARAM.DEF_NORM_L  ,Table_TASK_MEASPARAM.ID_SIGNAL  ,Table_TASK_MEASPARAM.ID_RESULT  ,Table_CYCLE_PARAM_SETT.NAME AS NAME_SIGNAL  ,Table_AXIS_X.NAME AS AXIS_X_NAME, Table_AXIS_X.DIMENSION AS AXIS_X_DIMENSION ,Table_AXIS_X.FORMAT_VAL AS AXIS_X_FORMAT_VAL  FROM Table_TASK_MEASPARAM INNER JOIN Table_MEAS_PARAM ON Table_TASK_MEASPARAM.ID_PARAM=Table_MEAS_PARAM.ID_PARAM  INNER JOIN Table_CYCLE_PARAM_SETT ON Table_TASK_MEASPARAM.ID_SIGNAL=Table_CYCLE_PARAM_SETT.ID_CYCLE_PARAM  INNER JOIN Table_AXIS_X ON Table_AXIS_X.ID_NAME_AXIS_X=Table_MEAS_PARAM.ID_NAME_AXIS_X  WHERE Table_TASK_MEASPARAM.ID_TASK =" + Task.ToString() + fltr + " ORDER BY Table_TASK_MEASPARAM.ID_SORT", "TableMeasParam");
         }
 
-        // Form1.6.cs OpenDataset: the attributes of measured parameters and results (section 83).
+        // Form1.DatabaseReading.cs OpenDataset: the attributes of measured parameters and results (section 83).
         private DataTable Attributes(int Task)
         {
             return Query(" SELECT Table_CYCLE_PARAM_SETT.NAME AS NAME, Table_CYCLE_PARAM_SETT.ID_CYCLE_PARAM AS ID_CYCLE_PARAM ,Table_CYCLE_PARAM_SETT.ID_TYPE_EDIT AS ID_TYPE_EDIT, Table_CYCLE_PARAM_SETT.STR_DELIMITER AS STR_DELIMITER ,Table_QUERY.TEXT_QUERY AS TEXT_QUERY,Table_QUERY.PARAM_QUERY AS PARAM_QUERY,Table_QUERY.NAME AS QUERY_NAME ,Table_SECTION_CYCLE_SETT.ID_SORT  FROM Table_SECTION_CYCLE_SETT INNER JOIN Table_CYCLE_PARAM_SETT ON Table_CYCLE_PARAM_SETT.ID_CYCLE_PARAM=Table_SECTION_CYCLE_SETT.ID_CHILD_PARAM  INNER JOIN Table_QUERY ON Table_SECTION_CYCLE_SETT.ID_STR_QUERY=Table_QUERY.ID_STR_QUERY  WHERE Table_SECTION_CYCLE_SETT.ID_PARENT_PARAM = " + 0x53.ToString() + " AND  (Table_SECTION_CYCLE_SETT.ID_TASK= 0 OR Table_SECTION_CYCLE_SETT.ID_TASK=" + Task.ToString() + ") ORDER BY Table_SECTION_CYCLE_SETT.ID_SORT", "Table_SetResMeasParam");
         }
 
-        // Form1.7.cs GetListValues: a stored list query, run with its arguments.
+        // Form1.CycleEditing.cs GetListValues: a stored list query, run with its arguments.
         private DataTable List(DataRow r, object own)
         {
             ArrayList args = new ArrayList();
@@ -100,7 +100,7 @@ namespace TDA9.Tests
                     (int)eParamValues.CntMeasure, (int)Setting.SettParamEnum.Table_CYCLE_PARAM_id_16 })
                     Assert.True(ids.ContainsKey(id), "parameter " + id);
 
-                // Form1.12.cs reads the start window by position; the shipped one spans the day.
+                // Form1.CycleStart.cs reads the start window by position; the shipped one spans the day.
                 string str = ids[(int)eParamValues.StartCycleInterval].ToString();
                 Assert.Equal(0, int.Parse(str.Substring(0, 2)) * 60 + int.Parse(str.Substring(3, 2)));
                 Assert.Equal(23 * 60 + 59, int.Parse(str.Substring(7, 2)) * 60 + int.Parse(str.Substring(10, 2)));
@@ -157,8 +157,8 @@ namespace TDA9.Tests
         public void ReportModemAndManagementQueriesRun()
         {
             // The program's own queries of the result list (Form1.cs), the HTML report
-            // (Form1.18.cs, Form1.2.2.cs), the DTMF modem (DTMF_Modem.cs), mask sending
-            // (Form1.11.cs) and the database dialogs (DialogForm.cs, DialogResultForm.cs,
+            // (Form1.ReportTables.cs, Form1.ReportGraphs.cs), the DTMF modem (DTMF_Modem.cs), mask sending
+            // (Form1.Measurement.cs) and the database dialogs (DialogForm.cs, DialogResultForm.cs,
             // ImpExpForm.cs); an unknown table or column fails the statement.
             string[] queries =
             {
@@ -191,7 +191,7 @@ namespace TDA9.Tests
             Assert.NotEmpty(ds.Tables["Table_DIRECTION_ZONE"].Rows);
             Assert.NotEmpty(ds.Tables["Table_ATS_TYPE"].Rows);
 
-            // Form1.6.cs and Form1.16.cs (compact the database).
+            // Form1.DatabaseReading.cs and Form1.Menus.cs (compact the database).
             StatementParser.UpdateSQLite("PRAGMA default_cache_size = 500");
             StatementParser.UpdateSQLite("VACUUM");
         }
