@@ -12,8 +12,9 @@ namespace CommonData
         IsOk                    = 1,    //ставим после загрузки результата
         IsNormBreak             = 2,
         NoMeters                = 3,
-        // The meter (Calc), the saved results (Form1.5/1.6) and the live tree (Form1.13) name the
-        // same three verdicts in their own words: 0 not rated, 1 within the norm, 2 outside it.
+        // The meter (Calc), the saved results (Form1.TreeItems, Form1.DatabaseReading) and the live
+        // tree (Form1.ResultUpdates) name the same three verdicts in their own words: 0 not rated,
+        // 1 within the norm, 2 outside it.
         // DEVIATION is a point with no rating, which makes a vector's overall verdict unrated.
         NORM_NONE = Is_Not_Allowed, NONE = Is_Not_Allowed, DEVIATION = Is_Not_Allowed,
         NORM_OK = IsOk, OK = IsOk, IN = IsOk, norm = IsOk,

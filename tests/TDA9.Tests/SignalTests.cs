@@ -116,7 +116,7 @@ namespace TDA9.Tests
             Assert.True(Value("Signal_dBm") < -60f);
         }
 
-        // A phase of DTMF symbols (Form1.9, signal 700): the generator sends them, Met_DTMF
+        // A phase of DTMF symbols (Form1.SignalPhases, signal 700): the generator sends them, Met_DTMF
         // receives them back with their parameters.
         [Fact]
         public void DtmfMeterReceivesTheSymbolsTheGeneratorSends()
@@ -302,7 +302,7 @@ namespace TDA9.Tests
             }
             System.IO.File.WriteAllBytes(file, raw);
 
-            // the sender's phase (Form1.9, 827)
+            // the sender's phase (Form1.SignalPhases, 827)
             TStepPhase tx = Phase(true, 0, 0);
             tx.Fs_Hz = 8000;
             tx.M_ADC_sz = 512;
