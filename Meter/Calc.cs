@@ -2528,8 +2528,7 @@ namespace Meter
 			{
 				for (i = (0); i < SigSum_sz; ++i)
 				{
-					// The fallback leaves SigSum_Tim_s all zeros, because only frequency, level
-					// and SNR are copied.
+					SigSum_Tim_s[i] = SigAqs_Tim_s[i];
 					SigSum_Frq_Hz[i] = SigAqs_Frq_Hz[i];
 					SigSum_Lev_dBm[i] = SigAqs_Lev_dBm[i];
 					SigSum_SNR_dB[i] = SigAqs_SNR_dB[i];

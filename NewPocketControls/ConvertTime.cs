@@ -24,6 +24,9 @@ namespace NewPocketControls
             index[1] = _format.IndexOf("ч");
             index[2] = _format.IndexOf("м");
             index[3] = _format.IndexOf("с");
+            // A day letter after the seconds letter is part of the word for seconds ("секунд").
+            if (index[3] > -1 && index[0] > index[3])
+                index[0] = -1;
 
 
             // Each branch passes only as many arguments as it assumes placeholders; a pattern with

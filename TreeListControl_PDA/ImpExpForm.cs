@@ -905,14 +905,14 @@ namespace TreeListControl_PDA
                 // node is the whole paste, and nothing touches either database.
                 if (((int)copyNode.Tag == -1) && (copyNode.Nodes.Count == 0))
                 {
-                    selNode.Nodes.Add(copyNode);
+                    selNode.Nodes.Add((TreeNode)copyNode.Clone());
                     selNode.Expand();
                     return;
                 }
                 
                 // The cloned node is added before the copy runs. Its tree presence does not depend
                 // on the database result, and the tree is reloaded from dbDest afterwards anyway.
-                selNode.Nodes.Add(copyNode);
+                selNode.Nodes.Add((TreeNode)copyNode.Clone());
                 selNode.Expand();
 
                 DataSet ds = new DataSet();
@@ -1682,7 +1682,9 @@ namespace TreeListControl_PDA
         {
             foreach (DataRow dr in ds.Tables[tblName].Rows)
             {
-                if (Int32.Parse(dr[fieldName].ToString()) == prevID)
+                // Rows are matched by the ID read from the source, so one already given a new ID
+                // that equals a later source ID is not rewritten again.
+                if (Int32.Parse(dr[fieldName, DataRowVersion.Original].ToString()) == prevID)
                 {
                     dr[fieldName] = newID;
                 }

@@ -93,7 +93,15 @@ namespace WaveLib
 		/// </summary>
 		~WaveOutPlayer()
 		{
-			Dispose();
+			// A device that fails to close cannot be reported from the finalizer thread, and an
+			// exception thrown there ends the process.
+			try
+			{
+				Dispose();
+			}
+			catch (Exception)
+			{
+			}
 		}
 
 		/// <summary>

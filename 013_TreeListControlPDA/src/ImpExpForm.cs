@@ -892,10 +892,10 @@ namespace TreeListControl_PDA
 					this.btn_AddNode_Click(sender,new System.EventArgs());
 					break;
 				case 1:
-					this.Edited_Click(sender,new System.EventArgs());
+					this.btnDelNode_Click(sender,new System.EventArgs());
 					break;
 				case 2:
-					this.btnDelNode_Click(sender,new System.EventArgs());
+					this.Edited_Click(sender,new System.EventArgs());
 					break;
 				case 4:
 					this.btnCopy_Click();
@@ -1793,7 +1793,9 @@ namespace TreeListControl_PDA
 		{
 			foreach (System.Data.DataRow row in ds.Tables[tblName].Rows)
 			{
-				if (int.Parse(row[fieldName].ToString())==prevID)
+				// Matched by the ID read from the source, so a row already given a new ID that
+				// equals a later source ID is not rewritten again.
+				if (int.Parse(row[fieldName, System.Data.DataRowVersion.Original].ToString())==prevID)
 					row[fieldName] = newID;
 			}
 		}

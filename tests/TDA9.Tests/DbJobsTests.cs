@@ -465,6 +465,13 @@ namespace TDA9.Tests
                 Boxes none = new Boxes(DialogResult.OK);
                 j.AddConfig(1);
                 string target = j.NewDb();
+                // The scenario's two addresses, and in the other database one more under the id of
+                // the first: the second one's new id is then the id that the first one had.
+                DbJob.Exec("INSERT INTO Table_ADDRESS (ID_ADDRESS,LIST_ELEM,VALUE) VALUES (101,'','out'), (102,'','in')");
+                DbJob.Exec("UPDATE Table_SCN_TEMPLATE_ADDRESS SET ID_ADDRESS_OUT=101, ID_ADDRESS_IN=102");
+                StatementParser.OpenDataBase(target);
+                DbJob.Exec("INSERT INTO Table_ADDRESS (ID_ADDRESS,LIST_ELEM,VALUE) VALUES (101,'','other')");
+                StatementParser.OpenDataBase(j.Db);
                 Modal<ImpExpForm> export = new Modal<ImpExpForm>(f =>
                 {
                     // Both panes start on the database beside the program; each is set with "...".
@@ -487,6 +494,21 @@ namespace TDA9.Tests
                     DbJob.TypeName(f, "E");
                     MainWindow.Press(f, "btnDel");
                     Assert.Single(tv2.Nodes[0].Nodes);
+                    // One copied is pasted into two folders, as a folder of its own in each. A
+                    // tap gives the tree the focus, which the name box held.
+                    tv2.Focus();
+                    DbJob.Tap(tv2, tv2.Nodes[0]);
+                    MainWindow.Press(f, "btnAdd");
+                    DbJob.TypeName(f, "F");
+                    MainWindow.Press(f, "btnCopy");
+                    tv2.Focus();
+                    DbJob.Tap(tv2, tv2.Nodes[0]);
+                    MainWindow.Press(f, "btnAdd");
+                    DbJob.TypeName(f, "G");
+                    MainWindow.Press(f, "btnPaste");
+                    DbJob.Tap(tv2, DbJob.Node(tv2.Nodes[0], "F"));
+                    MainWindow.Press(f, "btnPaste");
+                    Assert.NotSame(DbJob.Node(DbJob.Node(tv2.Nodes[0], "G"), "F"), DbJob.Node(DbJob.Node(tv2.Nodes[0], "F"), "F"));
                 });
                 j.Menu("menuItem2");
                 export.Check();
@@ -502,6 +524,8 @@ namespace TDA9.Tests
                 Assert.Equal(tpl["S_GUID"], copied[0][1]);
                 Assert.Equal("..\\Cfg", copied[0][2]);
                 Assert.Single(j.RowsIn(target, "SELECT * FROM TABLE_CONFIG_PARAM"));
+                Assert.Equal(new object[] { "out", "in" }, j.RowsIn(target, "SELECT o.VALUE, i.VALUE FROM Table_SCN s, Table_SCN_TEMPLATE_ADDRESS l, " +
+                    "Table_ADDRESS o, Table_ADDRESS i WHERE s.S_GUID=@p0 AND l.ID_SCN=s.ID_SCN AND o.ID_ADDRESS=l.ID_ADDRESS_OUT AND i.ID_ADDRESS=l.ID_ADDRESS_IN", scn["S_GUID"])[0].ItemArray);
             }
         }
 

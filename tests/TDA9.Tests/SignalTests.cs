@@ -282,6 +282,21 @@ namespace TDA9.Tests
             Assert.InRange(Value("AO_Pulse1_s"), 0.45f, 0.75f);
         }
 
+        // Only the acquisition chart starts again with the dial step, so in a later run the AT3
+        // chart differs in length: the sum is then the acquisition chart, time stamps included.
+        [Fact]
+        public void ChartsOfDifferentLengthsSumToTheAcquisitionChart()
+        {
+            Calc.SigAqs_Tim_s = new float[] { 0.04f, 0.08f };
+            Calc.SigAqs_Frq_Hz = new float[] { 425, 425 };
+            Calc.SigAqs_Lev_dBm = new float[] { -10, -10 };
+            Calc.SigAqs_SNR_dB = new float[] { 30, 30 };
+            Calc.SigAqs_sz = 2;
+            Calc.SigAT3_sz = 5;
+            Calc.TimeChartSumm();
+            Assert.Equal(Calc.SigAqs_Tim_s, Calc.SigSum_Tim_s);
+        }
+
         // P.862 (signal 827): what the sending TDA9 generates (DTMF, the reference file, DTMF) is
         // received by Met_P862_TDA9 after a line delay and analysed by the PESQ library.
         [Fact]
