@@ -973,12 +973,12 @@ namespace TreeListControl_PDA
 				// written to the database.
 				if (((int)copyNode.Tag == -1)&&(copyNode.Nodes.Count==0))
 				{
-					selNode.Nodes.Add(copyNode);
+					selNode.Nodes.Add((TreeNode)copyNode.Clone());
 					selNode.Expand();
 				}
 				else
 				{
-					selNode.Nodes.Add(copyNode);
+					selNode.Nodes.Add((TreeNode)copyNode.Clone());
 					selNode.Expand();
 
 					DataSet ds = new DataSet();
