@@ -19,7 +19,7 @@ namespace NewPocketControls
 
 
             // Unit letters are matched anywhere in the pattern, so a letter inside literal text
-            // also counts as that unit.
+            // also counts as that unit, save the day letter of the word for seconds.
             index[0] = _format.IndexOf("д");
             index[1] = _format.IndexOf("ч");
             index[2] = _format.IndexOf("м");
